@@ -1,0 +1,17 @@
+using UnityEngine;
+
+/// <summary>
+/// Subclass of NPCAction, for an NPC to go to a location.  
+/// </summary>
+public class NPCMove : NPCAction {
+
+
+	
+	public NPCMove(NPC agent) {
+		this.agent = agent;
+		npc = (NPC)agent;
+		kind = Kind.Move;
+	}
+	
+	
+}

@@ -1,0 +1,125 @@
+using System.Xml;
+using UnityEngine;
+
+public class StabPower : PowerSheet
+{
+    public int damageIncreasePercent = 0;
+    public float damageDelay = 0.1f;
+    public float radius = 0.3f;
+
+    [EffectSheet]
+    public EffectSheet fireEffect = null;
+
+    [EffectSheet]
+    public EffectSheet fireEffect2 = null;
+
+    [EffectSheet]
+    public EffectSheet cameraOnFireEffect = null;
+
+    [EffectSheet]
+    public EffectSheet hitEffect = null;
+
+    public StabPower() : base() { }
+
+    public override PowerSheet Clone()
+    {
+        StabPower sheet = new StabPower();
+        CloneBaseData(sheet);
+        sheet.damageIncreasePercent = damageIncreasePercent;
+        sheet.damageDelay = damageDelay;
+        sheet.radius = radius;
+        sheet.fireEffect = fireEffect;
+        sheet.fireEffect2 = fireEffect2;
+        sheet.cameraOnFireEffect = cameraOnFireEffect;
+        sheet.hitEffect = hitEffect;
+        return sheet;
+    }
+
+    public override void LoadData(XmlNode xml)
+    {
+        XmlAttribute att = null;
+        att = xml.Attributes["damageIncreasePercent"];
+        if (att != null)
+            int.TryParse(att.Value, out damageIncreasePercent);
+        att = xml.Attributes["damageDelay"];
+        if (att != null)
+            float.TryParse(att.Value, out damageDelay);
+        att = xml.Attributes["radius"];
+        if (att != null)
+            float.TryParse(att.Value, out radius);
+        foreach (XmlNode node in xml.ChildNodes)
+        {
+            if (node.Name == "Fire")
+            {
+                foreach (XmlNode node2 in node.ChildNodes)
+                {
+                    if (node2.Name == EffectSheet.TagName)
+                    {
+                        fireEffect = EffectSheet.CreateFrom(node2);
+                    }
+                }
+            }
+            else if (node.Name == "Fire2")
+            {
+                foreach (XmlNode node2 in node.ChildNodes)
+                {
+                    if (node2.Name == EffectSheet.TagName)
+                    {
+                        fireEffect2 = EffectSheet.CreateFrom(node2);
+                    }
+                }
+            }
+            else if (node.Name == "Hit")
+            {
+                foreach (XmlNode node2 in node.ChildNodes)
+                {
+                    if (node2.Name == EffectSheet.TagName)
+                    {
+                        hitEffect = EffectSheet.CreateFrom(node2);
+                    }
+                }
+            }
+            else if (node.Name == "CameraOnFire")
+            {
+                foreach (XmlNode node2 in node.ChildNodes)
+                {
+                    if (node2.Name == EffectSheet.TagName)
+                    {
+                        cameraOnFireEffect = EffectSheet.CreateFrom(node2);
+                    }
+                }
+            }
+        }
+    }
+
+    public override void SaveData(XmlWriter writer)
+    {
+        writer.WriteAttributeString("damageIncreasePercent", damageIncreasePercent.ToString());
+        writer.WriteAttributeString("damageDelay", damageDelay.ToString());
+        writer.WriteAttributeString("radius", radius.ToString());
+        if (fireEffect != null)
+        {
+            writer.WriteStartElement("Fire");
+            fireEffect.Save(writer);
+            writer.WriteEndElement();
+        }
+        if (fireEffect2 != null)
+        {
+            writer.WriteStartElement("Fire2");
+            fireEffect2.Save(writer);
+            writer.WriteEndElement();
+        }
+        if (hitEffect != null)
+        {
+            writer.WriteStartElement("Hit");
+            hitEffect.Save(writer);
+            writer.WriteEndElement();
+        }
+        if (cameraOnFireEffect != null)
+        {
+            writer.WriteStartElement("CameraOnFire");
+            cameraOnFireEffect.Save(writer);
+            writer.WriteEndElement();
+        }
+    }
+}

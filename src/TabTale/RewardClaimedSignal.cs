@@ -1,0 +1,5 @@
+using strange.extensions.signal.impl;
+namespace TabTale
+{
+	public class RewardClaimedSignal : Signal<GameElementData>{}	
+}

@@ -1,0 +1,8 @@
+using UnityEngine;
+
+namespace TabTale
+{
+	public class SettingsStateModel : StateModel<SettingsStateData> {
+
+	}
+}

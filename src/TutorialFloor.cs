@@ -1,0 +1,4 @@
+public class TutorialFloor
+{
+	public static Floor.Kind defaultFloor = Floor.Kind.SACK_TRAP;
+}

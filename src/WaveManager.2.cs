@@ -1,0 +1,429 @@
+[System.Serializable]
+public class SpawnDef
+{
+	public UnityEngine.GameObject prefab;
+	
+	public static string TagName = "SpawnDef";
+	
+	public string name = string.Empty;
+	[UnityEngine.HideInInspector]
+	public int numInstances = 1;
+
+	public static SpawnDef CreateFromXml(System.Xml.XmlNode xml)
+	{
+		SpawnDef resultDef = new SpawnDef();
+		resultDef.Load(xml);
+		if (resultDef.numInstances == 0)
+			return null;
+		
+		return resultDef;
+	}
+	
+	public SpawnDef Clone()
+	{
+		SpawnDef result = new SpawnDef();
+		result.name = this.name;
+		result.numInstances =  this.numInstances;
+		return result;
+	}
+	
+	public void Load(System.Xml.XmlNode xml)
+	{
+		System.Xml.XmlAttribute xattr = null;
+		xattr = xml.Attributes["name"];
+        if (xattr != null)
+			this.name = xattr.Value;
+		
+		xattr = xml.Attributes["numInstances"];
+        if (xattr != null)
+			int.TryParse(xattr.Value, out this.numInstances);
+		
+	}
+	
+	public void Save(System.Xml.XmlWriter writer)
+	{
+		writer.WriteStartElement(SpawnDef.TagName);
+		writer.WriteAttributeString("name", this.name);
+		writer.WriteAttributeString("numInstances", this.numInstances.ToString());
+		writer.WriteEndElement();
+	}
+	
+	public string DebugLog(string indent)
+	{
+		
+		string s = indent + "Spawn\n";
+		
+		s = s + indent + "name: " + this.name + "\n";
+		s = s + indent + "numInstances: " + this.numInstances + "\n";
+		
+		return s;
+	}
+}
+
+
+public class WaveGroup {
+	
+	public static string TagName = "WaveGroup";
+	
+	public int order = 0;
+	public StartType startType = StartType.AFTER_PREVIOUS_GROUP_START;
+	public float startTimeOffset = 0;
+	
+	public System.Collections.Generic.List<SpawnDef> spawns = new System.Collections.Generic.List<SpawnDef>();
+	
+	public float timeLeft = float.PositiveInfinity;
+	
+	bool started = false;
+	public bool finished = false;
+	public WaveGroup next = null;
+	
+	public int Setup()
+	{
+		this.finished = false;
+		if( this.startType == StartType.AFTER_WAVE_START)
+				this.Start();
+		else if( this.startType == StartType.AFTER_PREVIOUS_GROUP_START)
+				this.timeLeft = float.PositiveInfinity;
+		
+		int a = 0;
+		foreach(SpawnDef d in this.spawns)		
+			a += d.numInstances;
+		
+		return a;
+	}
+
+	public void Start()
+	{
+		if(this.started)
+			   return;
+		
+		this.started = true;
+		this.finished = false;		
+		this.timeLeft = this.startTimeOffset;			
+	}
+	
+	public void Update()
+	{
+		if(this.finished)
+			return;
+		
+		timeLeft -= Game.deltaTime;	
+		if(timeLeft <= 0)
+		{
+			
+			foreach(SpawnDef spawnDef in this.spawns)
+			{
+				for( int i = 0 ; i < spawnDef.numInstances ; i++)
+				{
+					Agent a = WaveManager.manager.CreateAgent(spawnDef.name, WaveManager.manager.GetSpawnPos());
+				}
+			}
+			this.finished = true;
+		}
+		
+	}
+	
+	public static WaveGroup CreateFromXml(System.Xml.XmlNode xml)
+	{
+		WaveGroup resultWave = new WaveGroup();
+		resultWave.Load(xml);
+		if(resultWave.spawns.Count == 0)
+			return null;
+		
+		return resultWave;
+	}
+	
+	public WaveGroup Clone()
+	{
+		WaveGroup result = new WaveGroup();
+		result.order = this.order;
+		result.startType = this.startType;
+		result.startTimeOffset = this.startTimeOffset;
+		
+		foreach (SpawnDef spwan in this.spawns)
+		{
+			result.spawns.Add(spwan.Clone());
+		}
+		
+		return result;
+	}
+	
+	public void Load(System.Xml.XmlNode xml)
+	{
+		System.Xml.XmlAttribute xattr = null;
+		this.order = 0;
+		xattr = xml.Attributes["order"];
+        if (xattr != null)
+			int.TryParse(xattr.Value, out this.order);
+		
+		xattr = xml.Attributes["startType"];
+        if (xattr != null)
+		{
+			System.Enum test = (WaveGroup.StartType)System.Enum.Parse(typeof(WaveGroup.StartType), xattr.Value);
+			this.startType = (WaveGroup.StartType)test;
+		}
+		
+		this.startTimeOffset = 0;
+		xattr = xml.Attributes["startTimeOffset"];
+        if (xattr != null)
+			float.TryParse(xattr.Value, out this.startTimeOffset);
+
+	    foreach (System.Xml.XmlNode attributes in xml.ChildNodes)
+		{
+
+			if(attributes.Name == SpawnDef.TagName)
+			{
+				SpawnDef s = SpawnDef.CreateFromXml(attributes);
+				if(s!=null)
+					this.spawns.Add(s);
+			}
+		}
+	}
+	
+	public void Save(System.Xml.XmlWriter writer)
+	{
+		writer.WriteStartElement(WaveGroup.TagName);
+		writer.WriteAttributeString("order", this.order.ToString());
+		writer.WriteAttributeString("startType", this.startType.ToString());
+		writer.WriteAttributeString("startTimeOffset", this.startTimeOffset.ToString());
+		
+		foreach(SpawnDef s in this.spawns)
+			s.Save(writer);
+		
+		writer.WriteEndElement();
+	}
+	
+	public string DebugLog(string indent)
+	{
+		string s = indent + "Group\n";
+		
+		s = s + indent + "order: " + this.order + "\n";
+		s = s + indent + "startType: " + this.startType + "\n";
+		s = s + indent + "startTimeOffset: " + this.startTimeOffset + "\n";
+		
+		foreach(SpawnDef sd in this.spawns)
+			s = s + sd.DebugLog(indent + "\t") + "\n";
+		
+		return s;
+	}
+	
+	public enum StartType {
+		AFTER_WAVE_START = 0,
+		AFTER_PREVIOUS_GROUP_START = 1
+	}
+}
+public class Wave {
+	
+	public static string TagName = "Wave";
+	
+	public string name = string.Empty;
+	public float timeOffset = 0;
+	public bool finishedSpawning = false;
+	public enum StartType {
+		AFTER_PREVIOUS_WAVE_SPAWNED = 0,
+		AFTER_PREVIOUS_WAVE_KILLED = 1
+	}
+	public StartType startType = StartType.AFTER_PREVIOUS_WAVE_SPAWNED;
+	public int order = 1; // first wave is 1
+	
+	public float timeLeft = float.PositiveInfinity;
+	
+	bool started = false; 
+	public bool finished = false;
+	
+	public System.Collections.Generic.List<WaveGroup> groups = new System.Collections.Generic.List<WaveGroup>();
+	
+	delegate void UpdateDelegate();
+	UpdateDelegate updateTask;
+	
+	public int totalEnemies;
+	
+	public int Setup()
+	{
+		this.timeLeft = float.PositiveInfinity;
+		started = false;
+		finished = false;
+		finishedSpawning = false;
+		WaveGroup lastGroup = null;
+		totalEnemies = 0;
+		foreach( WaveGroup d in this.groups)
+		{
+		 	totalEnemies += d.Setup();
+			if(lastGroup != null)
+				lastGroup.next = d;
+			lastGroup = d;
+		}
+		
+		updateTask += Idle;
+		return totalEnemies;
+	}
+	
+	public void Start()
+	{
+		if(this.groups.Count == 0)
+		{
+			this.finished = true;
+			return;
+		}
+		this.started = true;
+		this.finished = false;		
+		this.timeLeft = this.timeOffset;	
+		this.updateTask = StartOffset;		
+		
+	}
+	
+	public float SpeedUpStart()
+	{
+		float result = 0.0f;
+		
+		if ( updateTask == StartOffset ) {
+			result = this.timeLeft / this.timeOffset;
+			this.timeLeft = 0;
+		}
+		 
+		return result;
+	}
+	
+	void Idle()
+	{
+	}
+	
+	void StartOffset()
+	{
+		timeLeft -= Game.deltaTime;	
+		if(timeLeft <= 0)
+		{
+			timeLeft = -1;
+			
+			foreach(WaveGroup w in this.groups)
+				w.Start();
+			
+			this.updateTask = StandardUpdate;
+		}
+	}
+	
+	void StandardUpdate()
+	{
+		int doneGroups = 0;
+		foreach(WaveGroup w in this.groups)
+		{
+			w.Update();
+			if(w.finished)
+			{
+				doneGroups++;
+				if(w.next != null )
+				   w.next.Start();				
+			}
+		}
+		if( doneGroups == this.groups.Count )
+		{
+			WaveGroup last = this.groups[this.groups.Count-1];
+			this.timeLeft = 0;			
+			foreach(SpawnDef sd in last.spawns)
+			{
+				this.timeLeft += sd.numInstances * Sheets.gameSheet.waveEndTimeExtensionPerEnemy;
+			}
+			
+			this.updateTask = Finishing;
+			
+		}
+	}
+	
+	void Finishing()
+	{
+		timeLeft -= Game.deltaTime;	
+		if(timeLeft <= 0)
+		{
+			timeLeft = -1;
+
+			this.finished = true;
+			this.updateTask = Idle;
+		}
+	}
+	
+	public void Update()
+	{
+		this.updateTask();
+	}
+	
+	public static Wave CreateFromXml(System.Xml.XmlNode xml)
+	{
+		Wave resultWave = new Wave();
+		resultWave.Load(xml);
+		return resultWave;
+	}
+	
+	public Wave Clone()
+	{
+		Wave result = new Wave();
+		result.name = this.name;
+		result.startType = this.startType;
+		result.order = this.order;
+		result.timeOffset = this.timeOffset;
+		
+		foreach (WaveGroup group in this.groups)
+		{
+			result.groups.Add(group.Clone());
+		}
+		
+		return result;
+	}
+	
+	public void Load(System.Xml.XmlNode xml)
+	{
+		
+		System.Xml.XmlAttribute xattr = null;
+		xattr = xml.Attributes["name"];
+        if (xattr != null)
+			this.name = xattr.Value;
+		
+		xattr = xml.Attributes["startType"];
+        if (xattr != null)
+		{
+			System.Enum test = (Wave.StartType)System.Enum.Parse(typeof(Wave.StartType), xattr.Value);
+			this.startType = (Wave.StartType)test;
+		}
+		
+		xattr = xml.Attributes["order"];
+        if (xattr != null)
+			int.TryParse(xattr.Value, out this.order);
+		
+		xattr = xml.Attributes["timeOffset"];
+        if (xattr != null)
+			float.TryParse(xattr.Value, out this.timeOffset);
+		
+	    foreach (System.Xml.XmlNode attributes in xml.ChildNodes)
+		{
+			WaveGroup wg = WaveGroup.CreateFromXml(attributes);
+			if(wg != null)
+				this.groups.Add(wg);
+		}
+	}
+	
+	public void Save(System.Xml.XmlWriter writer)
+	{
+		writer.WriteStartElement(Wave.TagName);
+		writer.WriteAttributeString("name", this.name);
+		writer.WriteAttributeString("order", this.order.ToString());
+		writer.WriteAttributeString("startType", this.startType.ToString());
+		writer.WriteAttributeString("timeOffset", this.timeOffset.ToString());
+		
+		foreach(WaveGroup wg in this.groups)
+			wg.Save(writer);
+		
+		writer.WriteEndElement();
+	}
+	
+	public string DebugLog(string indent)
+	{
+		string s = indent + "Wave\n";
+		
+		s = s + indent + "name: " + this.name + "\n";
+		s = s + indent + "timeOffset: " + this.timeOffset + "\n";
+		
+		foreach(WaveGroup wg in this.groups)
+			s = s + wg.DebugLog(indent + "\t") + "\n";
+		
+		return s;
+	}
+}
