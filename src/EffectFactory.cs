@@ -52,7 +52,7 @@ public class EffectFactory : Atom
 	}
 
 	public static Atom Create( EffectSheet sheet 
-	                         , Agent owner, Agent parent, Agent target )
+	                         , Agent owner, Agent parent, Agent target = null )
 	{
 		if(sheet.kind == EffectSheet.Kind.SOUND)
 		{

@@ -77,7 +77,7 @@ public class EffectSheet {
 		ON_DEATH_OF_ANY_KIND,
 		ON_RESURECT,
 		ON_INVULNERABILITY,
-		ON_FALL_FROM_TOWER
+		ON_FALL_FROM_TOWER, ON_SPAWN, ON_START
 	}
 
 	public EffectSheet Clone() {

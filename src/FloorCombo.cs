@@ -17,6 +17,7 @@ public class FloorCombo : TabTale.IConfigData
 		HERO_WEAPON,
 		PROJECTILE
 	}
+	public enum Relation { Equal, Stronger, Weaker, Different }
 
 	// Variables
 	//

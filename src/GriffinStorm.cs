@@ -14,7 +14,7 @@ public class GriffinStorm : Agent {
 	public override void Start () {
 		base.Start();
 		foreach(EffectSheet i in sheet.effects) {
-			if(i.occurance == Effect.Occurance.OnLife) EffectFactory.Create(i, this, this, null);
+			if(i.occurance == EffectSheet.Occurance.ON_START) EffectFactory.Create(i, this, this, null);
 		}
 	}
 	

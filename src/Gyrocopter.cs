@@ -91,7 +91,7 @@ public class Gyrocopter : Agent
       if (!gyroFire.fired)
       {
         if ((double) Mathf.Abs(Game.manager.thePlayer.mytransform.position.y - mytransform.position.y) < 2.0)
-          currentWeapon.FireAt(Game.manager.thePlayer, this, (Damage) null, (Collision2D) null);
+          currentWeapon.FireAt(Game.manager.thePlayer, this, (Damage) null, (Locator) null);
         gyroFire.fired = true;
       }
     }

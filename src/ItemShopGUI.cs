@@ -1133,7 +1133,7 @@ public class ItemShopGUI : MonoBehaviour {
 			return;
 
         }
-        bool alert = HQ.center.checkAlerts(alertKind) != null;
+        bool alert = HQ.center.checkAlerts(alertKind, string.Empty) != null;
         if (alertKind == Alert.Kind.STATS) {
 			foreach (KeyValuePair<string, HeroDef> h in Sheets.mapSheet.heroDefs) { //for each hero summon alert
                 HeroDef hDef = h.Value;

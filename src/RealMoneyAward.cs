@@ -7,6 +7,7 @@ using AgentSheetPlugin;
 public class RealMoneyAward
 {
 	public static string TagName = "RealAward";
+	public enum Kind {Coins, Gems};
 	
 	public static RealMoneyItemSheetUtil.RealMoneyType shopType;
 	

@@ -17,6 +17,8 @@ public class RealMoneyShop : MonoBehaviour
         RM_SHOP = 6,
         RESTORE = 7
     }
+    public static class currencyKind { public const int coins = (int)RealMoneyItemSheetUtil.RealMoneyType.COINS, gems = (int)RealMoneyItemSheetUtil.RealMoneyType.GEMS; }
+    public static class itemKind { public const int coins = (int)RealMoneyItemSheetUtil.RealMoneyType.COINS, gems = (int)RealMoneyItemSheetUtil.RealMoneyType.GEMS, specialEvent = (int)RealMoneyItemSheetUtil.RealMoneyType.BOOSTER; }
 
     static GameObject prefab = null;
     public static GameObject realMoneyShop = null;
@@ -170,7 +172,7 @@ public class RealMoneyShop : MonoBehaviour
         toStartWithOre = 0;
 
 
-        for (int i = 0; i < itemToUpdateFromOUrSheet.Award.Length; i++)
+        for (int i = 0; i < itemToUpdateFromOUrSheet.Award.Count; i++)
         {
             if (itemToUpdateFromOUrSheet.Award[i].kind == (int)RealMoneyItemSheetUtil.RealMoneyType.COINS)
             {
@@ -301,7 +303,7 @@ public class RealMoneyShop : MonoBehaviour
 
         float totalItems = 0;
 
-        for (int i = 0; i < itemToUpdateFromOUrSheet.Award.Length; i++)
+        for (int i = 0; i < itemToUpdateFromOUrSheet.Award.Count; i++)
         {
             if (itemToUpdateFromOUrSheet.Award[i].kind == (int)RealMoneyItemSheetUtil.RealMoneyType.COINS && itemToUpdateFromOUrSheet.Award[i].amount > 0)
             {
@@ -342,7 +344,7 @@ public class RealMoneyShop : MonoBehaviour
         //gold gems
         int itemKind = 0;
 
-        for (int i = 0; i < itemToUpdateFromOUrSheet.Award.Length; i++)
+        for (int i = 0; i < itemToUpdateFromOUrSheet.Award.Count; i++)
         {
             if (itemToUpdateFromOUrSheet.Award[i].kind == (int)RealMoneyItemSheetUtil.RealMoneyType.COINS && itemToUpdateFromOUrSheet.Award[i].amount > 0)
             {

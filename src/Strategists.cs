@@ -6,7 +6,7 @@ public class StrategistAction
 {
 	public Strategist.ID strategistID;
 
-	public enum Kind {MOVE, ATTACK, SPAWN_BARON};
+	public enum Kind {MOVE, ATTACK, SPAWN_BARON, CLAIM};
 
 	public Kind kind;
 	public Location targetLocation;

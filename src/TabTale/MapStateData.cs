@@ -1,7 +1,7 @@
 using System;
 using System.Collections.Generic;
 using LitJson;
-using Strategist;
+using static Strategist;
 
 namespace TabTale
 {

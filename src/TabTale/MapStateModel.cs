@@ -1,4 +1,4 @@
-using Strategist;
+using static Strategist;
 using System.Collections.Generic;
 using UnityEngine;
 

@@ -1,0 +1,5 @@
+public class BattleFloor
+{
+	public Floor.Kind kind;
+	public int level;
+}

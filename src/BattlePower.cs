@@ -1,0 +1,5 @@
+public class BattlePower
+{
+	public PowerSheet.Kind kind;
+	public int level;
+}

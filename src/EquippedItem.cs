@@ -1,0 +1,6 @@
+public class EquippedItem
+{
+	public string name;
+	public string itemType;
+	public string iconName;
+}

@@ -1,0 +1,7 @@
+using UnityEngine;
+
+public class ItemShopBuyButtonGUI : MonoBehaviour
+{
+	[HideInInspector]
+	public ShopItemState itemState;
+}

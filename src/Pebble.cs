@@ -1,0 +1,6 @@
+using UnityEngine;
+
+// a pebble lying on an island
+public class Pebble : MonoBehaviour
+{
+}

@@ -1,0 +1,6 @@
+public enum QualityLevel
+{
+	NONE,
+	STANDARD,
+	HIGH
+}

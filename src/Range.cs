@@ -1,0 +1,32 @@
+using System.Xml;
+
+[System.Serializable]
+public class Range
+{
+	public float min;
+	public float max;
+
+	public Range(float min, float max)
+	{
+		this.min = min;
+		this.max = max;
+	}
+
+	public void Load(XmlNode xml)
+	{
+		XmlAttribute attr = xml.Attributes["min"];
+		if (attr != null)
+			float.TryParse(attr.Value, out min);
+		attr = xml.Attributes["max"];
+		if (attr != null)
+			float.TryParse(attr.Value, out max);
+	}
+
+	public void Save(XmlWriter writer, string name)
+	{
+		writer.WriteStartElement(name);
+		writer.WriteAttributeString("min", min.ToString());
+		writer.WriteAttributeString("max", max.ToString());
+		writer.WriteEndElement();
+	}
+}

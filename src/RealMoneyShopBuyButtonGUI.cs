@@ -1,0 +1,7 @@
+using UnityEngine;
+
+public class RealMoneyShopBuyButtonGUI : MonoBehaviour
+{
+	[HideInInspector]
+	public RealMoneyItemDefinition itemState;
+}

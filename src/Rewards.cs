@@ -1,0 +1,5 @@
+public class Rewards
+{
+	public int goldGain;
+	public int gemsGain;
+}

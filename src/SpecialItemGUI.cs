@@ -1,0 +1,7 @@
+using UnityEngine;
+
+public class SpecialItemGUI : MonoBehaviour
+{
+	[HideInInspector]
+	public SpecialItemGUIDef itemDefinition;
+}

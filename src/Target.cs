@@ -1,0 +1,4 @@
+public class Target
+{
+	public Agent agent;
+}

@@ -1,0 +1,135 @@
+using System;
+using System.Xml;
+using LitJson;
+using UnityEngine;
+
+// a change to an agent's traits for a time (PositiveInfinity: the whole battle); HEALTH raises the base health
+[Serializable]
+[Newtonsoft.Json.JsonConverter(typeof(TraitModifier.Reader))]
+public class TraitModifier
+{
+	public enum Kind
+	{
+		NONE,
+		DAMAGE,
+		ARMOR,
+		HEALTH,
+	}
+
+	[JsonIgnore] public static string TagName = "TraitModifier";
+
+	public Kind kind;
+	public float lifeTime = float.PositiveInfinity;
+	public float change;
+	public float percentChange;
+	[JsonIgnore] public bool finished;
+
+	protected Agent agent;
+	float addedHealth;
+
+	public static TraitModifier CreateFromKind(Kind kind)
+	{
+		TraitModifier modifier = null;
+		switch (kind)
+		{
+			case Kind.DAMAGE: modifier = new DamageModifier(); break;
+			case Kind.ARMOR: modifier = new ArmorModifier(); break;
+			case Kind.HEALTH: modifier = new TraitModifier(); break;
+			default: return null;
+		}
+		modifier.kind = kind;
+		return modifier;
+	}
+
+	public static TraitModifier CreateFromXml(XmlNode xml)
+	{
+		TraitModifier modifier = CreateFromKind((Kind)Enum.Parse(typeof(Kind), xml.Attributes["kind"].Value));
+		if (modifier != null)
+			modifier.Load(xml);
+		return modifier;
+	}
+
+	public virtual void Load(XmlNode xml)
+	{
+		XmlAttribute att = xml.Attributes["lifeTime"];
+		if (att != null) float.TryParse(att.Value, out lifeTime);
+		att = xml.Attributes["change"];
+		if (att != null) float.TryParse(att.Value, out change);
+		att = xml.Attributes["percentChange"];
+		if (att != null) float.TryParse(att.Value, out percentChange);
+	}
+
+	public void Save(XmlWriter writer)
+	{
+		writer.WriteStartElement(TagName);
+		writer.WriteAttributeString("kind", kind.ToString());
+		writer.WriteAttributeString("lifeTime", lifeTime.ToString());
+		writer.WriteAttributeString("change", change.ToString());
+		writer.WriteAttributeString("percentChange", percentChange.ToString());
+		SaveData(writer);
+		writer.WriteEndElement();
+	}
+
+	protected virtual void SaveData(XmlWriter writer)
+	{
+	}
+
+	// copies a sheet's modifier, before it is started
+	public TraitModifier Clone()
+	{
+		return (TraitModifier)MemberwiseClone();
+	}
+
+	public virtual void Start(Agent agent)
+	{
+		this.agent = agent;
+		if (kind == Kind.HEALTH)
+		{
+			addedHealth = change + percentChange / 100f * agent.traits.baseHealth;
+			agent.traits.baseHealth += addedHealth;
+			agent.traits.health += addedHealth;
+		}
+	}
+
+	public virtual void Update()
+	{
+		lifeTime -= Game.deltaTime;
+		if (lifeTime <= 0)
+			finished = true;
+	}
+
+	public virtual void Stop()
+	{
+		if (kind == Kind.HEALTH && addedHealth != 0)
+		{
+			agent.traits.baseHealth -= addedHealth;
+			agent.traits.health = Mathf.Min(agent.traits.health, agent.traits.baseHealth);
+			addedHealth = 0;
+		}
+		finished = true;
+	}
+
+	// reads a JSON entry as the modifier class its kind names
+	class Reader : Newtonsoft.Json.JsonConverter
+	{
+		public override bool CanWrite { get { return false; } }
+
+		public override bool CanConvert(Type type)
+		{
+			return typeof(TraitModifier).IsAssignableFrom(type);
+		}
+
+		public override object ReadJson(Newtonsoft.Json.JsonReader reader, Type type, object existing, Newtonsoft.Json.JsonSerializer serializer)
+		{
+			Newtonsoft.Json.Linq.JObject entry = Newtonsoft.Json.Linq.JObject.Load(reader);
+			TraitModifier modifier = CreateFromKind((Kind)Enum.Parse(typeof(Kind), (string)entry["kind"]));
+			serializer.Populate(entry.CreateReader(), modifier);
+			return modifier;
+		}
+
+		public override void WriteJson(Newtonsoft.Json.JsonWriter writer, object value, Newtonsoft.Json.JsonSerializer serializer)
+		{
+			throw new NotSupportedException();
+		}
+	}
+}

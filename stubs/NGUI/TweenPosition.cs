@@ -1,0 +1,10 @@
+// Stand-in for NGUI: tweens the object's local position.
+using UnityEngine;
+
+public class TweenPosition : UITweener
+{
+	public Vector3 from;
+	public Vector3 to;
+
+	protected override void OnUpdate (float factor) { transform.localPosition = from + (to - from) * factor; }
+}
