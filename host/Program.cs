@@ -2,6 +2,7 @@
 using System;
 using System.IO;
 using System.Linq;
+using System.Runtime.CompilerServices;
 using UnityEngine;
 
 public static class Program
@@ -18,10 +19,13 @@ public static class Program
 	// A fresh engine on the tables, with the player's files under persistentDataPath, at the first scene.
 	public static void Start(string persistentDataPath)
 	{
+		Engine.ResourcesFolder = Path.Combine(Path.GetDirectoryName(Here()), "..", "Resources");
 		Tables.Register();
 		Engine.Reset(persistentDataPath);
 		Engine.LoadScene("init");
 	}
+
+	static string Here([CallerFilePath] string path = "") { return path; }
 
 	// One typed command; false on quit.
 	public static bool Run(string line, TextWriter output)

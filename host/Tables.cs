@@ -10,6 +10,11 @@ public static class Tables
 		Engine.Scenes["init"] = Init;
 		Engine.Scenes["menu"] = Menu;
 		Engine.Scenes["loader"] = () => { };
+		Engine.Scenes["map"] = () => { Build.Begin(); MapScene.Make(); ShopScene.Make(); };
+		Engine.Scenes["level"] = () => { Build.Begin(); LevelScene.Make(); };
+		MapScene.Register();
+		ShopScene.Register();
+		LevelScene.Register();
 	}
 
 	// The first scene: the loading counter and the game's start.

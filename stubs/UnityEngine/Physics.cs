@@ -18,7 +18,7 @@ namespace UnityEngine
 
 	public class Collision
 	{
-		public Collider collider { get; internal set; }
+		internal Collider collider;
 		public GameObject gameObject { get { return collider.gameObject; } }
 	}
 
