@@ -15,6 +15,7 @@ public static class Tables
 		MapScene.Register();
 		ShopScene.Register();
 		LevelScene.Register();
+		BattlePrefabs.Register();
 	}
 
 	// The first scene: the loading counter and the game's start.

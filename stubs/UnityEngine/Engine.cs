@@ -287,6 +287,10 @@ namespace UnityEngine
 			{
 				Debug.LogException(e.InnerException);
 			}
+			catch (ArgumentException e)
+			{
+				Debug.LogException(e);
+			}
 		}
 
 		internal static void Send(GameObject go, string name, object arg)

@@ -1,4 +1,4 @@
-// Stand-in for the Unity engine: the four-float vector that NGUI's rectangles (drawing dimensions, clip regions) are given in.
+// Stand-in for the Unity engine: a four-component vector (NGUI widgets give their drawing dimensions in one).
 namespace UnityEngine
 {
 	public struct Vector4
