@@ -85,11 +85,16 @@ public class BattleScreenConfirmPanel : MonoBehaviour
 				currencyGemOrGold = "gold";
 				HQ.center.currency.gold -= goldAmount;
 			}
-			else if(currentGems >= gemsAmount)
+			else if(gemsAmount>0 && currentGems >= gemsAmount)
 			{
 				nCurrencyLeftForTransaction = gemsAmount;
 				currencyGemOrGold = "gems";
 				HQ.center.currency.gems -= gemsAmount;
+			}
+			else
+			{
+				closePanel();
+				return;
 			}
 		}
 

@@ -14,6 +14,7 @@ public class Floor : Atom
 		SACK_TRAP,
 		ROLLING_FIREBALL,
 		Castle,
+		SACRIFICIAL,
 	}
 
 	public Kind kind;

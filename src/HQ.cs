@@ -611,6 +611,9 @@ public class HQ : Atom
 
 	public void handleBaronAfterBattle()
 	{
+		strategy.worldState.baronStates[(int)baronID].health = playerState.baronHealth;
+		if (playerState.baronHealth <= 0)
+			strategy.worldState.killBaron(baronID);
 	}
 
 	private void fixWaveOrdering()

@@ -210,7 +210,7 @@ public class HumanPlayer : Character
                 ShopItemState powerState = null;
                 HQ.center.mapState.powerItemStates.TryGetValue ((int)info.kind, out powerState);
 
-                if (powerState == null)
+                if (powerState == null || !HQ.center.playerState.battlePowers.Exists(p => p.kind == info.kind))
                     continue;
                 
                 int foundLevelIndex = powerState.currentLevel - 1;

@@ -18,6 +18,11 @@ public class InGameUI : MonoBehaviour
 	public static InGameUI manager = null;
 
 	public UILabel oreLabel;
+	// the enemies come so far of the level's, and the wave coming with its countdown
+	public UILabel enemiesLabel;
+	public UILabel waveLabel;
+	// during the countdown: the wave comes at once, for ore
+	public UIButton nextWaveButton;
 	public UIButton power1Button;
 	public UIButton power2Button;
 	public UIButton power3Button;
@@ -55,6 +60,8 @@ public class InGameUI : MonoBehaviour
 	UIButton[] powerButtons;
 	int upgradePrice = -1;
 	bool leaving = false;
+	float waveCountdown;
+	string waveName = string.Empty;
 
 	void Awake()
 	{
@@ -83,6 +90,7 @@ public class InGameUI : MonoBehaviour
 		foreach (UIButton button in powerButtons)
 			UIEventListener.Get(button.gameObject).onClick += PowerClicked;
 		UIEventListener.Get(buildPanel.upgradeButton.gameObject).onClick += UpgradeClicked;
+		UIEventListener.Get(nextWaveButton.gameObject).onClick += NextWaveClicked;
 		UIEventListener.Get(reviveGemsButton.gameObject).onClick += delegate { ReviveYesClicked(); };
 		UIEventListener.Get(reviveVideoButton.gameObject).onClick += ReviveVideoClicked;
 		UIEventListener.Get(reviveNoButton.gameObject).onClick += ReviveNoClicked;
@@ -91,6 +99,13 @@ public class InGameUI : MonoBehaviour
 
 		EventManager.manager.playerKilled += PlayerKilled;
 		EventManager.manager.onBackButtonClick += PauseGameNotBackButtonPressed;
+		EventManager.manager.waveCountdownStart += WaveCountdownStart;
+	}
+
+	void WaveCountdownStart(float time, string name)
+	{
+		waveCountdown = time;
+		waveName = name;
 	}
 
 	void OnDestroy()
@@ -113,6 +128,10 @@ public class InGameUI : MonoBehaviour
 
 		bool playing = !game.isPaused && !game.isGameOver;
 		oreLabel.text = game.Ore.ToString();
+		enemiesLabel.text = WaveManager.manager.totalSpawned + "/" + WaveManager.manager.totalEnemies;
+		waveCountdown -= Game.deltaTime;
+		waveLabel.text = waveName == string.Empty ? string.Empty : "Wave " + waveName + (waveCountdown > 0 ? " in " + Mathf.RoundToInt(waveCountdown) : string.Empty);
+		nextWaveButton.gameObject.SetActive(playing && waveCountdown > 0);
 
 		List<PowerSheet> powers = game.thePlayer.powers;
 		for (int i = 0; i < powerButtons.Length; i++)
@@ -154,6 +173,12 @@ public class InGameUI : MonoBehaviour
 		if (i == 0) { timesUsedPower1ForGA++; usedPower1KindForGA = kind.ToString(); }
 		else if (i == 1) { timesUsedPower2ForGA++; usedPower2KindForGA = kind.ToString(); }
 		else { timesUsedPower3ForGA++; usedPower3KindForGA = kind.ToString(); }
+	}
+
+	void NextWaveClicked(GameObject go)
+	{
+		waveCountdown = 0;
+		WaveManager.manager.SpeedUpWaveOffsetForActiveWaves();
 	}
 
 	void BuildClicked(GameObject go)
@@ -262,5 +287,6 @@ public class InGameUI : MonoBehaviour
 	{
 		EventManager.manager.playerKilled -= PlayerKilled;
 		EventManager.manager.onBackButtonClick -= PauseGameNotBackButtonPressed;
+		EventManager.manager.waveCountdownStart -= WaveCountdownStart;
 	}
 }

@@ -1447,7 +1447,7 @@ public class ItemShopGUI : MonoBehaviour {
                 ubRushLabel.SetActive(itemState.upgrading);
                 ubRushPriceLabel.SetActive(itemState.upgrading);
                 priceLabel.gameObject.SetActive(!itemState.upgrading);
-                goldIcon.SetActive(!itemState.upgrading);
+                goldIcon.SetActive(!itemState.upgrading && nextLevel.costGold > 0);
                 if (itemState.upgrading) {
                     bool canAffordRush = HQ.center.currency.gold >= itemState.currentRushPrice;
                     ubRushLabel.GetComponent<UILabel>().text = canAffordRush ? "SKIP" : "CAN'T SKIP!";
@@ -1668,11 +1668,12 @@ public class ItemShopGUI : MonoBehaviour {
 
         if (itemShopButtonGUI.notEnoughCurrency && !itemState.upgrading) {
 			tabToReturn = this.tabAlertKind;
-			lastSheetLoaded = Sheets.realCoinsItemSheet.realMoneyItemDefinitions;
-			lastTabClict = 0;
+			bool shortOfGems = itemState.GetCostGold(itemState.currentLevel + 1) <= 0;
+			lastSheetLoaded = shortOfGems ? Sheets.realGemsItemSheet.realMoneyItemDefinitions : Sheets.realCoinsItemSheet.realMoneyItemDefinitions;
+			lastTabClict = shortOfGems ? 1 : 0;
 			SendGAEvents.instanc.OpenRMStore ("insufficient_funds");
 			HQ.center.uiManager.itemShopGUI.SetRealMoneyStore (
-				Sheets.realCoinsItemSheet.realMoneyItemDefinitions,
+				lastSheetLoaded,
 				RealMoneyShop.RMCalledFromLocation.SHOP,true,true,"coins", true);
 			HQ.center.uiManager.itemShopGUI.switchTabTo (Alert.Kind.RM_STORE);
             return;
@@ -1751,7 +1752,9 @@ public class ItemShopGUI : MonoBehaviour {
             HQ.center.currency.gems -= resource;
         }
         if (currencyType != string.Empty) { //if something paid, then upgrade..
-            itemState.LevelUp();
+            if (itemState.upgrading) itemState.FinishUpgrade();
+            else if (itemState.getNextLevelDefinition().upgradeTime > 0) { itemState.StartUpgrade(); itemGUI.upgradeBarGUI.StartUpgradeGUIUpdate(); }
+            else itemState.LevelUp();
             AudioController.Play("Upgrade_Shop_Item");
             itemGUI.blink();
             switch (itemState.alertKind) {

@@ -275,7 +275,6 @@ public class MainMenu : GameView {
         {
             SetMainText("Tap to play");
         }
-        HQ.center.socialSyncCompletedSignal.RemoveListener(OnSocialSync);
         inputBlocked = false;
         updater -= TimeOut;
     }

@@ -206,6 +206,7 @@ public class Map : Atom
 
 		if (HQ.strategy.worldState.neverConqueredByPlayer(coliseumIslandLoc))
 		{
+			nextIslandLoc = coliseumIslandLoc;
 			nextIsland = coliseumIslandLoc.mapIsland.GetComponent<MapIsland>();
 		
 			return;

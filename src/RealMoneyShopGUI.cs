@@ -737,6 +737,7 @@ public class RealMoneyShopGUI : MonoBehaviour {
             priceLabel.SetActive(true);
         }
 
+        receiveGold = receiveGems = 0;
         foreach ( RealMoneyAward _award in itemState.Award)
         {
            

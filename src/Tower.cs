@@ -125,6 +125,7 @@ public class Tower : MonoBehaviour
 		Waypoint wp = Tower.sharedTower.floors[0].waypoints[13];
 		towerBottomReached = Instantiate(towerBottomReached, new Vector3(wp.transform.position.x, wp.transform.position.y, wp.transform.position.z), Quaternion.identity) as GameObject;
 		towerPlayAreaStartingPoint = groundFloor.GetStartWaypoint().transform.position;
+		UpdateFloorCombos();
 	}
 	
 	Floor GetFloorFromTemplate(Floor.Kind floorKind, int floorLevel = 1)
@@ -385,7 +386,7 @@ public class Tower : MonoBehaviour
 		
 		int topFloor = -1;
 		
-		for(int i = floors.Count - 1; i >= 0; i--)
+		for(int i = floors.Count - 2; i >= 0; i--)
 		{
 			if(floors[i].mytransform.position.y <= Game.manager.thePlayer.mytransform.position.y)
 			{

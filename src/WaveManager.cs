@@ -169,6 +169,8 @@ public class WaveManager : Atom
 					activeWaves.RemoveAt(i);
 				}
 			}
+			// the last enemies may have died before the last wave finished
+			EnemyKilled(null, mytransform.position);
 		}
 		
 	}

@@ -15,6 +15,7 @@ public static class Play
 		save = save ?? Path.Combine(Path.GetTempPath(), "game-test-" + Guid.NewGuid().ToString("N"));
 		Context.firstContext = null;
 		EventManager.manager = new EventManager();
+		typeof(TabTale.GameApplication).GetField("BillingService").SetValue(TabTale.GameApplication.Instance, new TabTale.BillingService());
 		Program.Start(save);
 		Engine.Log = null;
 		return save;

@@ -1,41 +1,108 @@
-using System;
 using System.Linq;
 using TabTale;
 using UnityEngine;
 using Xunit;
-using Xunit.Abstractions;
 
 public class TitleTests
 {
-	readonly ITestOutputHelper o;
-	public TitleTests(ITestOutputHelper o) { this.o = o; }
+	static string Title() { return Program.Find("Camera/tapToPlay").GetComponent<TextMesh>().text; }
 
 	[Fact]
-	public void Explore()
+	public void NewGamePlaysTheTutorialLevelWithItsFloorAndPower()
 	{
-		Play.ToTitle();
-		string s = Play.Run("touch 320 700", "frames 60");
-		o.WriteLine(s);
-		o.WriteLine(Application.loadedLevelName);
+		Play.Start();
+		Assert.Contains(Tables.tips, tip => Play.Run("frames 2").Contains("Camera/loadingTip: " + tip));
+		Play.Run("frames 300", "touch 320 700", "frames 30");
 		HQ hq = HQ.center;
-		o.WriteLine(string.Join(",", hq.playerState.battleFloors.Select(f => f.kind + ":" + f.level)));
-		o.WriteLine(string.Join(",", hq.playerState.battlePowers.Select(f => f.kind + ":" + f.level)));
-		o.WriteLine(hq.currentIsland?.name + " " + hq.currentWaveSet?.name + " " + hq.baronID + " " + hq.islandNumberOnTheBanner);
-		o.WriteLine(string.Join("\n", Engine.Errors));
+		Assert.Equal("level", Application.loadedLevelName);
+		Assert.Equal(1, Time.timeScale);
+		Assert.Equal("SACK_TRAP:1", string.Join(",", hq.playerState.battleFloors.Select(f => f.kind + ":" + f.level)));
+		Assert.Equal("SLIDE:1", string.Join(",", hq.playerState.battlePowers.Select(p => p.kind + ":" + p.level)));
+		Assert.Same(hq.mapState.islands["playerBase"], hq.currentIsland);
+		Assert.Equal("playerBase", hq.currentWaveSet.name);
+		Assert.Equal(Strategist.ID.UNDEFINED, hq.baronID);
 	}
 
 	[Fact]
-	public void Explore2()
+	public void ASavedGameGoesToTheMap()
 	{
 		string save = Play.ToTitle();
-		Play.Run("touch 320 700", "frames 60");
-		HQ.center.setGameStateAfterVictory(true);
-		o.WriteLine(string.Join("\n", Engine.Errors));
+		Play.Run("touch 320 700", "frames 30");
+		EventManager.manager.allWavesKilled();
 		Play.ToTitle(save);
-		o.WriteLine(Application.loadedLevelName + " " + HQ.center.playerState.zeppelinIslandName);
-		string s = Play.Run("touch 320 700", "frames 60");
-		o.WriteLine(s);
-		o.WriteLine(Application.loadedLevelName);
-		o.WriteLine(string.Join("\n", Engine.Errors));
+		Assert.Contains("Camera/tapToPlay: Tap to play", Play.Run());
+		Play.Run("touch 320 700", "frames 30");
+		Assert.Equal("map", Application.loadedLevelName);
+		Assert.Null(Program.Find("Camera/tapToPlay"));
+		Assert.Equal(1, Time.timeScale);
+	}
+
+	[Fact]
+	public void FacebookAndGooglePlayButtonsSayConnectingThenTapToPlay()
+	{
+		Play.Start();
+		Play.Run("frames 1");
+		string seen = null;
+		HQ.center.socialSyncCompletedSignal.AddListener(() => seen = "fb " + Title());
+		HQ.center.authenticateSignal.AddListener((ok, text) => seen = "gp " + Title());
+		Play.Run("frames 300");
+		foreach (string button in new[] { "touch 150 227", "touch 150 227", "touch 490 227" })
+		{
+			seen = null;
+			Assert.Contains("Camera/tapToPlay: Tap to play", Play.Run(button, "frames 1"));
+			Assert.Equal((button == "touch 490 227" ? "gp" : "fb") + " Connecting...", seen);
+		}
+		Assert.Null(Program.Find("Camera/gpButton"));
+		Assert.NotNull(Program.Find("Camera/fbButton"));
+		Play.Run("touch 320 700", "frames 30");
+		Assert.Null(Program.Find("Camera/tapToPlay"));
+	}
+
+	[Fact]
+	public void ProgressIsKeptFromOneRunToTheNext()
+	{
+		string save = Play.ToTitle();
+		HQ hq = HQ.center;
+		hq.currency.gold = 1234;
+		hq.currency.gems = 56;
+		hq.mapState.GetState("Island_2");
+		HQ.strategy.takeOverIsland(HQ.strategy.worldState, "Island_2", Strategist.ID.PLAYER);
+		hq.mapState.floorItemStates.Values.First().LevelUp();
+		hq.mapState.powerItemStates.Values.Last().LevelUp();
+		hq.mapState.heroStatsStates.Values.First().statStates.Values.First().LevelUp();
+		hq.mapState.heroes["Hero3"].purchased = true;
+		hq.tutorialState.shopUpgradeTutorialDone = true;
+		string levels = Levels(hq);
+		hq.SaveGame();
+
+		Play.ToTitle(save);
+		hq = HQ.center;
+		Assert.Equal(1234, hq.currency.gold);
+		Assert.Equal(56, hq.currency.gems);
+		Assert.Equal(Strategist.ID.PLAYER, hq.mapState.islands["Island_2"].owner);
+		Assert.Equal(levels, Levels(hq));
+		Assert.True(hq.mapState.heroes["Hero3"].purchased);
+		Assert.True(hq.tutorialState.shopUpgradeTutorialDone);
+		Assert.False(hq.tutorialState.shopOpenTutorialStarted);
+	}
+
+	[Fact]
+	public void TouchesBeforeTheLoadEndsOrUnderTheSessionPopupStayOnTheTitle()
+	{
+		Play.Start();
+		Assert.DoesNotContain("tapToPlay", Play.Run("frames 3", "touch 320 700", "frames 1"));
+		Play.Run("frames 300");
+		HQ.center.publishingEventHandler.sessionStartPopupSignal.Dispatch(true);
+		Assert.Contains("Camera/tapToPlay: Tap to play", Play.Run("touch 320 700", "frames 30"));
+		HQ.center.publishingEventHandler.sessionStartPopupSignal.Dispatch(false);
+		Play.Run("touch 320 700", "frames 30");
+		Assert.Null(Program.Find("Camera/tapToPlay"));
+	}
+
+	static string Levels(HQ hq)
+	{
+		MapStateModel m = hq.mapState;
+		return string.Join(",", m.floorItemStates.Values.Concat(m.powerItemStates.Values).Concat(m.armoryItemStates.Values)
+			.Concat(m.heroStatsStates.Values.SelectMany(h => h.statStates.Values)).Select(s => s.definition.name + ":" + s.currentLevel));
 	}
 }

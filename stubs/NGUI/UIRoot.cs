@@ -4,4 +4,11 @@ using UnityEngine;
 public class UIRoot : MonoBehaviour
 {
 	public int activeHeight = 720;
+
+	// As NGUI does, the root is scaled so that the screen's height is 2 world units.
+	void Awake ()
+	{
+		float s = 2f / activeHeight;
+		transform.localScale = new Vector3(s, s, s);
+	}
 }

@@ -37,7 +37,10 @@ namespace UnityEngine
 		public static void Reset(string persistentDataPath)
 		{
 			foreach (GameObject go in Objects())
+			{
 				go.destroyed = true;
+				go.transform.destroyed = true;
+			}
 			foreach (Component c in live)
 				c.destroyed = true;
 			roots.Clear(); live.Clear(); created.Clear(); startQueue.Clear(); destroyQueue.Clear(); routines.Clear(); loads.Clear(); contacts.Clear(); assets.Clear(); Errors.Clear();
@@ -79,6 +82,7 @@ namespace UnityEngine
 					}
 				}
 			}
+			Each("FixedUpdate");
 			Each("Update");
 			RunRoutines(false);
 			foreach (Component c in live.ToArray())

@@ -1,0 +1,129 @@
+using System.IO;
+using System.Linq;
+using UnityEngine;
+using Xunit;
+
+public class BattlePrepTests
+{
+	const string B = MapTests.C + "BattleScreen/", F = B + "FloorsPanel/", W = B + "PowersPanel/";
+
+	// Island_2 won: Island_4's popup, then Fight, shows the battle-preparation screen (three floors, five powers).
+	static BattleScreenGUI ToBattleScreen()
+	{
+		MapTests.ToMap(() => MapTests.Won("Island_2", 2));
+		Play.Run("tap " + MapTests.M + "Island_4", "frames 60", "tap " + MapTests.P + "FightButton", "frames 5");
+		return HQ.center.uiManager.battleScreenGUI;
+	}
+
+	static void Pick(params int[] powers)
+	{
+		foreach (int i in powers)
+			Play.Run("tap " + W + "ScrollViewPowers/ItemWidget" + (i == 0 ? "" : i.ToString()) + "/ItemButton");
+	}
+
+	// The chosen items' icons in the slots.
+	static string Slots(string panel)
+	{
+		return string.Join(" ", Enumerable.Range(0, 3).Select(i => Program.Find(panel + "ItemSprite" + i + "/ItemIcon")).Where(g => g != null).Select(g => g.GetComponent<UISprite>().spriteName));
+	}
+
+	static string Kinds()
+	{
+		return string.Join(",", HQ.center.playerState.battleFloors.Select(f => f.kind)) + " " + string.Join(",", HQ.center.playerState.battlePowers.Select(p => p.kind));
+	}
+
+	[Fact]
+	public void WithMoreThanThreePowersTheScreenListsThemAndChoosingFillsTheSlotsCountersAndButton()
+	{
+		ToBattleScreen();
+		string screen = Play.Run();
+		Assert.False(MapTests.Popup());
+		Assert.Contains(B + "HeroNameLabel: Sir Roland", screen);
+		Assert.Contains(F + "Counter: 3/3", screen);
+		Assert.Contains(W + "Counter: 0/3", screen);
+		Assert.Equal("floor_sack floor_fireball floor_castle", Slots(F + "SelectedFloors/"));
+		Assert.Equal(6, Engine.Objects().Count(g => g.activeInHierarchy && g.name.StartsWith("ItemWidget") && g.transform.parent.name == "ScrollViewPowers"));
+		Assert.False(Program.Find(W + "ScrollViewPowers/ItemWidget2/ItemButton").GetComponent<UIButton>().isEnabled);
+		Pick(0, 1, 2, 3);
+		Assert.Contains(W + "Counter: 3/3", Play.Run());
+		Assert.Equal("power_slide power_shockwave power_teleport", Slots(W + "SelectedPowers/"));
+		Assert.NotNull(Program.Find(B + "BattleButton"));
+		Assert.NotNull(Program.Find(W + "Circles/greenCircle3"));
+		Play.Run("tap " + W + "SelectedPowers/ItemSprite1/ItemIcon");
+		Assert.Contains(W + "Counter: 2/3", Play.Run());
+		Assert.Equal("power_slide power_teleport", Slots(W + "SelectedPowers/"));
+		Assert.Null(Program.Find(B + "BattleButton"));
+		Assert.NotNull(Program.Find(B + "BattleButtonGray"));
+		Assert.Null(Program.Find(W + "Circles/greenCircle3"));
+	}
+
+	[Fact]
+	public void WithThreeOrFewerFloorsAndPowersTheAttackStartsAtOnce()
+	{
+		MapTests.ToMap();
+		Play.Run("tap " + MapTests.M + "Island_2", "frames 60", "tap " + MapTests.P + "FightButton");
+		Assert.False(HQ.center.uiManager.battleScreen.activeSelf);
+		Assert.NotNull(Program.Find(MapTests.C + "BattleLoadingScreen"));
+		Play.Run("frames 100");
+		Assert.Equal("level", Application.loadedLevelName);
+		Assert.Equal("SACK_TRAP,Castle SLIDE,SHOCKWAVE,TELEPORT", Kinds());
+	}
+
+	[Fact]
+	public void ASpecialItemBoughtOnTheConfirmPanelCostsItsPriceAndTooLittleMoneyIsRefused()
+	{
+		BattleScreenConfirmPanel panel = ToBattleScreen().confirmPanel.GetComponent<BattleScreenConfirmPanel>();
+		Play.Run("tap " + MapTests.C + "DailyRewardsConfirmPanel/CollectButton", "frames 30");
+		int gold = HQ.center.currency.gold, gems = HQ.center.currency.gems;
+		foreach (string name in new[] { "Gold Potion", "Gem Potion" })
+		{
+			Boost boost = HQ.center.mapState.specialItemStates[name].boostDef;
+			panel.openPanel(new BattleScreenItemDefinition { itemName = name, iconName = boost.iconName, costGold = boost.costGold, costGems = boost.costGems });
+			Assert.Contains(B + "ConfirmPanel/BuyItemNameLabel: Buy " + name, Play.Run("frames 1"));
+			Play.Run("tap " + B + "ConfirmPanel/ConfirmButton");
+			Assert.Null(Program.Find(B + "ConfirmPanel"));
+		}
+		Assert.Equal(gold - 100, HQ.center.currency.gold);
+		Assert.Equal(1, HQ.center.mapState.specialItemStates["Gold Potion"].amount);
+		Assert.True(gems < 3);
+		Assert.Equal(gems, HQ.center.currency.gems);
+		Assert.Equal(0, HQ.center.mapState.specialItemStates["Gem Potion"].amount);
+	}
+
+	[Fact]
+	public void TheBattleButtonTakesTheChoiceIntoBattleSavesAndLoadsTheLevel()
+	{
+		ToBattleScreen();
+		Pick(0, 3, 4);
+		Play.Run("tap " + B + "BattleButton");
+		Assert.Equal("SACK_TRAP,ROLLING_FIREBALL,Castle SLIDE,TELEPORT,STAB", Kinds());
+		Assert.Contains("\"battlePowers\":[{\"kind\":1,\"level\":1},{\"kind\":4,\"level\":1},{\"kind\":5,\"level\":1}]", File.ReadAllText(Path.Combine(Application.persistentDataPath, "playerState.json")));
+		Assert.NotNull(Program.Find(MapTests.C + "BattleLoadingScreen"));
+		Play.Run("frames 100");
+		Assert.Equal("level", Application.loadedLevelName);
+		Assert.Equal("SACK_TRAP,ROLLING_FIREBALL,Castle SLIDE,TELEPORT,STAB", Kinds());
+	}
+
+	// The rules under the battle-preparation screen.
+
+	[Fact]
+	public void AFourthPowerTakesTheSlotOfTheEarliestChoice()
+	{
+		ToBattleScreen();
+		Pick(0, 1, 3, 4);
+		Assert.Equal("power_shockwave power_teleport power_stab", Slots(W + "SelectedPowers/"));
+		Assert.Contains(W + "Counter: 3/3", Play.Run());
+	}
+
+	[Fact]
+	public void BackOnTheSameIslandTheLastChoiceIsKeptAndANewIslandStartsEmpty()
+	{
+		ToBattleScreen();
+		Pick(1, 3, 5);
+		Play.Run("tap " + B + "BackButton", "tap " + MapTests.P + "FightButton", "frames 5");
+		Assert.Equal("power_shockwave power_teleport power_avoidance", Slots(W + "SelectedPowers/"));
+		HQ.center.prepareForAttack(MapTests.Island("Island_18").myState, 20);
+		HQ.center.prepareItemDefListsAndCountEnabledItems();
+		Assert.Equal(0, HQ.center.powersData.itemDefs.Count(d => d.selected));
+	}
+}
