@@ -85,6 +85,7 @@ public class AchievementTests
 		hq.mapState.GetState("Island_18");
 		HQ.strategy.takeOverIsland(HQ.strategy.worldState, "Island_18", Strategist.ID.PLAYER);
 		Assert.Equal(1, hq.GetComponent<AchievementsDataCollection>().numberOfUsedSpecialPowers);
+		// the tutorial won: the wizard unlocked by Island_18, level 1 reached, all saved
 		EventManager.manager.allWavesKilled();
 		Assert.Equal(new[] { "clashofsteel", "homeimprovement", "putonyourrobeandwizardhat" },
 			social.progressReports.Select(r => r.Key.Substring(r.Key.LastIndexOf('.') + 1) + (r.Value == 100 ? "" : "?")).OrderBy(k => k));

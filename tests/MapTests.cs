@@ -8,7 +8,7 @@ public class MapTests
 	public const string C = "UI Root (2D)/Camera/", M = C + "MapPanel/map/", P = C + "PrePreBattlePopup/", G = C + "ItemShopPanel/GuideBookPage/GuideBook/";
 
 	// A saved game just past the tutorial (as its victory leaves it, with what setup adds), run again from the title and touched onto the map.
-	public static string ToMap(Action setup = null, Action beforeTouch = null, int frames = 300)
+	internal static string ToMap(Action setup = null, Action beforeTouch = null, int frames = 300)
 	{
 		string save = Play.Start();
 		Play.Run("frames 300");
@@ -22,7 +22,7 @@ public class MapTests
 	}
 
 	// What winning the island's battle leaves in the game: the island is the player's and the zeppelin stays on it.
-	public static void Won(string island, int banner)
+	internal static void Won(string island, int banner)
 	{
 		IslandState state = HQ.center.mapState.GetState(island);
 		state.location = HQ.strategy.namedLocations[island];
@@ -31,11 +31,11 @@ public class MapTests
 		HQ.center.playerState.zeppelinIslandName = island;
 	}
 
-	public static MapIsland Island(string name) { return Map.manager.findIsland(name); }
+	internal static MapIsland Island(string name) { return Map.manager.findIsland(name); }
 
 	static GameObject Find(string path) { return Program.Find(path); }
 
-	public static bool Popup() { return HQ.center.uiManager.prePreBattlePopup.gameObject.activeSelf; }
+	internal static bool Popup() { return HQ.center.uiManager.prePreBattlePopup.gameObject.activeSelf; }
 
 	// The battle's end brings the map back: the barons take their turn.
 	static void BattleEnds()
@@ -193,16 +193,16 @@ public class MapTests
 	public void ABaronBeatenInBattleDiesRestsAndComesBackUndeadWhereHeDied()
 	{
 		ToMap(() => Won("Island_2", 2));
-		StrategyWorldState world = HQ.strategy.worldState;
 		HQ.center.prepareForAttack(Island("Island_6").myState, 9);
 		HQ.center.playerState.baronHealth = -1;
 		HQ.center.setGameStateAfterVictory(false);
-		Assert.False(world.baronIsAlive(Strategist.ID.BARON_0));
-		for (int turn = 0; turn < 12 && !world.baronIsAlive(Strategist.ID.BARON_0); turn++)
+		Assert.False(HQ.strategy.worldState.baronIsAlive(Strategist.ID.BARON_0));
+		for (int turn = 0; turn < 12 && !HQ.strategy.worldState.baronIsAlive(Strategist.ID.BARON_0); turn++)
 		{
 			HQ.strategy.switchTurnTo(Strategist.Turn.BARONS);
 			Play.Run("frames 10");
 		}
+		StrategyWorldState world = HQ.strategy.worldState;
 		Assert.Equal(Island("Island_6").myState.location.index, world.baronStates[0].locationIndex);
 		Assert.True(world.baronStates[0].undead);
 		Assert.Equal(300, world.baronStates[0].health);
@@ -212,12 +212,12 @@ public class MapTests
 	public void AWonDefenceEndsTheBaronsAttackKeepsTheIslandAndTheBaronKeepsHisWounds()
 	{
 		ToMap(() => { Won("Island_2", 2); Won("Island_4", 5); HQ.center.playerState.zeppelinIslandName = "playerBase"; });
-		StrategyWorldState world = HQ.strategy.worldState;
-		world.baronStates[0].undead = true;
+		HQ.strategy.worldState.baronStates[0].undead = true;
 		BattleEnds();
 		Play.Run("tap " + M + "Island_4", "frames 5");
 		HQ.center.playerState.baronHealth = 120;
 		HQ.center.setGameStateAfterVictory(false);
+		StrategyWorldState world = HQ.strategy.worldState;
 		Location island = Island("Island_4").myState.location;
 		Assert.False(world.isUnderAttack(island));
 		Assert.Equal(Strategist.ID.PLAYER, world.getOwner(island));
