@@ -126,7 +126,7 @@ public static class MapScene
 		ui.zeppelinButton = Button(C + "/ZeppelinButton", ui, "onZeppelinButtonClickHandler").gameObject;
 		Build.Obj(C + "/ZeppelinButton/AlertSprite", typeof(UISprite));
 		ui.settingsButton = Button(C + "/SettingsButton", ui, "onSettingsButtonClickHandler").gameObject;
-		ui.googlePlayStore = Build.Obj(C + "/GooglePlayButton", typeof(UISprite));
+		ui.googlePlayStore = Button(C + "/GooglePlayButton", ui, "onGooglePlayButtonClickHandler").gameObject;
 		ui.navBarBack = Build.Obj(C + "/NavBarBack");
 		Clickable(C + "/NavBarBack/BackArrow");
 		Credits credits = Build.Add<Credits>(C + "/Credits");

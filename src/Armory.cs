@@ -4,7 +4,7 @@ using System.Xml;
 /// <summary>
 /// One level of an armory item (an armour or a weapon) of the special-items panel.
 /// </summary>
-[Newtonsoft.Json.JsonConverter(typeof(Armory.Reader))]
+[Newtonsoft.Json.JsonConverter(typeof(KindReader), "classType", "Create")]
 public class Armory
 {
 	public enum Kind
@@ -42,29 +42,5 @@ public class Armory
 		classType = xml.Attributes["classType"].Value;
 		kind = (Kind)Enum.Parse(typeof(Kind), xml.Attributes["kind"].Value);
 		int.TryParse(xml.Attributes["level"].Value, out level);
-	}
-
-	// Reads a JSON entry as the class its classType names.
-	class Reader : Newtonsoft.Json.JsonConverter
-	{
-		public override bool CanWrite { get { return false; } }
-
-		public override bool CanConvert(Type type)
-		{
-			return typeof(Armory).IsAssignableFrom(type);
-		}
-
-		public override object ReadJson(Newtonsoft.Json.JsonReader reader, Type type, object existing, Newtonsoft.Json.JsonSerializer serializer)
-		{
-			Newtonsoft.Json.Linq.JObject entry = Newtonsoft.Json.Linq.JObject.Load(reader);
-			Armory armory = Create((string)entry["classType"]);
-			serializer.Populate(entry.CreateReader(), armory);
-			return armory;
-		}
-
-		public override void WriteJson(Newtonsoft.Json.JsonWriter writer, object value, Newtonsoft.Json.JsonSerializer serializer)
-		{
-			throw new NotSupportedException();
-		}
 	}
 }

@@ -19,9 +19,6 @@ public class GameStart : MonoBehaviour {
 		hq.mapState.LoadPostProcessing();
 		hq.playerState.LoadPostProcessing();
 		hq.Initialize();
-		if (hq.mapState.tutorialNotFinished()) {
-			hq.mapState.GetState("playerBase");
-		}
 		InAppListener.Init();
 		GameApplication.Instance.BillingService.Init();
 		hq.gameFrameworkInitialized = true;

@@ -38,9 +38,4 @@ public class LightningBallPower : PowerSheet
 		XmlAttribute att = xml.Attributes["weaponName"];
 		if (att != null) weaponName = att.Value;
 	}
-
-	public override void SaveData(XmlWriter writer)
-	{
-		writer.WriteAttributeString("weaponName", weaponName);
-	}
 }

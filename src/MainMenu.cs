@@ -99,7 +99,7 @@ public class MainMenu : GameView {
 		if (HQ.center.mapState.tutorialNotFinished()) {
 			//start level scene
 			preSelectForBattle();
-			IslandState island = HQ.center.mapState.islands["playerBase"];
+			IslandState island = HQ.center.mapState.GetState("playerBase");
 			HQ.center.prepareForAttack(island, 1);
 			HQ.center.islandType = MapIsland.IslandType.GRASS;
 			HQ.center.prepareSelectedHeroStatsForTheBattle();

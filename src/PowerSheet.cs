@@ -6,7 +6,7 @@ using UnityEngine;
 /// <summary>
 /// Base of the hero's and barons' powers: one sheet per kind and level.
 /// </summary>
-[Newtonsoft.Json.JsonConverter(typeof(PowerSheet.Reader))]
+[Newtonsoft.Json.JsonConverter(typeof(KindReader), "kind", "Create")]
 public abstract class PowerSheet : IConfigData
 {
 	public enum Kind
@@ -107,29 +107,5 @@ public abstract class PowerSheet : IConfigData
 	IConfigData IConfigData.Clone()
 	{
 		return Clone();
-	}
-
-	// Reads a JSON entry as the power class its kind names.
-	class Reader : Newtonsoft.Json.JsonConverter
-	{
-		public override bool CanWrite { get { return false; } }
-
-		public override bool CanConvert(Type type)
-		{
-			return typeof(PowerSheet).IsAssignableFrom(type);
-		}
-
-		public override object ReadJson(Newtonsoft.Json.JsonReader reader, Type type, object existing, Newtonsoft.Json.JsonSerializer serializer)
-		{
-			Newtonsoft.Json.Linq.JObject entry = Newtonsoft.Json.Linq.JObject.Load(reader);
-			PowerSheet sheet = Create((Kind)Enum.Parse(typeof(Kind), (string)entry["kind"]));
-			serializer.Populate(entry.CreateReader(), sheet);
-			return sheet;
-		}
-
-		public override void WriteJson(Newtonsoft.Json.JsonWriter writer, object value, Newtonsoft.Json.JsonSerializer serializer)
-		{
-			throw new NotSupportedException();
-		}
 	}
 }

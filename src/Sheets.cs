@@ -343,7 +343,17 @@ public class Sheets
 	
 	public static void ResetSaveGame ()
 	{
-		
+		foreach (string save in System.IO.Directory.GetFiles(Application.persistentDataPath, "*.json"))
+			System.IO.File.Delete(save);
+		HQ hq = HQ.center;
+		hq.currency.Init();
+		hq.playerState.Init();
+		hq.tutorialState.Init();
+		hq.mapState.Init();
+		hq.achievementsTrackerModel.Init();
+		hq.mapState.LoadPostProcessing();
+		hq.playerState.LoadPostProcessing();
+		hq.Initialize();
 	}
 }
 

@@ -5,7 +5,7 @@ using UnityEngine;
 
 // a change to an agent's traits for a time (PositiveInfinity: the whole battle); HEALTH raises the base health
 [Serializable]
-[Newtonsoft.Json.JsonConverter(typeof(TraitModifier.Reader))]
+[Newtonsoft.Json.JsonConverter(typeof(KindReader), "kind", "CreateFromKind")]
 public class TraitModifier
 {
 	public enum Kind
@@ -107,29 +107,5 @@ public class TraitModifier
 			addedHealth = 0;
 		}
 		finished = true;
-	}
-
-	// reads a JSON entry as the modifier class its kind names
-	class Reader : Newtonsoft.Json.JsonConverter
-	{
-		public override bool CanWrite { get { return false; } }
-
-		public override bool CanConvert(Type type)
-		{
-			return typeof(TraitModifier).IsAssignableFrom(type);
-		}
-
-		public override object ReadJson(Newtonsoft.Json.JsonReader reader, Type type, object existing, Newtonsoft.Json.JsonSerializer serializer)
-		{
-			Newtonsoft.Json.Linq.JObject entry = Newtonsoft.Json.Linq.JObject.Load(reader);
-			TraitModifier modifier = CreateFromKind((Kind)Enum.Parse(typeof(Kind), (string)entry["kind"]));
-			serializer.Populate(entry.CreateReader(), modifier);
-			return modifier;
-		}
-
-		public override void WriteJson(Newtonsoft.Json.JsonWriter writer, object value, Newtonsoft.Json.JsonSerializer serializer)
-		{
-			throw new NotSupportedException();
-		}
 	}
 }

@@ -106,7 +106,7 @@ public class AchievementTests
 	{
 		ShopTests.ToShop();
 		Engine.Log = new StringWriter();
-		HQ.center.uiManager.onGooglePlayButtonClickHandler();
+		Play.Run("tap " + MapTests.C + "GooglePlayButton");
 		Assert.Contains("SocialService: not authenticated, no achievements to show", Engine.Log.ToString());
 	}
 

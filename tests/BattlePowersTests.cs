@@ -43,6 +43,17 @@ public class BattlePowersTests
 		return done();
 	}
 
+	// Walks the hero up or down (touches at the bottom of the screen) toward the height given each frame, until done.
+	static bool Walk(Func<float> height, Func<bool> done, float seconds)
+	{
+		for (int i = 0; i < seconds * 30 && !done(); i++)
+		{
+			float dy = height() - Game.manager.thePlayer.mytransform.position.y;
+			Program.Run(dy > 0.1f ? "touch 40 100" : dy < -0.1f ? "touch 600 100" : "frames 1", System.IO.TextWriter.Null);
+		}
+		return done();
+	}
+
 	static string Tap(Component button) { return Play.Run("tap " + Engine.PathOf(button.gameObject)); }
 
 	static float Distance(Agent a, Agent b) { return (a.mytransform.position - b.mytransform.position).magnitude; }
@@ -209,21 +220,19 @@ public class BattlePowersTests
 		Assert.Equal(2, Tower.sharedTower.floors[1].level);
 		// up on the roof, a floor he builds goes in under it
 		HumanPlayer hero = game.thePlayer;
-		Assert.True(Until(() => Program.Run("touch 40 100", System.IO.TextWriter.Null) && hero.mytransform.position.y > Tower.sharedTower.roofPos.y, 3));
+		Assert.True(Walk(() => Tower.sharedTower.roofPos.y + 0.2f, () => hero.mytransform.position.y > Tower.sharedTower.roofPos.y, 2));
 		Tap(ui.buildPanel.floorButtons[0]);
 		Assert.Equal(ore - 60, game.Ore);
 		Assert.Equal(new[] { Floor.Kind.GROUND, Floor.Kind.SACK_TRAP, Floor.Kind.ROLLING_FIREBALL, Floor.Kind.ROOF }, Tower.sharedTower.floors.Select(f => f.kind));
 		Assert.True(hero.mytransform.position.y > Tower.sharedTower.roofPos.y);
 		Assert.Equal(new[] { Floor.Kind.SACK_TRAP, Floor.Kind.ROLLING_FIREBALL }, hq.currentIsland.myTower.floors.Select(f => f.kind));
 
-		// he goes down to the drops the enemies leave where the traps kill them
-		Assert.True(Until(() =>
+		// he goes down to the sack trap's floor, and to the drops the enemies leave where the traps kill them
+		Assert.True(Walk(() =>
 		{
 			FundDrop drop = Engine.Objects().Select(o => o.GetComponent<FundDrop>()).FirstOrDefault(d => d != null && d.gameObject.activeInHierarchy);
-			if (drop != null && drop.transform.position.y < game.thePlayer.mytransform.position.y)
-				Program.Run("touch 600 100", System.IO.TextWriter.Null);
-			return game.Ore > ore - 60 && hq.currency.gold > gold && hq.currency.gems > gems;
-		}, 90));
+			return drop != null ? drop.transform.position.y : 6.5f;
+		}, () => game.Ore > ore - 60 && hq.currency.gold > gold && hq.currency.gems > gems, 90));
 		Assert.Equal(0, (game.Ore - ore) % 5);
 		Assert.Equal(10 * (hq.currency.gems - gems), hq.currency.gold - gold);
 		Assert.Equal(hq.currency.gold - gold, hq.coinsColletedInLevel);

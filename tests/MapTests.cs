@@ -171,6 +171,10 @@ public class MapTests
 		Assert.Contains(C + "Credits/Label: Credits", Play.Run("tap " + S + "CreditsButton"));
 		Play.Run("tap " + C + "Credits/CloseButton", "tap " + S + "RestartButton", "tap " + S + "ConfirmPanel/YesButton", "frames 3");
 		Assert.Equal("menu", Application.loadedLevelName);
+		Assert.True(HQ.center.mapState.tutorialNotFinished());
+		Assert.Contains("Camera/tapToPlay: Tap to play", Play.Run("frames 300"));
+		Play.Run("touch 320 700", "frames 30");
+		Assert.Equal("level", Application.loadedLevelName);
 		Assert.Empty(Engine.Errors);
 	}
 

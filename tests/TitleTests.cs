@@ -71,6 +71,7 @@ public class TitleTests
 		hq.mapState.powerItemStates.Values.Last().LevelUp();
 		hq.mapState.heroStatsStates.Values.First().statStates.Values.First().LevelUp();
 		hq.mapState.heroes["Hero3"].purchased = true;
+		hq.mapState.specialItemStates.Values.First().amount = 2;
 		hq.tutorialState.shopUpgradeTutorialDone = true;
 		string levels = Levels(hq);
 		hq.SaveGame();
@@ -82,6 +83,7 @@ public class TitleTests
 		Assert.Equal(Strategist.ID.PLAYER, hq.mapState.islands["Island_2"].owner);
 		Assert.Equal(levels, Levels(hq));
 		Assert.True(hq.mapState.heroes["Hero3"].purchased);
+		Assert.Equal(2, hq.mapState.specialItemStates.Values.First().amount);
 		Assert.True(hq.tutorialState.shopUpgradeTutorialDone);
 		Assert.False(hq.tutorialState.shopOpenTutorialStarted);
 	}

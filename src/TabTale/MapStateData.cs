@@ -185,14 +185,11 @@ public class MapStateData : IStateData
 			}
 		}
 
-		if (specialItemStates.Count <= 0)
+		foreach (var def in Sheets.boosts)
 		{
-			foreach (var def in Sheets.boosts)
-			{
-				var sss = new SpecialItemState();
-				sss.Initialize(def.Value);
-				specialItemStates[def.Key] = sss;
-			}
+			var sss = specialItemStates.ContainsKey(def.Key) ? specialItemStates[def.Key] : new SpecialItemState();
+			sss.Initialize(def.Value);
+			specialItemStates[def.Key] = sss;
 		}
 
 		if(baronStates.Count <= 0)
@@ -357,6 +354,15 @@ public class MapStateData : IStateData
 		}
 		writer.WriteObjectEnd();
 		
+
+		writer.WritePropertyName("specialItemStates");
+		writer.WriteObjectStart();
+		foreach(var bs in value.specialItemStates)
+		{
+			writer.WritePropertyName(bs.Key);
+			bs.Value.ToJson(writer);
+		}
+		writer.WriteObjectEnd();
 
 		writer.WritePropertyName("structures");
 		writer.WriteObjectStart();
