@@ -239,6 +239,7 @@ public class HQ : Atom
 		InitializeBoosts();
 		EventManager.manager.structureOwnerChanged -= StructureOwnerChanged;
 		EventManager.manager.structureOwnerChanged += StructureOwnerChanged;
+		EventManager.manager.levelFinishedInAnyWayDelegate -= this.SendGAEventsOnLevelEnd;
 		EventManager.manager.levelFinishedInAnyWayDelegate += this.SendGAEventsOnLevelEnd;
 		
 		RealMoneyShop.restoreItem = true;

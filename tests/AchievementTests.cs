@@ -37,7 +37,7 @@ public class AchievementTests
 		ToTutorial();
 		EventManager.manager.allWavesKilled();
 		HQ.center.AnalticsRevive(1, false, true, false, true, false, 1);
-		for (int i = 0; i < 100 && got.Count < 2; i++)
+		for (int i = 0; i < 100 && !got.ToArray().Any(r => r.StartsWith("/analytics/reviveReport")); i++)
 		{
 			Play.Run("frames 1");
 			Task.Delay(20).Wait();
