@@ -33,12 +33,10 @@ public class Driver
 
 	public virtual void ContinueInDirection(EDirection newDirection)
 	{
-		state.direction = newDirection;
 	}
 
 	public virtual void Deactivate()
 	{
-		state.deactivated = true;
 	}
 
 	// a block lasts some frames, so that the blocker's trigger can renew it

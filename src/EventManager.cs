@@ -24,7 +24,6 @@ public class EventManager
 	public Action missileExplodedInTheAir = delegate {};
 	public Action sackTrapOnFire = delegate {};
 	public Action princessBubbleWillMoveAway = delegate {};
-	public Action enemySpawnDetectedDelegate = delegate {};
 	public Action<int, float> cameraShakeDelegate = delegate {};
 	public Action defeatSequenceEnded = delegate {};
 	public Action levelFinishedInAnyWayDelegate = delegate {};
@@ -43,9 +42,6 @@ public class EventManager
 	public Action<string, string> realMoneyShopItemPurchasDeferred = delegate {};
 	public Action<string, string> realMoneyShopItemPurchaseConnectionProblem = delegate {};
 	public Action realMoneyShopClosedDelegate = delegate {};
-	public Action realMoneyShopClosedWithNoPurchaseDelegate = delegate {};
-	public Action<int> coinsPurchasedDelegate = delegate {};
-	public Action<int> gemsPurchasedDelegate = delegate {};
 
 	public void floorAdded(Floor floor)
 	{
@@ -60,11 +56,6 @@ public class EventManager
 	public void SpecialPowerUsed()
 	{
 		specialPowerUsedDelegate();
-	}
-
-	public void EnemySpawnDetected()
-	{
-		enemySpawnDetectedDelegate();
 	}
 
 	public void CameraShake(int level, float time)
@@ -92,18 +83,20 @@ public class EventManager
 		refillSlotChangedEvent();
 	}
 
+	// nothing listens to these
+	public void EnemySpawnDetected()
+	{
+	}
+
 	public void RealMoneyShopClosedWithNoPurchase()
 	{
-		realMoneyShopClosedWithNoPurchaseDelegate();
 	}
 
 	public void CoinsPurchased(int amount)
 	{
-		coinsPurchasedDelegate(amount);
 	}
 
 	public void GemsPurchased(int amount)
 	{
-		gemsPurchasedDelegate(amount);
 	}
 }

@@ -39,7 +39,7 @@ public class NPC : Character
 		}
 		RegisterAction(move, MoveStart, Move);
 		RegisterAction(attack, Attack, Attack);
-		RegisterAction(approachTower, ApproachTowerStart, ApproachTower);
+		RegisterAction(approachTower, MoveStart, ApproachTower);
 		RegisterAction(stunned, StunnedStart, Stunned);
 		RegisterAction(slideBack, SlideBackStart, SlideBack);
 		RegisterAction(dead, DeadStart, Dead);
@@ -113,12 +113,6 @@ public class NPC : Character
 	}
 
 	// enemies walk from where they spawn to the foot of the tower; allies stand on it already
-	void ApproachTowerStart(AgentAction action)
-	{
-		PlayAnimation("run");
-		action.Activate();
-	}
-
 	void ApproachTower(AgentAction action)
 	{
 		if (kind.isOfAgentKind(AgentSheet.Kind.ENEMY) &&

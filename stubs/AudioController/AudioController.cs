@@ -1,11 +1,10 @@
-// Stand-in for the audio toolkit's AudioController: plays nothing, but keeps the volume of each category, the music and the sounds playing.
+// Stand-in for the audio toolkit's AudioController: plays nothing, but keeps which music and sounds are playing.
 using System.Collections.Generic;
 
 public class AudioController
 {
 	public static readonly AudioController Instance = new AudioController();
 
-	public readonly Dictionary<string, float> categoryVolumes = new Dictionary<string, float>();
 	public readonly HashSet<string> playing = new HashSet<string>();
 	public string music;
 
@@ -40,6 +39,5 @@ public class AudioController
 
 	public static void SetCategoryVolume(string category, float volume)
 	{
-		Instance.categoryVolumes[category] = volume;
 	}
 }

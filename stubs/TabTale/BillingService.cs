@@ -12,26 +12,10 @@ namespace TabTale
 		Success_With_Errors
 	}
 
-	public class InAppPurchasableItem : IConfigData
+	public class InAppPurchasableItem : IdConfigData
 	{
-		public string id;
 		public bool consumable;
 		public string price = string.Empty;
-
-		public string GetTableName()
-		{
-			return "inAppItems_Config";
-		}
-
-		public string GetId()
-		{
-			return id;
-		}
-
-		public IConfigData Clone()
-		{
-			return (IConfigData)MemberwiseClone();
-		}
 	}
 
 	public class BillingService

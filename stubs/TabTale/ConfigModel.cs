@@ -15,6 +15,16 @@ namespace TabTale
 		IConfigData Clone();
 	}
 
+	// An entry {id, ...}: the table is named after its type.
+	public class IdConfigData : IConfigData
+	{
+		public string id;
+
+		public string GetTableName() { return GetType().Name; }
+		public string GetId() { return id; }
+		public IConfigData Clone() { return (IConfigData)MemberwiseClone(); }
+	}
+
 	public class ConfigModel<T> where T : IConfigData
 	{
 		protected List<T> _configs;
@@ -58,11 +68,6 @@ namespace TabTale
 		public T this[string id]
 		{
 			get { return _entries[id]; }
-		}
-
-		public int Count
-		{
-			get { return _entries.Count; }
 		}
 
 		public bool TryGetValue(string id, out T config)

@@ -52,17 +52,13 @@ namespace TabTale
 	{
 		public void Show(ApplicationLocation location, bool force)
 		{
-			Debug.Log("LocationManager: nothing to show at " + location);
+			Debug.Log(GetType().Name + ": nothing to show at " + location);
 		}
 	}
 
-	// More apps: none to show.
-	public class AppShelf
+	// More apps: none to show either.
+	public class AppShelf : LocationManager
 	{
-		public void Show(ApplicationLocation location, bool force)
-		{
-			Debug.Log("AppShelf: nothing to show at " + location);
-		}
 	}
 
 	// Rewarded videos: never ready, so a Show ends at once without the content consumed.

@@ -3,7 +3,6 @@ namespace TabTale
 {
 	public enum PlayerType
 	{
-		Local,
 		Remote
 	}
 

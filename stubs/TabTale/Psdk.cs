@@ -8,8 +8,6 @@ namespace TabTale
 		public static readonly PsdkSerializedData Instance = new PsdkSerializedData();
 
 		public string bundleVersion = "1.1.49";
-		public string bundleIdentifier = string.Empty;
-		public string iosId = string.Empty;
 	}
 }
 

@@ -13,8 +13,7 @@ namespace TabTale
 	{
 		Seconds,
 		Minutes,
-		Hours,
-		Days
+		Hours
 	}
 
 	public class GameElementData
@@ -23,36 +22,18 @@ namespace TabTale
 		public int value;
 	}
 
-	public class RewardConfigData : IConfigData
+	public class RewardConfigData : IdConfigData
 	{
-		public string id;
 		public RewardType rewardType;
 		public List<GameElementData> restrictions = new List<GameElementData>();
 		public List<int> delays = new List<int>();
 		public DelayType delayType;
-
-		public string GetTableName() { return "rewards_Config"; }
-		public string GetId() { return id; }
-
-		public IConfigData Clone()
-		{
-			RewardConfigData clone = (RewardConfigData)MemberwiseClone();
-			clone.restrictions = new List<GameElementData>(restrictions);
-			clone.delays = new List<int>(delays);
-			return clone;
-		}
 	}
 
-	// The items a reward gives on one day of its run (Resources/Config/RewardItemConfigData.json).
-	public class RewardItemConfigData : IConfigData
+	// The items a reward gives on one day of its run (Resources/Config/RewardItemConfigData.json, the days in order).
+	public class RewardItemConfigData : IdConfigData
 	{
-		public string id;
-		public int day;
 		public List<GameElementData> items = new List<GameElementData>();
-
-		public string GetTableName() { return "rewardItems_Config"; }
-		public string GetId() { return id + "_" + day; }
-		public IConfigData Clone() { return (IConfigData)MemberwiseClone(); }
 	}
 
 	public class RewardItemConfigModel : ConfigModel<RewardItemConfigData>

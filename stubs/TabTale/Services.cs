@@ -49,17 +49,8 @@ namespace TabTale
 
 	public class LocalGameNotification : ILocalGameNotifiation
 	{
-		public string title;
-		public string body;
-		public string image;
-		public DateTime time;
-
 		public LocalGameNotification(string title, string body, string image, DateTime time)
 		{
-			this.title = title;
-			this.body = body;
-			this.image = image;
-			this.time = time;
 		}
 	}
 }

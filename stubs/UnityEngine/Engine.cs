@@ -48,7 +48,7 @@ namespace UnityEngine
 			Log = Console.Out;
 			Time.Reset();
 			Input.Reset();
-			Random.seed = 0;
+			Random.random = new System.Random(0);
 			PlayerPrefs.prefs = null;
 			Application.loadedLevelName = "";
 			Application.persistentDataPath = Path.GetFullPath(persistentDataPath ?? "save");
@@ -334,7 +334,7 @@ namespace UnityEngine
 
 		internal static void Destroy(Object obj)
 		{
-			GameObject go = obj as GameObject ?? (obj is Component ? ((Component)obj).go : null);
+			GameObject go = Object.Owner(obj);
 			if (go != null && go.template)
 				Debug.LogError("Destroying assets is not permitted to avoid data loss.");
 			else if (obj != null && !(obj is Transform) && !destroyQueue.Contains(obj))
@@ -396,7 +396,7 @@ namespace UnityEngine
 		{
 			if (original == null)
 				throw new ArgumentException("The Object you want to instantiate is null.");
-			GameObject source = original as GameObject ?? (original is Component ? ((Component)original).gameObject : null);
+			GameObject source = Object.Owner(original);
 			if (source == null)
 				return original.Copy();
 			Dictionary<Object, Object> map = new Dictionary<Object, Object>();

@@ -30,11 +30,14 @@ namespace UnityEngine
 
 		internal Object Copy() { return (Object)MemberwiseClone(); }
 
+		// The object itself, or the object a component is on.
+		internal static GameObject Owner(Object o) { return o as GameObject ?? (o as Component)?.go; }
+
 		public static void Destroy(Object obj) { Engine.Destroy(obj); }
 
 		public static void DontDestroyOnLoad(Object obj)
 		{
-			GameObject go = obj as GameObject ?? (obj is Component ? ((Component)obj).gameObject : null);
+			GameObject go = Owner(obj);
 			if (go != null)
 				go.transform.root.gameObject.keep = true;
 		}

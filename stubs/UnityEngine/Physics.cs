@@ -22,10 +22,6 @@ namespace UnityEngine
 		public GameObject gameObject { get { return collider.gameObject; } }
 	}
 
-	public class Collision2D
-	{
-	}
-
 	public abstract class Collider : Component
 	{
 		public bool enabled = true;

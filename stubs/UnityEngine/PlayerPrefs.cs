@@ -26,19 +26,11 @@ namespace UnityEngine
 			}
 		}
 
-		public static float GetFloat(string key, float defaultValue)
-		{
-			object v;
-			return Prefs.TryGetValue(key, out v) ? Convert.ToSingle(v) : defaultValue;
-		}
+		public static float GetFloat(string key, float defaultValue) { return Prefs.TryGetValue(key, out object v) ? Convert.ToSingle(v) : defaultValue; }
 
 		public static void SetFloat(string key, float value) { Set(key, value); }
 
-		public static int GetInt(string key, int defaultValue)
-		{
-			object v;
-			return Prefs.TryGetValue(key, out v) ? Convert.ToInt32(v) : defaultValue;
-		}
+		public static int GetInt(string key, int defaultValue) { return Prefs.TryGetValue(key, out object v) ? Convert.ToInt32(v) : defaultValue; }
 
 		public static void SetInt(string key, int value) { Set(key, value); }
 
