@@ -12,7 +12,8 @@ public class TitleTests
 	{
 		Play.Start();
 		Assert.Contains(Tables.tips, tip => Play.Run("frames 2").Contains("Camera/loadingTip: " + tip));
-		Play.Run("frames 300", "touch 320 700", "frames 30");
+		Assert.Contains("Camera/tapToPlay: Tap to play", Play.Run("frames 300"));
+		Play.Run("touch 320 700", "frames 30");
 		HQ hq = HQ.center;
 		Assert.Equal("level", Application.loadedLevelName);
 		Assert.Equal(1, Time.timeScale);
