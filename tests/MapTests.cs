@@ -166,6 +166,7 @@ public class MapTests
 		Assert.Equal(0, PlayerPrefs.GetFloat("InLevelMusic", 1) + PlayerPrefs.GetFloat("InLevelSFX", 1));
 		Play.Run("tap " + S + "SoundButton");
 		Assert.Equal(1, PlayerPrefs.GetFloat("InLevelMusic", 0));
+		Assert.Equal(1, AudioController.Instance.categoryVolumes["MainTheme"] + AudioController.Instance.categoryVolumes["SFX"]);
 		Assert.Contains(C + "DialogBoxYesNo/MessageLabel: To restore No items", Play.Run("tap " + S + "RestoreButton", "frames 2"));
 		Play.Run("tap " + C + "DialogBoxYesNo/OKButton", "tap " + S + "MoreGamesButton");
 		Assert.Contains(C + "Credits/Label: Credits", Play.Run("tap " + S + "CreditsButton"));

@@ -1,4 +1,4 @@
-// Stand-in for the audio toolkit's AudioController: plays nothing, but keeps which music and sounds are playing.
+// Stand-in for the audio toolkit's AudioController: plays nothing, but keeps the volume of each category and which music and sounds are playing.
 using System.Collections.Generic;
 
 public class AudioController
@@ -7,6 +7,7 @@ public class AudioController
 
 	public readonly HashSet<string> playing = new HashSet<string>();
 	public string music;
+	public readonly Dictionary<string, float> categoryVolumes = new Dictionary<string, float>();
 
 	public static void Play(string audioID)
 	{
@@ -39,5 +40,6 @@ public class AudioController
 
 	public static void SetCategoryVolume(string category, float volume)
 	{
+		Instance.categoryVolumes[category] = volume;
 	}
 }
