@@ -17,7 +17,7 @@ public static class BattlePrefabs
 		Floors<Floor>(Floor.Kind.SACK_TRAP, (floor, path) =>
 		{
 			LevelScene.Agent<SackTrap>(path + "/Sack", "SackTrap", 0.8f).transform.localPosition = LevelScene.Path(8);
-			Trigger(path + "/Sack/Eye", 1f, typeof(TargetDetector));
+			LevelScene.Box(path + "/Sack/Eye", 1f, typeof(TargetDetector));
 		});
 		Floors<Floor>(Floor.Kind.ROLLING_FIREBALL, (floor, path) =>
 		{
@@ -104,22 +104,12 @@ public static class BattlePrefabs
 		shot.homingTarget = shot;
 	}
 
-	// A trigger box of the width, 1.5 high standing on the object's feet, with the components.
-	static GameObject Trigger(string path, float size, params Type[] components)
-	{
-		BoxCollider box = Build.Add<BoxCollider>(path);
-		box.isTrigger = true;
-		box.size = new Vector3(size, 1.5f, size);
-		box.center = new Vector3(0, 0.75f, 0);
-		return Build.Obj(path, components);
-	}
-
 	// A drop: the effect an enemy leaves where it dies, collected when the hero touches it, with its "+reward" text that rises.
 	static void Loot(string name, Drop.Kind kind, int reward)
 	{
 		Prefab("Effects/" + name, () =>
 		{
-			FundDrop drop = Trigger(name, 1f, typeof(VisualEffect), typeof(FundDrop)).GetComponent<FundDrop>();
+			FundDrop drop = LevelScene.Box(name, 1f, typeof(VisualEffect), typeof(FundDrop)).GetComponent<FundDrop>();
 			drop.kind = kind;
 			drop.reward = reward;
 			drop.moveDropTxt = Build.Off(name + "/Text", typeof(TextMesh), typeof(MoveDropText)).GetComponent<MoveDropText>();

@@ -89,7 +89,7 @@ public static class LevelScene
 	}
 
 	// A trigger box of the size (1.5 high) standing on the object's feet.
-	static GameObject Box(string path, float size, params Type[] components)
+	public static GameObject Box(string path, float size, params Type[] components)
 	{
 		BoxCollider box = Build.Add<BoxCollider>(path);
 		box.isTrigger = true;
