@@ -50,10 +50,11 @@ public static class BattlePrefabs
 		Prefab("Prefabs/GriffinStorm", () => LevelScene.Agent<GriffinStorm>("GriffinStorm", "GriffinStorm", 0.1f));
 		Prefab("Prefabs/LightningBolt", () => LevelScene.Agent<BaronLightning>("LightningBolt", "LightningBolt", 0.8f));
 		Prefab("Prefabs/Tremor", () => LevelScene.Agent<Tremor>("Tremor", "Tremor", 1.5f));
-		Prefab("Prefabs/Imp_red", () => LevelScene.Agent<Imp>("Imp_red", "Imp_red", 0.6f));
+		Prefab("Prefabs/Imp_red", () => LevelScene.Agent<Imp>("Imp_red", "Imp_red", 0.6f).gameObject.layer = Tables.Enemies);
 		Prefab("Prefabs/BaronBlood", () =>
 		{
 			Baron baron = LevelScene.Agent<Baron>("BaronBlood", "BaronBlood", 1f);
+			baron.gameObject.layer = Tables.Enemies;
 			baron.locators = new List<Locator>();
 			Locator.Location[] kinds = { Locator.Location.MISSILE_FIRING_LOW_POINT, Locator.Location.SPAWN_POINT, Locator.Location.GOTO_POINT };
 			for (int i = 0; i < kinds.Length; i++)
@@ -101,6 +102,7 @@ public static class BattlePrefabs
 	static void Shot<T>(string name) where T : Projectile
 	{
 		T shot = LevelScene.Agent<T>(name, "Projectile", 0.5f);
+		shot.gameObject.layer = Tables.PlayersShots;
 		shot.homingTarget = shot;
 	}
 

@@ -27,7 +27,7 @@ public static class LevelScene
 		foreach (string hero in new[] { "Hero1", "Hero3" })
 			Prefab("Prefabs/" + hero, k => Agent<HumanPlayer>(k, hero, 1.2f, "die").gameObject.tag = "Player");
 		foreach (string enemy in new[] { "knight", "mage" })
-			Prefab("Prefabs/" + enemy, k => Agent<NPC>(k, enemy, 0.8f));
+			Prefab("Prefabs/" + enemy, k => Agent<NPC>(k, enemy, 0.8f).gameObject.layer = Tables.Enemies);
 		Prefab("Loader", k => Loader(Build.Add<LevelLoader>(k)));
 	}
 

@@ -5,8 +5,13 @@ public static class Tables
 {
 	public static readonly string[] tips = { "Upgrade your floors in the shop.", "Powers cool down after use." };
 
+	// The project's physics layers: the player's shots meet only the enemies.
+	public const int PlayersShots = 8, Enemies = 9;
+
 	public static void Register()
 	{
+		for (int layer = 0; layer < 32; layer++)
+			Physics.IgnoreLayerCollision(PlayersShots, layer, layer != Enemies);
 		Engine.Scenes["init"] = Init;
 		Engine.Scenes["menu"] = Menu;
 		Engine.Scenes["loader"] = () => { };

@@ -256,7 +256,7 @@ public class Projectile : Agent {
 		if(other.gameObject.tag == "ignoreTargeting")
 			return;
 		Agent agent = other.gameObject.GetComponent<Agent>();
-		if (agent != null && (agent.kind & acceptsTargets) != AgentSheet.Kind.NONE) {
+		if (agent != null) {
 			if (!agent.kind.isOfAgentKind(AgentSheet.Kind.ELUSIVE)
 				&& !agent.kind.isOfAgentKind(AgentSheet.Kind.NON_TARGETABLE)) {
 				

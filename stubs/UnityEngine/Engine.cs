@@ -430,6 +430,7 @@ namespace UnityEngine
 				parent.children.Add(copy.transform);
 			}
 			copy.tag = source.tag;
+			copy.layer = source.layer;
 			copy.SetActive(source.activeSelf);
 			Transform from = source.transform, to = copy.transform;
 			to.localPosition = from.localPosition;
@@ -468,7 +469,7 @@ namespace UnityEngine
 			bool[] listens = colliders.ConvertAll(c => Listens(c.go)).ToArray();
 			for (int i = 0; i < colliders.Count; i++)
 				for (int j = i + 1; j < colliders.Count; j++)
-					if ((listens[i] || listens[j]) && colliders[i].go != colliders[j].go && bounds[i].Intersects(bounds[j]))
+					if ((listens[i] || listens[j]) && colliders[i].go != colliders[j].go && !Physics.ignored[colliders[i].go.layer, colliders[j].go.layer] && bounds[i].Intersects(bounds[j]))
 						now.Add(new KeyValuePair<Collider, Collider>(colliders[i], colliders[j]));
 			foreach (KeyValuePair<Collider, Collider> pair in now)
 				Contact(pair.Key, pair.Value, contacts.Contains(pair) ? "Stay" : "Enter");

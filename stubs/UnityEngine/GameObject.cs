@@ -29,6 +29,7 @@ namespace UnityEngine
 		public Transform transform { get { return t; } }
 		public GameObject gameObject { get { return this; } }
 		public string tag = "Untagged";
+		public int layer;
 
 		public bool activeSelf { get { return active; } }
 

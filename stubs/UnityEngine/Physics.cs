@@ -49,6 +49,14 @@ namespace UnityEngine
 
 	public static class Physics
 	{
+		// The project's layer collision settings: pairs of layers whose colliders never meet.
+		internal static readonly bool[,] ignored = new bool[32, 32];
+
+		public static void IgnoreLayerCollision(int layer1, int layer2, bool ignore = true)
+		{
+			ignored[layer1, layer2] = ignored[layer2, layer1] = ignore;
+		}
+
 		// The nearest enabled collider on an active object that the ray meets within distance (all objects are on the default layer).
 		public static bool Raycast(Ray ray, out RaycastHit hit, float distance, int layerMask)
 		{
