@@ -5,7 +5,7 @@ using UnityEngine;
 
 public static class BattlePrefabs
 {
-	// Adds these prefabs to Engine.Prefabs (after LevelScene's: the floors with traps replace its plain ones).
+	// Adds these prefabs to Engine.Prefabs (after LevelScene's: the heroes' prefabs are wrapped).
 	public static void Register()
 	{
 		// The heroes (LevelScene's prefabs) get the clips of their powers: the shockwave fires and the stab strikes while theirs play.
@@ -14,25 +14,25 @@ public static class BattlePrefabs
 			Func<GameObject> make = Engine.Prefabs[hero];
 			Engine.Prefabs[hero] = () => Clips(make(), "special", "comboroll", "griffin");
 		}
-		Floors<Floor>(Floor.Kind.SACK_TRAP, (floor, path) =>
+		LevelScene.Floors<Floor>(Floor.Kind.SACK_TRAP, (floor, path) =>
 		{
 			LevelScene.Agent<SackTrap>(path + "/Sack", "SackTrap", 0.8f).transform.localPosition = LevelScene.Path(8);
 			LevelScene.Box(path + "/Sack/Eye", 1f, typeof(TargetDetector));
 		});
-		Floors<Floor>(Floor.Kind.ROLLING_FIREBALL, (floor, path) =>
+		LevelScene.Floors<Floor>(Floor.Kind.ROLLING_FIREBALL, (floor, path) =>
 		{
 			Turret turret = LevelScene.Agent<Turret>(path + "/Turret", "FireballTurret", 0.5f);
 			turret.transform.localPosition = LevelScene.Path(12);
 			turret.requiresTarget = true;
 			turret.myFloor = floor;
 		});
-		Floors<GuardFloor>(Floor.Kind.Castle, (floor, path) =>
+		LevelScene.Floors<GuardFloor>(Floor.Kind.Castle, (floor, path) =>
 		{
 			floor.joinedAlly = LevelScene.Agent<NPC>(path + "/Guard", "Guard", 0.8f);
 			floor.joinedAlly.transform.localPosition = LevelScene.Path(4);
 			floor.cooldown = 10;
 		});
-		Floors<SacrificialFloor>(Floor.Kind.SACRIFICIAL, (floor, path) =>
+		LevelScene.Floors<SacrificialFloor>(Floor.Kind.SACRIFICIAL, (floor, path) =>
 		{
 			floor.joinedAlly = LevelScene.Agent<NPC>(path + "/Demon", "Demon", 0.8f);
 			floor.sacrificesReqired = 2;
@@ -72,30 +72,17 @@ public static class BattlePrefabs
 	{
 		Agent agent = go.GetComponent<Agent>();
 		foreach (string name in names)
-			if (!agent.animationDefinitions.Exists(a => a.name == name))
-			{
-				agent.anim.AddClip(new AnimationClip { length = 1 }, name);
-				agent.animationDefinitions.Add(new AnimDef { name = name });
-			}
+		{
+			agent.anim.AddClip(new AnimationClip { length = 1 }, name);
+			agent.animationDefinitions.Add(new AnimDef { name = name });
+		}
 		return go;
 	}
 
 	// A prefab at the Resources path, its root named after the path's last part.
 	static void Prefab(string path, Action make)
 	{
-		string name = path.Substring(path.LastIndexOf('/') + 1);
-		Engine.Prefabs[path] = () => { Build.Begin(); make(); return Build.Obj(name); };
-	}
-
-	// The floor of the kind at levels 1 to 3: a storey of the tower with what it holds.
-	static void Floors<T>(Floor.Kind kind, Action<T, string> fill) where T : Floor
-	{
-		for (int level = 1; level <= 3; level++)
-		{
-			int l = level;
-			string name = kind + "_" + l;
-			Prefab("Floors/" + name, () => fill(LevelScene.Storey<T>(name, kind, l), name));
-		}
+		LevelScene.Prefab(path, name => make());
 	}
 
 	// A projectile; the target it homes in on is given when it is fired.

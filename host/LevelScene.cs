@@ -14,12 +14,7 @@ public static class LevelScene
 	// Adds this part's prefabs to Engine.Prefabs.
 	public static void Register()
 	{
-		foreach (Floor.Kind kind in new[] { Floor.Kind.STANDARD_STONE, Floor.Kind.SACK_TRAP, Floor.Kind.ROLLING_FIREBALL, Floor.Kind.Castle })
-			for (int level = 1; level <= 3; level++)
-			{
-				int l = level;
-				Prefab("Floors/" + kind + "_" + l, k => Storey<Floor>(k, kind, l));
-			}
+		Floors<Floor>(Floor.Kind.STANDARD_STONE, (floor, path) => { });
 		foreach (MapIsland.IslandType type in Enum.GetValues(typeof(MapIsland.IslandType)))
 			Prefab("Floors/TowerBaseFloor_" + type, k => Storey<Floor>(k, Floor.Kind.GROUND, 1));
 		Prefab("Floors/Roof", k => MakeRoof());
@@ -41,10 +36,20 @@ public static class LevelScene
 	}
 
 	// A prefab whose root is named after the last part of its path.
-	static void Prefab(string path, Action<string> make)
+	public static void Prefab(string path, Action<string> make)
 	{
 		string name = path.Substring(path.LastIndexOf('/') + 1);
 		Engine.Prefabs[path] = () => { Build.Begin(); make(name); return Build.Obj(name); };
+	}
+
+	// The floor of the kind at levels 1 to 3: a storey of the tower with what it holds.
+	public static void Floors<T>(Floor.Kind kind, Action<T, string> fill) where T : Floor
+	{
+		for (int level = 1; level <= 3; level++)
+		{
+			int l = level;
+			Prefab("Floors/" + kind + "_" + l, name => fill(Storey<T>(name, kind, l), name));
+		}
 	}
 
 	// The names of the prefabs registered under the folder.

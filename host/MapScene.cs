@@ -243,15 +243,7 @@ public static class MapScene
 		battle.powersPanel = ItemPanel("Powers", out battle.powersCounter, out battle.powersFrameSprite, out battle.indicatorPowerControlCircles);
 		Build.Add<UILabel>(B + "/FloorsPanel/ModTitleLabel");
 		Build.Add<UILabel>(B + "/FloorsPanel/ModTextLabel");
-		string cp = B + "/ConfirmPanel";
-		Build.Add<BattleScreenConfirmPanel>(cp);
-		foreach (string child in new[] { "ConfirmButton", "CancelButton", "OKButton" })
-			Clickable(cp + "/" + child);
-		foreach (string child in new[] { "BuyItemNameLabel", "ForAmountLabel" })
-			Build.Add<UILabel>(cp + "/" + child);
-		Build.Obj(cp + "/GoldIconSprite", typeof(UISprite));
-		Build.Obj(cp + "/GemIconSprite", typeof(UISprite));
-		battle.confirmPanel = Build.Off(cp);
+		battle.confirmPanel = ShopScene.Panel(B + "/ConfirmPanel", typeof(BattleScreenConfirmPanel), "BuyItemNameLabel", "ForAmountLabel");
 		ui.battleLoadingScreen = Build.Obj(C + "/BattleLoadingScreen", typeof(BattleLoadPanelGUI));
 
 		// the guide book, on the item shop's guide book page: a matrix of cells and a tab for each of enemies, floors and powers, and the page of the chosen one

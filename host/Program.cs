@@ -83,7 +83,7 @@ public static class Program
 				continue;
 			TextMesh mesh = go.GetComponent<TextMesh>();
 			UILabel label = go.GetComponent<UILabel>();
-			if (mesh != null && mesh.gameObject.activeInHierarchy)
+			if (mesh != null)
 				output.WriteLine(Engine.PathOf(go) + ": " + mesh.text);
 			if (label != null && label.enabled)
 				output.WriteLine(Engine.PathOf(go) + ": " + label.text);

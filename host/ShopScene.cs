@@ -20,11 +20,7 @@ public static class ShopScene
 		UIManager ui = Build.Add<UIManager>("UI Root (2D)");
 		ItemShopGUI shop = Build.Add<ItemShopGUI>(Shop);
 		ui.itemShop = shop.gameObject;
-		if (ui.navBarBack == null)
-			ui.navBarBack = Build.Obj("UI Root (2D)/Camera/NavBarBack");
-		Build.Obj(Engine.PathOf(ui.navBarBack) + "/BackArrow", typeof(UISprite), typeof(BoxCollider));
-		if (ui.mapTutorialPanel != null && ui.mapTutorialPanel.princessBubble != null)
-			shop.bubbleMap = ui.mapTutorialPanel.princessBubble.GetComponent<PrincessBubbleMap>();
+		shop.bubbleMap = ui.mapTutorialPanel.princessBubble.GetComponent<PrincessBubbleMap>();
 
 		shop.confirmPanel = Panel(Shop + "/ConfirmPanel", typeof(ItemShopConfirmPanelGUI), "BuyItemNameLabel", "ForAmountLabel");
 		shop.rmShopPage = Build.Obj(Shop + "/RMStorePage");
@@ -213,7 +209,7 @@ public static class ShopScene
 	}
 
 	// A confirm panel (inactive): its buttons, its gold and gem icons and its labels.
-	static GameObject Panel(string path, Type script, params string[] labels)
+	public static GameObject Panel(string path, Type script, params string[] labels)
 	{
 		GameObject go = Build.Off(path, script);
 		foreach (string child in new[] { "ConfirmButton", "CancelButton", "OKButton" })

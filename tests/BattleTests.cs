@@ -20,11 +20,7 @@ public class BattleTests
 	// A game past the tutorial, saved and started again to the map, then the island's level as the map starts it.
 	static Game Island(string name, int number)
 	{
-		string save = Play.ToTitle();
-		HQ.center.playerState.zeppelinIslandName = "playerBase";
-		HQ.center.SaveGame();
-		Play.ToTitle(save);
-		Play.Run("touch 320 700", "frames 100");
+		MapTests.ToMap(frames: 100);
 		HQ hq = HQ.center;
 		hq.prepareForAttack(hq.mapState.islands[name], number);
 		hq.prepareSelectedHeroStatsForTheBattle();
