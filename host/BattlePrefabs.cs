@@ -37,6 +37,14 @@ public static class BattlePrefabs
 			floor.joinedAlly = LevelScene.Agent<NPC>(path + "/Demon", "Demon", 0.8f);
 			floor.sacrificesReqired = 2;
 		});
+		LevelScene.Floors<Floor>(Floor.Kind.SEDUCER_TRAP, (floor, path) =>
+		{
+			SeducerTrap trap = LevelScene.Agent<SeducerTrap>(path + "/Seducer", "SeducerTrap", 1f);
+			trap.transform.localPosition = LevelScene.Path(8);
+			trap.readyForActionEffect = new EffectSheet();
+			trap.attackEffect = new EffectSheet();
+			trap.enemyDebuffEffect = new EffectSheet();
+		});
 
 		foreach (string name in new[] { "Fireball", "ShockWave", "LightningBall" })
 			Prefab("Projectiles/" + name, () => Shot<Projectile>(name));

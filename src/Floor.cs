@@ -15,6 +15,7 @@ public class Floor : Atom
 		ROLLING_FIREBALL,
 		Castle,
 		SACRIFICIAL,
+		SEDUCER_TRAP,
 	}
 
 	public Kind kind;

@@ -199,6 +199,22 @@ public class BattlePowersTests
 		Assert.Contains(altar.joinedAlly, game.playerAndAllies);
 	}
 
+	// The seducer trap turns a knight in its reach to the player's side for its 15 seconds; then the knight is an enemy again.
+	[Fact]
+	public void TheSeducerTurnsAKnightForAWhile()
+	{
+		Game game = Level("Island_18", new[] { Floor.Kind.SEDUCER_TRAP, Floor.Kind.STANDARD_STONE }, new PowerSheet.Kind[0]);
+		Character knight = null;
+		Assert.True(Until(() => (knight = game.playerAndAllies.OfType<NPC>().FirstOrDefault(a => a.sheet.name == "knight")) != null, 60));
+		Assert.Equal(AgentSheet.Kind.ALLY, knight.kind);
+		Assert.DoesNotContain(knight, game.enemies);
+		// it fights the other enemies: it must live through its 15 seconds to come back
+		knight.traits.health = 1000;
+		Assert.False(Until(() => knight.kind != AgentSheet.Kind.ALLY, 14.5f));
+		Assert.True(Until(() => knight.kind == AgentSheet.Kind.ENEMY, 1));
+		Assert.Contains(knight, game.enemies);
+	}
+
 	// The wave speed-up pays ore; ore pays the upgrade of the hero's floor and a floor built; the enemies' ore, gold and gems are collected.
 	[Fact]
 	public void BuildAndUpgradeWithOreFromTheSpeedUpAndTheDropsCollected()
