@@ -50,6 +50,15 @@ public static class Program
 			Engine.Touch(float.Parse(xy[0]), float.Parse(xy[1]));
 			Engine.Frame();
 			break;
+		case "drag":
+			int space = rest.LastIndexOf(' ');
+			GameObject dragged = Find(rest.Substring(0, space));
+			if (dragged == null)
+				output.WriteLine("no object at " + rest.Substring(0, space));
+			else
+				UICamera.Drag(dragged, new Vector2(0, float.Parse(rest.Substring(space + 1))));
+			Engine.Frame();
+			break;
 		case "key":
 			Engine.Key((KeyCode)Enum.Parse(typeof(KeyCode), rest));
 			Engine.Frame();
@@ -62,7 +71,7 @@ public static class Program
 		case "":
 			break;
 		default:
-			output.WriteLine("commands: frames N, tap PATH, touch X Y, key NAME, show, quit");
+			output.WriteLine("commands: frames N, tap PATH, drag PATH DY, touch X Y, key NAME, show, quit");
 			break;
 		}
 		return true;

@@ -10,6 +10,7 @@ public class BackButtonMenager : MonoBehaviour
 	void Update()
 	{
 		if (Input.GetKeyDown(KeyCode.Escape) && handleBackButton && !waitOnLoadingGoldenGate
+			&& MainMenu.persistentInstance == null
 			&& EventManager.manager.onBackButtonClick != null)
 			EventManager.manager.onBackButtonClick();
 	}

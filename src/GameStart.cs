@@ -18,8 +18,8 @@ public class GameStart : MonoBehaviour {
 		binder.injector.Inject(hq);
 		hq.mapState.LoadPostProcessing();
 		hq.playerState.LoadPostProcessing();
-		hq.Initialize();
 		InAppListener.Init();
+		hq.Initialize();
 		GameApplication.Instance.BillingService.Init();
 		hq.gameFrameworkInitialized = true;
 		Application.LoadLevel("menu");

@@ -140,6 +140,9 @@ public class GuideBook : MonoBehaviour
 			HQ.center.uiManager.itemShop.GetComponent<ItemShopGUI>().startClosinShopWithoutSlide();
 			HQ.center.uiManager.navBarBack.SetActive(false);
 			HQ.center.uiManager.prePreBattlePopup.gameObject.SetActive(true);
+			HQ.center.uiManager.prePreBattlePopup.fillGUI();
+			HQ.center.uiManager.prePreBattlePopup.fillEnemyDefList();
+			HQ.center.uiManager.prePreBattlePopup.itemListsFilled = true;
 			
             EventManager.manager.onBackButtonClick -= CloseGuideBook;
             EventManager.manager.onBackButtonClick += HQ.center.uiManager.prePreBattlePopup.onCloseEventHandler;	

@@ -29,6 +29,7 @@ public class IslandDefinition
 	public int maxSupplies;
 	public List<string> preChosenFloors = new List<string>();
 	public List<string> preChosenPowers = new List<string>();
+	public Strategist.ID owner = Strategist.ID.NEUTRAL;	// who holds it in a new game
 
 	public IslandDefinition() { }
 

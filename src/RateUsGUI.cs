@@ -110,6 +110,7 @@ public class RateUsGUI : MonoBehaviour {
 	
 	public void onCloseButtonClicked() {
 		HQ.center.rateUsService.DialogResultEvent(RateUsDialogResult.Close, showRateUs);
+		HideRateUs();
 	}
 	
 	public void onRateUsButtonClick(){

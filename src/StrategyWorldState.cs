@@ -51,25 +51,35 @@ public class StrategyWorldState
 		inhabitable = new bool[n];
 		for (int i = 0; i < n; i++)
 		{
-			owners[i] = locations[i].name == "playerBase" ? Strategist.ID.PLAYER : Strategist.ID.NEUTRAL;
+			owners[i] = locations[i].name == "playerBase" ? Strategist.ID.PLAYER : Sheets.mapSheet.islandDefinitions[locations[i].name].owner;
 			attackers[i] = Strategist.ID.UNDEFINED;
 			attackCounters[i] = -1;
 		}
 
+		// the barons and the war as the map state keeps them; a baron never placed (-2) starts on his island
+		warStarted = HQ.center.mapState.warStarted;
 		baronStates.Clear();
 		for (int i = 0; i < numBarons; i++)
 		{
 			Strategist.ID id = (Strategist.ID)i;
-			BaronState baronState = new BaronState();
-			baronState.Initialize(id);
+			BaronState baronState = HQ.center.mapState.baronStates[id];
 			baronStates.Add(baronState);
 			Location start = locations.Find(l => l.name == Sheets.mapSheet.baronDefs[id.ToString()].startIslandName);
 			if (start != null)
 			{
-				placeAt(id, start);
+				if (baronState.locationIndex == -2)
+					placeAt(id, start);
 				owners[start.index] = id;
 			}
 		}
+	}
+
+	// Before a save: the barons and the war go into the map state.
+	public void copyToMapState(TabTale.MapStateModel mapState)
+	{
+		foreach (BaronState baronState in baronStates)
+			mapState.baronStates[baronState.baronID] = baronState;
+		mapState.warStarted = warStarted;
 	}
 
 	// Owners

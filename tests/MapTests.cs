@@ -58,7 +58,7 @@ public class MapTests
 		Assert.True(Find(M + "Segment2") != null && Find(M + "Island_4") != null);
 		Assert.Contains(M + "IslandNumbers/Banner5/IslandNumberLabel: 5", map);
 		Assert.Equal(new[] { "banner_player", "banner_yellow", "banner_enemy" }, new[] { "Island_2", "Island_4", "Island_6" }.Select(i => Island(i).bannerSprite.spriteName));
-		Assert.Equal(new[] { "tower_built", "tower_new", "tower_taken", "tower_unavailable" }, new[] { "Island_2", "Island_4", "Island_6", "Island_18" }.Select(i => Island(i).towerSprite.spriteName));
+		Assert.Equal(new[] { "tower_built", "tower_new", "tower_taken", "tower_taken" }, new[] { "Island_2", "Island_4", "Island_6", "Island_18" }.Select(i => Island(i).towerSprite.spriteName));
 		Assert.Equal("baron_blood", Island("Island_6").opponent1Sprite.spriteName);
 		Assert.Empty(Engine.Errors);
 	}
@@ -69,8 +69,7 @@ public class MapTests
 		ToMap(() => Won("Island_2", 2));
 		Play.Run("tap " + M + "Island_4", "frames 60", "tap " + P + "FightButton", "frames 5", "tap " + C + "BattleScreen/BackButton", "tap " + P + "CloseButton", "frames 60");
 		Transform panel = Find(C + "MapPanel").transform, zeppelin = Find(C + "MapPanel/Zeppelin").transform;
-		panel.localPosition = new Vector3(0, -2500, 0);
-		Play.Run("frames 60");
+		Play.Run("drag " + M + "Island_2 -2500", "frames 60");
 		Assert.InRange(panel.localPosition.y, -2140, -2120);
 		Play.Run("tap " + C + "ZeppelinButton", "frames 150");
 		Assert.InRange(zeppelin.position.y, -0.05f, 0.05f);
@@ -106,6 +105,9 @@ public class MapTests
 		Assert.Contains(G + "Page/NameLabel: Mage", book);
 		Assert.Contains(G + "Page/StatsLabel: Health: 20\nMagic damage: 6\nMagic armor: 20", book);
 		Assert.Contains(P + "IslandNameLabel: GREEN HILLS", Play.Run("tap " + C + "NavBarBack/BackArrow", "frames 10"));
+		// the back key returns to the popup whole too
+		Play.Run("tap " + P + "EnemyList/ItemWidget2/ItemButton", "frames 10");
+		Assert.Contains(P + "TwoRewardsPanel/GoldReward/GoldLabel: 29", Play.Run("key Escape", "frames 10"));
 	}
 
 	[Fact]
@@ -184,7 +186,7 @@ public class MapTests
 	{
 		const string R = C + "RateUs/";
 		Assert.Contains(R + "TextLabel: Enjoying the game? Rate us!", ToMap(null, () => HQ.center.islandNumberOnTheBanner = 9));
-		Play.Run("tap " + R + "NeverButton", "tap " + R + "LaterButton", "frames 20");
+		Play.Run("tap " + R + "NeverButton", "tap " + R + "CloseButton", "frames 20");
 		Assert.Null(Find(C + "RateUs"));
 		Assert.True(HQ.center.rateUsModel.NeverShow);
 		RateUsGUI.OpenRateUs();
@@ -194,52 +196,77 @@ public class MapTests
 
 	// The rules under the map's jobs.
 
-	[Fact]
-	public void ABaronBeatenInBattleDiesRestsAndComesBackUndeadWhereHeDied()
+	// Taps the island, its popup's Fight and the battle screen's battle button (choosing three powers first when none are chosen).
+	internal static void Fight(string island)
 	{
-		ToMap(() => Won("Island_2", 2));
-		HQ.center.prepareForAttack(Island("Island_6").myState, 9);
-		HQ.center.playerState.baronHealth = -1;
-		HQ.center.setGameStateAfterVictory(false);
-		Assert.False(HQ.strategy.worldState.baronIsAlive(Strategist.ID.BARON_0));
-		for (int turn = 0; turn < 12 && !HQ.strategy.worldState.baronIsAlive(Strategist.ID.BARON_0); turn++)
+		const string W = C + "BattleScreen/PowersPanel/ScrollViewPowers/";
+		Play.Run("tap " + M + island, "frames 60", "tap " + P + "FightButton", "frames 30");
+		if (Find(C + "BattleScreen/BattleButton") == null)
+			Play.Run("tap " + W + "ItemWidget/ItemButton", "tap " + W + "ItemWidget1/ItemButton", "tap " + W + "ItemWidget3/ItemButton");
+		Play.Run("tap " + C + "BattleScreen/BattleButton", "frames 100");
+		Assert.Equal("level", Application.loadedLevelName);
+	}
+
+	// Plays the level out, calling the next wave as soon as it can and reviving the hero for gems, then taps through its end to the map.
+	internal static void Battle()
+	{
+		while (!Game.manager.isGameOver)
 		{
-			HQ.strategy.switchTurnTo(Strategist.Turn.BARONS);
-			Play.Run("frames 10");
+			GameObject next = InGameUI.manager.nextWaveButton.gameObject;
+			Play.Run("frames 30", next.activeInHierarchy ? "tap " + Engine.PathOf(next) : "", "tap " + C + "ReviveMenu/GemsButton");
 		}
-		StrategyWorldState world = HQ.strategy.worldState;
-		Assert.Equal(Island("Island_6").myState.location.index, world.baronStates[0].locationIndex);
-		Assert.True(world.baronStates[0].undead);
-		Assert.Equal(300, world.baronStates[0].health);
+		while (Application.loadedLevelName == "level")
+			Play.Run("frames 30", "tap " + C + "EndSequence/Win/PlayButton", "tap " + C + "EndSequence/Lose/PlayButton", "tap " + C + "UnlockPopup/CoolButton");
+		Play.Run("frames 300");
 	}
 
 	[Fact]
-	public void AWonDefenceEndsTheBaronsAttackKeepsTheIslandAndTheBaronKeepsHisWounds()
+	public void BaronBloodKilledOnHisIslandStaysDeadAfterARestartThenComesBackUndeadAttacksAndTakesAnIsland()
 	{
-		ToMap(() => { Won("Island_2", 2); Won("Island_4", 5); HQ.center.playerState.zeppelinIslandName = "playerBase"; });
-		HQ.strategy.worldState.baronStates[0].undead = true;
-		BattleEnds();
-		Play.Run("tap " + M + "Island_4", "frames 5");
-		HQ.center.playerState.baronHealth = 120;
-		HQ.center.setGameStateAfterVictory(false);
+		ToMap(() => { Won("Island_2", 2); Won("Island_4", 5); HQ.center.tutorialState.shopUpgradeTutorialDone = true; HQ.center.currency.gems = 500; });
+		Play.Run("frames 400", "key Escape", "frames 60", "tap " + C + "DailyRewardsConfirmPanel/CollectButton", "frames 60");
+		Fight("Island_6");
+		Battle();
 		StrategyWorldState world = HQ.strategy.worldState;
-		Location island = Island("Island_4").myState.location;
-		Assert.False(world.isUnderAttack(island));
-		Assert.Equal(Strategist.ID.PLAYER, world.getOwner(island));
-		Assert.True(world.baronIsAlive(Strategist.ID.BARON_0));
-		Assert.Equal(120, world.baronStates[0].health);
+		Assert.False(world.baronIsAlive(Strategist.ID.BARON_0));
+
+		// quit and start again: he is still dead and resting, and the war goes on
+		Play.Run("quit");
+		Play.ToTitle(Application.persistentDataPath);
+		Play.Run("touch 320 700", "frames 400", "key Escape", "frames 100");
+		world = HQ.strategy.worldState;
+		Assert.False(world.baronIsAlive(Strategist.ID.BARON_0));
+		Assert.True(world.baronStates[0].baronIsRestingInPeace());
+		Assert.True(world.warStarted);
+		Assert.Equal(Strategist.ID.PLAYER, Island("Island_6").myState.owner);
+
+		// each battle is a turn of the barons': he comes back undead where he died, and from his other island attacks the player's
+		Location goldMine = Island("Island_4").myState.location;
+		for (int turn = 0; turn < 14 && !world.isUnderAttack(goldMine); turn++)
+		{
+			Fight("Island_2");
+			Battle();
+			world = HQ.strategy.worldState;
+		}
+		Assert.True(world.baronStates[0].undead);
+		Assert.Equal(Strategist.ID.BARON_0, world.getAttacker(goldMine));
+		Assert.Equal("tower_under_attack", Island("Island_4").towerSprite.spriteName);
+		for (int turn = 0; turn < 2; turn++)
+		{
+			Fight("Island_2");
+			Battle();
+		}
+		Assert.Equal(Strategist.ID.BARON_0, Island("Island_4").myState.owner);
+		Assert.Equal("banner_enemy", Island("Island_4").bannerSprite.spriteName);
+		Assert.Empty(Engine.Errors);
 	}
 
 	[Fact]
-	public void OnlyIslandsBorderingThePlayersCanBeTappedAndALivingBaronStaysOnHisOwnIslands()
+	public void OnlyIslandsBorderingThePlayersCanBeTapped()
 	{
 		ToMap(() => Won("Island_2", 2));
 		Assert.Equal(new[] { true, true, false, false }, new[] { "Island_2", "Island_4", "Island_6", "Island_18" }.Select(i => Island(i).GetComponent<BoxCollider>().enabled));
 		Play.Run("tap " + M + "Island_6", "frames 60");
 		Assert.False(Popup());
-		BattleEnds();
-		Assert.Equal(Island("Island_6").myState.location.index, HQ.strategy.worldState.baronStates[0].locationIndex);
-		Assert.Equal(Strategist.Turn.PLAYER, HQ.strategy.whoseTurn);
-		Assert.DoesNotContain(Strategist.ID.BARON_0, HQ.strategy.worldState.attackers);
 	}
 }

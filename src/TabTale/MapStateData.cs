@@ -192,6 +192,12 @@ public class MapStateData : IStateData
 			specialItemStates[def.Key] = sss;
 		}
 
+		foreach (var it in baronStatesSerialised)
+		{
+			baronStates[(ID)Int32.Parse(it.Key)] = it.Value;
+		}
+		baronStatesSerialised.Clear();
+
 		if(baronStates.Count <= 0)
 		{
 			foreach (var sbd in Sheets.mapSheet.baronDefs)

@@ -284,6 +284,7 @@ namespace TabTale
         public void SaveData()
         {
 
+            HQ.strategy.worldState.copyToMapState(this);
             Save();
         }
     }

@@ -1,4 +1,4 @@
-// Stand-in for NGUI: the UI camera's click dispatch; a tap sends OnPress(true), OnPress(false) and OnClick to the object's scripts.
+// Stand-in for NGUI: the UI camera's click and drag dispatch; a tap sends OnPress(true), OnPress(false) and OnClick to the object's scripts, a drag OnDrag.
 using UnityEngine;
 
 public static class UICamera
@@ -14,6 +14,12 @@ public static class UICamera
 		Notify(go, "OnPress", true);
 		Notify(go, "OnPress", false);
 		Notify(go, "OnClick");
+	}
+
+	// A drag by delta over an active object.
+	public static void Drag (GameObject go, Vector2 delta)
+	{
+		if (go != null && go.activeInHierarchy) Notify(go, "OnDrag", delta);
 	}
 
 	static void Notify (GameObject go, string message, params object[] args)

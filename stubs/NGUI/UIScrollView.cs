@@ -1,4 +1,4 @@
-// Stand-in for NGUI: a scroll view that moves its content inside its panel's clip region.
+// Stand-in for NGUI: a scroll view that moves its content inside its panel's clip region, on a reset or a drag.
 using UnityEngine;
 
 public class UIScrollView : MonoBehaviour
@@ -24,5 +24,14 @@ public class UIScrollView : MonoBehaviour
 		Vector3 p = transform.localPosition, s = transform.localScale;
 		transform.localPosition = new Vector3(p.x + dx * s.x, p.y + dy * s.y, p.z);
 		panel.clipOffset = new Vector2(panel.clipOffset.x - dx, panel.clipOffset.y - dy);
+	}
+
+	// Moves the content by the drag along the movement; the clip region stays where it is.
+	public void Drag (Vector2 delta)
+	{
+		Vector3 d = new Vector3(movement != Movement.Vertical ? delta.x : 0f, movement != Movement.Horizontal ? delta.y : 0f, 0f);
+		transform.localPosition += d;
+		UIPanel panel = GetComponent<UIPanel>();
+		if (panel != null) panel.clipOffset = new Vector2(panel.clipOffset.x - d.x, panel.clipOffset.y - d.y);
 	}
 }
