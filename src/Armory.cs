@@ -4,7 +4,6 @@ using System.Xml;
 /// <summary>
 /// One level of an armory item (an armour or a weapon) of the special-items panel.
 /// </summary>
-[Newtonsoft.Json.JsonConverter(typeof(KindReader), "classType", "Create")]
 public class Armory
 {
 	public enum Kind

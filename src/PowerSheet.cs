@@ -6,7 +6,6 @@ using UnityEngine;
 /// <summary>
 /// Base of the hero's and barons' powers: one sheet per kind and level.
 /// </summary>
-[Newtonsoft.Json.JsonConverter(typeof(KindReader), "kind", "Create")]
 public abstract class PowerSheet : IConfigData
 {
 	public enum Kind

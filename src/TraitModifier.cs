@@ -5,7 +5,6 @@ using UnityEngine;
 
 // a change to an agent's traits for a time (PositiveInfinity: the whole battle); HEALTH raises the base health
 [Serializable]
-[Newtonsoft.Json.JsonConverter(typeof(KindReader), "kind", "CreateFromKind")]
 public class TraitModifier
 {
 	public enum Kind

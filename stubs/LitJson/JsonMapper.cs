@@ -1,8 +1,10 @@
-// Stand-in for LitJson: turns objects into JSON and back (public fields and properties, JsonIgnore left out, registered exporters used) through Newtonsoft.Json.
+// Stand-in for LitJson: turns objects into JSON and back (public fields and properties, JsonIgnore left out, registered exporters used, subclasses made by a static factory of one field) through Newtonsoft.Json.
 using System;
 using System.Collections.Generic;
 using System.Reflection;
 using Newtonsoft.Json;
+using Newtonsoft.Json.Converters;
+using Newtonsoft.Json.Linq;
 using Newtonsoft.Json.Serialization;
 
 namespace LitJson
@@ -15,7 +17,7 @@ namespace LitJson
 			ContractResolver = new Resolver(),
 			ObjectCreationHandling = ObjectCreationHandling.Replace,
 			DateParseHandling = DateParseHandling.None,
-			Converters = { new Exporter() }
+			Converters = { new Exporter(), new Factory() }
 		};
 
 		public static void RegisterExporter<T>(ExporterFunc<T> exporter)
@@ -71,6 +73,39 @@ namespace LitJson
 			public override object ReadJson(JsonReader reader, Type type, object existing, JsonSerializer serializer)
 			{
 				throw new NotSupportedException();
+			}
+		}
+
+		class Factory : CustomCreationConverter<object>
+		{
+			public override bool CanConvert(Type type)
+			{
+				return Method(type) != null;
+			}
+
+			// e.g. static PowerSheet Create(Kind kind), kind a field of PowerSheet
+			static MethodInfo Method(Type type)
+			{
+				for (; type != null; type = type.BaseType)
+					foreach (MethodInfo method in type.GetMethods(BindingFlags.Static | BindingFlags.Public | BindingFlags.NonPublic))
+						if (method.ReturnType == type && method.GetParameters() is [ParameterInfo field] && Type.GetTypeCode(field.ParameterType) != TypeCode.Object && type.GetField(field.Name)?.FieldType == field.ParameterType)
+							return method;
+				return null;
+			}
+
+			public override object ReadJson(JsonReader reader, Type type, object existing, JsonSerializer serializer)
+			{
+				JObject entry = JObject.Load(reader);
+				MethodInfo create = Method(type);
+				ParameterInfo field = create.GetParameters()[0];
+				object value = entry[field.Name] == null ? Create(type) : create.Invoke(null, new[] { entry[field.Name].ToObject(field.ParameterType) });
+				serializer.Populate(entry.CreateReader(), value);
+				return value;
+			}
+
+			public override object Create(Type type)
+			{
+				return Activator.CreateInstance(type, true);
 			}
 		}
 	}
