@@ -185,11 +185,18 @@ public class MapStateData : IStateData
 			}
 		}
 
-		foreach (var def in Sheets.boosts)
+		if (specialItemStates.Count <= 0)
 		{
-			var sss = specialItemStates.ContainsKey(def.Key) ? specialItemStates[def.Key] : new SpecialItemState();
-			sss.Initialize(def.Value);
-			specialItemStates[def.Key] = sss;
+			foreach (var def in Sheets.boosts)
+			{
+				var sss = new SpecialItemState();
+				sss.Initialize(def.Value);
+				specialItemStates[def.Key] = sss;
+			}
+		}
+		foreach (var sss in specialItemStates)
+		{
+			sss.Value.Initialize(Sheets.boosts[sss.Key]);
 		}
 
 		foreach (var it in baronStatesSerialised)
