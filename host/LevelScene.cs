@@ -147,6 +147,8 @@ public static class LevelScene
 		gui.power2Button = Button(UI + "/HUD/Power2Button");
 		gui.power3Button = Button(UI + "/HUD/Power3Button");
 		gui.pauseButton = Button(UI + "/HUD/PauseButton");
+		gui.nextWaveButton = Button(UI + "/HUD/NextWaveButton");
+		Build.Add<UILabel>(UI + "/HUD/NextWaveButton/Label").text = "Next wave";
 		gui.buildPanel = Build.Add<InGameUI.BuildPanel>(UI + "/BuildPanel");
 		for (int i = 1; i <= 3; i++)
 		{
@@ -154,6 +156,9 @@ public static class LevelScene
 			gui.buildPanel.floorButtons.Add(Build.Obj(path, typeof(UISprite), typeof(UIButton), typeof(ChangeableFloor)).GetComponent<ChangeableFloor>());
 			Build.Add<UILabel>(path + "/Price");
 		}
+		gui.buildPanel.upgradeButton = Button(UI + "/BuildPanel/UpgradeButton");
+		Build.Add<UILabel>(UI + "/BuildPanel/UpgradeButton/Label").text = "Upgrade";
+		gui.buildPanel.upgradePriceLabel = Build.Add<UILabel>(UI + "/BuildPanel/UpgradeButton/Price");
 		gui.reviveMenu = Build.Obj(UI + "/ReviveMenu");
 		gui.reviveCostLabel = Build.Add<UILabel>(UI + "/ReviveMenu/Cost");
 		gui.reviveGemsButton = Button(UI + "/ReviveMenu/GemsButton");

@@ -168,6 +168,8 @@ public class EndSequence : MonoBehaviour
 	int gemReward = 0;
 	public void Lose()
 	{
+		goldNavTopBarState = HQ.center.currency.gold;
+		gemNavTopBarState = HQ.center.currency.gems;
 		if( (Tower.sharedTower.buildFloorPointer != null) && Tower.sharedTower.buildFloorPointer.activeSelf && Tower.sharedTower.buildFloorPointerShowed)
 		{
 			Tower.sharedTower.buildFloorPointer.SetActive(false);

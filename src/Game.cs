@@ -79,9 +79,7 @@ public class Game : MonoBehaviour
 		deltaTime = isPaused ? 0f : Time.deltaTime;
 		if (isGameOver)
 			return;
-		if (theBase.isDead)
-			Lose();
-		else if (mode == Mode.NO_DAMAGE_TO_BASE && theBase.traits.health < theBase.traits.baseHealth)
+		if (theBase.isDead || (mode == Mode.NO_DAMAGE_TO_BASE && theBase.traits.health < theBase.traits.baseHealth))
 			EventManager.manager.levelEnderReached();
 	}
 

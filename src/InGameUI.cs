@@ -123,12 +123,20 @@ public class InGameUI : MonoBehaviour
 			leaving = true;
 			colectedCoinsForGA = HQ.center.coinsColletedInLevel;
 			colectedGemsForGA = HQ.center.gemsCollectedInLevel;
+			// the drops collected after the win
+			HQ.center.SaveGame();
 			LevelLoader.LoadMap();
 		}
 
 		bool playing = !game.isPaused && !game.isGameOver;
 		oreLabel.text = game.Ore.ToString();
-		enemiesLabel.text = WaveManager.manager.totalSpawned + "/" + WaveManager.manager.totalEnemies;
+		// the enemies the waves have brought so far (the baron's imps are not the waves')
+		int come = 0;
+		foreach (Wave wave in HQ.center.currentWaveSet.waves)
+			foreach (WaveGroup group in wave.groups)
+				if (group.finished)
+					group.spawns.ForEach(spawn => come += spawn.numInstances);
+		enemiesLabel.text = come + "/" + WaveManager.manager.totalEnemies;
 		waveCountdown -= Game.deltaTime;
 		waveLabel.text = waveName == string.Empty ? string.Empty : "Wave " + waveName + (waveCountdown > 0 ? " in " + Mathf.RoundToInt(waveCountdown) : string.Empty);
 		nextWaveButton.gameObject.SetActive(playing && waveCountdown > 0);
@@ -224,6 +232,7 @@ public class InGameUI : MonoBehaviour
 	{
 		HQ.center.currency.gems -= reviveCost;
 		timesRevivedForGA++;
+		ReportRevive(false, true);
 		CloseReviveMenu();
 		Game.manager.thePlayer.Receive(Message.REVIVE, null);
 	}
@@ -240,14 +249,21 @@ public class InGameUI : MonoBehaviour
 		if (result.Result != PopupEndResult.ContentConsumed)
 			return;
 		timesRevivedFreeVideoForGA++;
+		ReportRevive(true, false);
 		CloseReviveMenu();
 		Game.manager.thePlayer.Receive(Message.REVIVE, null);
 	}
 
 	void ReviveNoClicked(GameObject go)
 	{
+		ReportRevive(false, false);
 		CloseReviveMenu();
 		EventManager.manager.heroReviveFailDelegate();
+	}
+
+	void ReportRevive(bool videoUsed, bool lifeUsed)
+	{
+		HQ.center.AnalticsRevive(HQ.center.islandNumberOnTheBanner, reviveVideoButton.isEnabled, reviveGemsButton.isEnabled, videoUsed, lifeUsed, false, timesRevivedForGA + timesRevivedFreeVideoForGA);
 	}
 
 	public void CloseReviveMenu()

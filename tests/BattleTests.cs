@@ -1,4 +1,5 @@
 using System;
+using System.IO;
 using System.Linq;
 using TabTale;
 using UnityEngine;
@@ -7,7 +8,7 @@ using Xunit;
 // The level: the tower, the waves, the hero on touches, the win, the loss and the tutorial, as a player plays them.
 public class BattleTests
 {
-	const string UI = "UI Root (2D)/Camera/";
+	const string UI = "UI Root (2D)/Camera/", Map = UI + "MapPanel/map/", Popup = UI + "PrePreBattlePopup/";
 
 	// A new game's tutorial level, just started by the title's touch.
 	static Game Tutorial()
@@ -17,15 +18,21 @@ public class BattleTests
 		return Game.manager;
 	}
 
-	// A game past the tutorial, saved and started again to the map, then the island's level as the map starts it.
-	static Game Island(string name, int number)
+	// A new game: the tutorial level, which the hero wins on his own, tapped through its end screen to the map; the daily reward collected. The save folder.
+	static string ToMap()
 	{
-		MapTests.ToMap(frames: 100);
-		HQ hq = HQ.center;
-		hq.prepareForAttack(hq.mapState.islands[name], number);
-		hq.prepareSelectedHeroStatsForTheBattle();
-		LevelLoader.LoadLevel();
-		Play.Run("frames 60");
+		string save = Play.ToTitle();
+		Play.Run("touch 320 700");
+		Until(() => Shown("EndSequence/Win/PlayButton"));
+		Play.Run("tap " + UI + "EndSequence/Win/PlayButton", "frames 60", "tap " + UI + "UnlockPopup/CoolButton", "frames 400", "tap " + UI + "DailyRewardsConfirmPanel/CollectButton", "frames 30");
+		Assert.Equal("map", Application.loadedLevelName);
+		return save;
+	}
+
+	// The island's popup on the map and its Fight button: the level starts (at once with three floors and three powers at most).
+	static Game Fight(string island)
+	{
+		Play.Run("tap " + Map + island, "frames 60", "tap " + Popup + "FightButton", "frames 100");
 		Assert.Equal("level", Application.loadedLevelName);
 		return Game.manager;
 	}
@@ -75,14 +82,14 @@ public class BattleTests
 	{
 		Game game = Tutorial();
 		string shown = Until(() => game.enemies.Count > 0);
-		Assert.Contains(UI + "HUD/Enemies: 1/3", shown);
+		Assert.Contains(UI + "HUD/Enemies: 1/6", shown);
 		Assert.Contains(UI + "HUD/Wave: Wave 1", shown);
 		NPC knight = (NPC)game.enemies[0];
 		Assert.Equal("knight", knight.defaultSheetName);
 		Assert.Contains(UI + "HUD/Wave: Wave 2 in 10", Until(() => Label("HUD/Wave").StartsWith("Wave 2")));
 		foreach (Floor floor in Tower.sharedTower.floors.Take(3))
 			Until(() => knight.floorDriver.state.currentFloor == floor);
-		Assert.Contains(UI + "HUD/Enemies: 3/3", Until(() => game.thePlayer.traits.health < game.thePlayer.traits.baseHealth));
+		Assert.Contains(UI + "HUD/Enemies: 6/6", Until(() => game.thePlayer.traits.health < game.thePlayer.traits.baseHealth));
 	}
 
 	[Fact]
@@ -106,42 +113,63 @@ public class BattleTests
 	}
 
 	[Fact]
-	public void WinningCountsTheRewardShowsTheUnlockAndTheMapComesBackWithTheIslandWon()
+	public void WinningCountsTheRewardShowsTheUnlockAndTheMapComesBackWithTheIslandWonAndTheCoinsSaved()
 	{
-		Game game = Island("Island_2", 2);
+		string save = ToMap();
 		HQ hq = HQ.center;
 		int gold = hq.currency.gold, gems = hq.currency.gems;
+		Game game = Fight("Island_2");
+		Until(() => game.isGameOver);
+		float collected = hq.coinsColletedInLevel;
 		string shown = Until(() => game.endSequence.state == EndSequence.State.WIN_SEQUENCE_FULLY_DISPLAYED);
 		int coins = Number(shown, "EndSequence/winCoinsLabelGroup");
 		Assert.InRange(coins, 20, 40);
 		Assert.Equal(0, Number(shown, "EndSequence/winGemsLabelGroup"));
 		Assert.DoesNotContain(UI + "HUD/", shown);
-		Assert.Contains(UI + "UnlockPopup/titleLabel: NEW FLOOR!", Play.Run("tap " + UI + "EndSequence/Win/PlayButton", "frames 60"));
+		Assert.Contains(UI + "UnlockPopup/itemNameLabel: Stab", Play.Run("tap " + UI + "EndSequence/Win/PlayButton", "frames 60"));
 		Play.Run("tap " + UI + "UnlockPopup/CoolButton", "frames 100");
 		Assert.Equal("map", Application.loadedLevelName);
 		Assert.Equal(Strategist.ID.PLAYER, hq.mapState.islands["Island_2"].owner);
-		// the reward, and the drops the hero collected
+		// the reward, and the drops the hero collected, some of them after the win
+		Assert.True(hq.coinsColletedInLevel > collected);
 		Assert.Equal(gold + coins + hq.coinsColletedInLevel, hq.currency.gold);
 		Assert.Equal(gems + hq.gemsCollectedInLevel, hq.currency.gems);
 		Assert.Equal("", string.Join("\n", Engine.Errors));
+		gold = hq.currency.gold;
+		Play.ToTitle(save);
+		Assert.Equal(gold, HQ.center.currency.gold);
 	}
 
-	[Fact]
-	public void WhenTheHeroDiesTheReviveForGemsIsOfferedAndDeclinedTheDefeatShowsAndTheMapComesBack()
+	// The hero is hurt, then left with one hit point: the enemies of the islands open to a new game hurt him but pass him by to the base
+	// (even when he meets them at the bottom), so the host has no practical way to his death.
+	// The 15 gems for the revive would be bought in the real-money shop, whose purchases only a test's own call completes.
+	static HumanPlayer Killed(Game game)
 	{
-		Game game = Island("Island_2", 2);
-		HQ hq = HQ.center;
-		hq.currency.gems = 15;
+		HQ.center.currency.gems = 15;
 		HumanPlayer hero = game.thePlayer;
 		Until(() => hero.traits.health < hero.traits.baseHealth);
 		hero.traits.health = 1;
-		string shown = Until(() => hero.isDead);
+		Until(() => hero.isDead);
+		return hero;
+	}
+
+	[Fact]
+	public void WhenTheHeroDiesTheReviveForGemsIsOfferedAndDeclinedReportedTheDefeatShowsAndTheMapComesBack()
+	{
+		ToMap();
+		Game game = Fight("Island_2");
+		HQ hq = HQ.center;
+		Killed(game);
+		string shown = Play.Run();
 		Assert.Contains(UI + "ReviveMenu/Cost: 10", shown);
 		Assert.True(Program.Find(UI + "ReviveMenu/GemsButton").GetComponent<UIButton>().isEnabled);
 		Assert.False(Program.Find(UI + "ReviveMenu/VideoButton").GetComponent<UIButton>().isEnabled);
 		Assert.True(game.isPaused);
 		float baseHealth = game.theBase.traits.health;
+		Engine.Log = new StringWriter();
 		Play.Run("tap " + UI + "ReviveMenu/NoButton");
+		Assert.Contains("AnalyticEvent Sent to http://127.0.0.1:8765/analytics/reviveReport?gsdkVersion=1.0, data: {", Engine.Log.ToString());
+		Assert.Contains("\"level\":2,\"videoAvailable\":false,\"lifeAvailable\":true,\"videoUsed\":false,\"lifeUsed\":false,\"nothingUsed\":true", Engine.Log.ToString());
 		Assert.False(Shown("ReviveMenu"));
 		Until(() => game.endSequence.state == EndSequence.State.LOSE_SEQUENCE_FULLY_DISPLAYED);
 		Until(() => game.theBase.traits.health < baseHealth);
@@ -153,18 +181,21 @@ public class BattleTests
 	}
 
 	[Fact]
-	public void TheTutorialLevelsBubblesLeadThroughToTheMap()
+	public void TheTutorialLevelsBubblesLeadThroughItsStepsToTheMap()
 	{
 		Game game = Tutorial();
 		Assert.Contains(UI + "PrincessBubble/SpeechBubble/Label: Tap the left side of the screen to climb up and the right side to go down!", Play.Run());
 		Assert.Contains("Stand next to an enemy", Play.Run(Touches(500, 100, 101).Append("frames 2").ToArray()));
 		Until(() => !Shown("PrincessBubble"));
-		// the ore a drop brings
-		game.AddOre(20, Game.ResourceOrigin.DROP);
-		Assert.Contains(UI + "TowerBubble/label: You have enough ore: build a floor!", Play.Run("frames 40"));
+		// the ore the knights drop
+		Assert.Contains(UI + "TowerBubble/label: You have enough ore: build a floor!", Until(() => Shown("TowerBubble/label")));
+		Assert.Equal(20, game.Ore);
 		Play.Run("tap " + UI + "BuildPanel/Floor1Button", "frames 40");
 		Assert.Equal(Floor.Kind.SACK_TRAP, Tower.sharedTower.floors[3].kind);
 		Assert.False(Shown("TowerBubble"));
+		Assert.Contains(UI + "PrincessBubble/SpeechBubble/Label: Tap the power button to use your power!", Play.Run());
+		Play.Run("tap " + UI + "HUD/Power1Button", "frames 40");
+		Assert.False(Shown("PrincessBubble"));
 		Assert.Contains(UI + "PrincessBubble/SpeechBubble/Label: You did it! The tower is safe!", Until(() => game.isGameOver));
 		Until(() => Shown("EndSequence/Win/PlayButton"));
 		Play.Run("tap " + UI + "EndSequence/Win/PlayButton", "frames 60", "tap " + UI + "UnlockPopup/CoolButton", "frames 100");
@@ -177,12 +208,9 @@ public class BattleTests
 	[Fact]
 	public void TheReviveCostsGemsAndIsRefusedWhenTheyRunShort()
 	{
-		Game game = Island("Island_2", 2);
-		HQ.center.currency.gems = 15;
-		HumanPlayer hero = game.thePlayer;
-		Until(() => hero.traits.health < hero.traits.baseHealth);
-		hero.traits.health = 1;
-		Until(() => hero.isDead);
+		ToMap();
+		Game game = Fight("Island_2");
+		HumanPlayer hero = Killed(game);
 		Play.Run("tap " + UI + "ReviveMenu/GemsButton");
 		Assert.Equal(5, HQ.center.currency.gems);
 		Assert.False(Shown("ReviveMenu"));
@@ -208,23 +236,46 @@ public class BattleTests
 		Assert.Equal(Tower.sharedTower.groundFloor.GetLowerWalkLimitWayPoint().transform.position, hero.position);
 	}
 
+	// The ore of the next-wave button builds a floor; the hero then waits on the roof's landing while an enemy climbs past the floor's sack to the base.
 	[Fact]
-	public void TheFallenBaseLosesTheLevelWithoutAReviveAndAnIslandThatForbidsDamageLosesAtTheFirstHit()
+	public void TheFallenBaseEndsTheLevelLikeItsOtherEndsWithoutAReviveAndTheDefeatShowsTheMoneyHeld()
 	{
-		Game game = Tutorial();
-		game.theBase.Receive(Message.DAMAGE, null, new Damage { physicalDmg = 10 });
-		Play.Run("frames 10");
-		Assert.False(game.isGameOver);
-		game.theBase.Receive(Message.DAMAGE, null, new Damage { physicalDmg = 190 });
-		Play.Run("frames 10");
-		Assert.True(game.isGameOver);
-		Assert.Equal(EndSequence.State.LOSE_SEQUENCE_STARTING_DELAY, game.endSequence.state);
+		ToMap();
+		Game game = Fight("Island_2");
+		HQ hq = HQ.center;
+		Until(() => Shown("HUD/NextWaveButton"));
+		Play.Run("tap " + UI + "HUD/NextWaveButton", "tap " + UI + "BuildPanel/Floor1Button");
+		Assert.Equal(1, hq.GetComponent<AchievementsDataCollection>().amountOfConstructedFloors);
+		Play.Run(Touches(100, 100, 1300));
+		Until(() => game.isGameOver);
+		int gold = hq.currency.gold, gems = hq.currency.gems;
+		Assert.True(game.theBase.isDead);
 		Assert.False(Shown("ReviveMenu"));
+		// the level's end reached: its listeners count the floors built in the level afresh
+		Assert.Equal(0, hq.GetComponent<AchievementsDataCollection>().amountOfConstructedFloors);
+		string shown = Until(() => game.endSequence.state == EndSequence.State.LOSE_SEQUENCE_FULLY_DISPLAYED);
+		// the money held when the level was lost
+		Assert.Contains(UI + "EndSequence/TopBar/Coins: " + gold, shown);
+		Assert.Contains(UI + "EndSequence/TopBar/Gems: " + gems, shown);
+		Assert.True(gold > 0);
+	}
 
-		game = Island("Island_4", 3);
-		game.theBase.Receive(Message.DAMAGE, null, new Damage { physicalDmg = 1 });
-		Play.Run("frames 10");
+	[Fact]
+	public void AnIslandThatForbidsDamageToTheBaseIsLostAtTheFirstHit()
+	{
+		ToMap();
+		Game game = Fight("Island_2");
+		Until(() => Shown("EndSequence/Win/PlayButton"));
+		Play.Run("tap " + UI + "EndSequence/Win/PlayButton", "frames 60", "tap " + UI + "UnlockPopup/CoolButton", "frames 300");
+		string powers = UI + "BattleScreen/PowersPanel/ScrollViewPowers/";
+		Play.Run("tap " + Map + "Island_4", "frames 60", "tap " + Popup + "FightButton", "frames 5",
+			"tap " + powers + "ItemWidget/ItemButton", "tap " + powers + "ItemWidget3/ItemButton", "tap " + powers + "ItemWidget4/ItemButton", "tap " + UI + "BattleScreen/BattleButton", "frames 100");
+		game = Game.manager;
+		Assert.Equal(Game.Mode.NO_DAMAGE_TO_BASE, HQ.center.currentIsland.myDefinition.gameMode);
+		Play.Run(Touches(100, 100, 1300));
+		Until(() => game.isGameOver);
 		Assert.Equal(EndSequence.State.LOSE_SEQUENCE_STARTING_DELAY, game.endSequence.state);
+		Assert.False(game.theBase.isDead);
 	}
 
 	[Fact]
@@ -232,7 +283,7 @@ public class BattleTests
 	{
 		Game game = Tutorial();
 		Until(() => WaveManager.manager.totalSpawned == WaveManager.manager.totalEnemies);
-		// what a floor's turret would do to them as they come
+		// what a floor's turret would do to them as they come: the hero cannot reach them underground before the last wave's end
 		foreach (Character enemy in game.enemies.ToArray())
 			enemy.Receive(Message.DAMAGE, null, new Damage { physicalDmg = 100 });
 		Assert.False(game.isGameOver);
