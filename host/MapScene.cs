@@ -244,6 +244,8 @@ public static class MapScene
 		Build.Add<UILabel>(B + "/FloorsPanel/ModTitleLabel");
 		Build.Add<UILabel>(B + "/FloorsPanel/ModTextLabel");
 		battle.confirmPanel = ShopScene.Panel(B + "/ConfirmPanel", typeof(BattleScreenConfirmPanel), "BuyItemNameLabel", "ForAmountLabel");
+		// the special items on sale, a tap on one opens the confirm panel
+		ItemList(B + "/ItemsPanel/ScrollViewItems").GetComponent<BattleScreenItemListGUI>().specialItems = true;
 		ui.battleLoadingScreen = Build.Obj(C + "/BattleLoadingScreen", typeof(BattleLoadPanelGUI));
 
 		// the guide book, on the item shop's guide book page: a matrix of cells and a tab for each of enemies, floors and powers, and the page of the chosen one
@@ -269,15 +271,20 @@ public static class MapScene
 		return Build.Obj(path);
 	}
 
+	// A list of items on the battle screen: its scroll view with the item template.
+	static GameObject ItemList(string list)
+	{
+		Build.Obj(list + "/ItemWidget", typeof(UIWidget), typeof(BattleScreenItemGUI));
+		Build.Obj(list + "/ItemWidget/ItemButton", typeof(UISprite), typeof(UIButton), typeof(BoxCollider));
+		Build.Obj(list + "/ItemWidget/ItemButton/HighlightFrame", typeof(UISprite));
+		return Build.Obj(list, typeof(UIPanel), typeof(UIScrollView), typeof(BattleScreenItemListGUI));
+	}
+
 	// A list of floors or powers on the battle screen: its scroll view with the item template, the slots of the chosen ones, the counter, frame and indicator circles.
 	static GameObject ItemPanel(string kind, out UILabel counter, out UISprite frame, out GameObject circles)
 	{
 		string panel = B + "/" + kind + "Panel", list = panel + "/ScrollView" + kind, slots = panel + "/Selected" + kind;
-		Build.Obj(list, typeof(UIPanel), typeof(UIScrollView), typeof(BattleScreenItemListGUI));
-		Build.Obj(list + "/ItemWidget", typeof(UIWidget), typeof(BattleScreenItemGUI));
-		Build.Obj(list + "/ItemWidget/ItemButton", typeof(UISprite), typeof(UIButton), typeof(BoxCollider));
-		Build.Obj(list + "/ItemWidget/ItemButton/HighlightFrame", typeof(UISprite));
-		Build.Add<BattleScreenSelectedItemsList>(slots).sourceItemList = Build.Obj(list);
+		Build.Add<BattleScreenSelectedItemsList>(slots).sourceItemList = ItemList(list);
 		Build.Obj(slots, typeof(UIScrollView));
 		Build.Obj(slots + "/ItemSprite0", typeof(UISprite));
 		Clickable(slots + "/ItemSprite0/ItemIcon");

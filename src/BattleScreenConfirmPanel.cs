@@ -85,16 +85,11 @@ public class BattleScreenConfirmPanel : MonoBehaviour
 				currencyGemOrGold = "gold";
 				HQ.center.currency.gold -= goldAmount;
 			}
-			else if(gemsAmount>0 && currentGems >= gemsAmount)
+			else if(currentGems >= gemsAmount)
 			{
 				nCurrencyLeftForTransaction = gemsAmount;
 				currencyGemOrGold = "gems";
 				HQ.center.currency.gems -= gemsAmount;
-			}
-			else
-			{
-				closePanel();
-				return;
 			}
 		}
 

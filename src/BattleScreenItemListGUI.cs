@@ -6,6 +6,8 @@ public class BattleScreenItemListGUI : MonoBehaviour
 {
 	public bool wrapItems;
 	public float spacingFactor = 0.1f;
+	// the special items on sale: a tap opens the confirm panel to buy one
+	public bool specialItems;
 
 	[HideInInspector]
 	public BattleScreenItemListData itemsData;
@@ -41,7 +43,8 @@ public class BattleScreenItemListGUI : MonoBehaviour
 
 	void Update()
 	{
-		if (battleScreenGUI.itemListsFilled && !listRefilled)
+		// the special items are listed again, with the money left, when the confirm panel has closed
+		if (battleScreenGUI.itemListsFilled && !listRefilled && !(specialItems && battleScreenGUI.confirmPanel.activeSelf))
 		{
 			fillList();
 			listRefilled = true;
@@ -55,6 +58,8 @@ public class BattleScreenItemListGUI : MonoBehaviour
 			if (item != templateItem) Destroy(item);
 		}
 		items.Clear();
+		if (specialItems)
+			fillSpecialItemDefs();
 
 		List<BattleScreenItemDefinition> defs = itemsData.itemDefs;
 		templateItem.SetActive(defs.Count > 0);
@@ -79,6 +84,17 @@ public class BattleScreenItemListGUI : MonoBehaviour
 			items.Add(item);
 		}
 		refreshSelection();
+	}
+
+	void fillSpecialItemDefs()
+	{
+		itemsData = new BattleScreenItemListData();
+		foreach (SpecialItemState state in HQ.center.mapState.specialItemStates.Values)
+		{
+			Boost boost = state.boostDef;
+			bool affordable = HQ.center.currency.gold >= boost.costGold && HQ.center.currency.gems >= boost.costGems;
+			itemsData.itemDefs.Add(new BattleScreenItemDefinition { itemName = state.name, iconName = boost.iconName, costGold = boost.costGold, costGems = boost.costGems, amount = state.amount, available = state.amount > 0 || affordable });
+		}
 	}
 
 	public void FillItemData(GameObject item, BattleScreenItemDefinition itemDefinition)
@@ -109,6 +125,12 @@ public class BattleScreenItemListGUI : MonoBehaviour
 	void onClickItemHandler(GameObject buttonClicked)
 	{
 		AudioController.Play("button");
+		if (specialItems)
+		{
+			battleScreenGUI.confirmPanel.GetComponent<BattleScreenConfirmPanel>().openPanel(buttonClicked.transform.parent.GetComponent<BattleScreenItemGUI>().itemDefinition);
+			listRefilled = false;
+			return;
+		}
 
 		if ((itemsData.listKind == BattleScreenItemListData.ListKind.FLOORS && battleScreenGUI.floorsTutorialNotReachedYet())
 		    || (itemsData.listKind == BattleScreenItemListData.ListKind.POWERS && battleScreenGUI.powersTutorialNotReachedYet())

@@ -5,13 +5,13 @@ using Xunit;
 
 public class BattlePrepTests
 {
-	const string B = MapTests.C + "BattleScreen/", F = B + "FloorsPanel/", W = B + "PowersPanel/";
+	const string B = MapTests.C + "BattleScreen/", F = B + "FloorsPanel/", W = B + "PowersPanel/", I = B + "ItemsPanel/ScrollViewItems/";
 
-	// Island_2 won: Island_4's popup, then Fight, shows the battle-preparation screen (three floors, five powers).
+	// Island_2 won, the daily reward collected: Island_4's popup, then Fight, shows the battle-preparation screen (three floors, five powers).
 	static BattleScreenGUI ToBattleScreen()
 	{
 		MapTests.ToMap(() => MapTests.Won("Island_2", 2));
-		Play.Run("tap " + MapTests.M + "Island_4", "frames 60", "tap " + MapTests.P + "FightButton", "frames 5");
+		Play.Run("tap " + MapTests.C + "DailyRewardsConfirmPanel/CollectButton", "frames 30", "tap " + MapTests.M + "Island_4", "frames 60", "tap " + MapTests.P + "FightButton", "frames 5");
 		return HQ.center.uiManager.battleScreenGUI;
 	}
 
@@ -69,23 +69,21 @@ public class BattlePrepTests
 		Assert.Equal("SACK_TRAP,Castle SLIDE,SHOCKWAVE,TELEPORT", Kinds());
 	}
 
+	// The special items on the screen: the gold potion (100 coins) bought through the confirm panel; the gem potion (3 gems) too dear to tap.
 	[Fact]
-	public void ASpecialItemBoughtOnTheConfirmPanelCostsItsPriceAndTooLittleMoneyIsRefused()
+	public void ASpecialItemTappedIsBoughtOnTheConfirmPanelAndOneTooDearCannotBeTapped()
 	{
-		BattleScreenConfirmPanel panel = ToBattleScreen().confirmPanel.GetComponent<BattleScreenConfirmPanel>();
-		Play.Run("tap " + MapTests.C + "DailyRewardsConfirmPanel/CollectButton", "frames 30");
+		ToBattleScreen();
 		int gold = HQ.center.currency.gold, gems = HQ.center.currency.gems;
-		foreach (string name in new[] { "Gold Potion", "Gem Potion" })
-		{
-			Boost boost = HQ.center.mapState.specialItemStates[name].boostDef;
-			panel.openPanel(new BattleScreenItemDefinition { itemName = name, iconName = boost.iconName, costGold = boost.costGold, costGems = boost.costGems });
-			Assert.Contains(B + "ConfirmPanel/BuyItemNameLabel: Buy " + name, Play.Run("frames 1"));
-			Play.Run("tap " + B + "ConfirmPanel/ConfirmButton");
-			Assert.Null(Program.Find(B + "ConfirmPanel"));
-		}
+		Assert.True(gold >= 100 && gems < 3);
+		Assert.Contains(B + "ConfirmPanel/BuyItemNameLabel: Buy Gold Potion", Play.Run("tap " + I + "ItemWidget/ItemButton", "frames 1"));
+		Assert.Contains(B + "ConfirmPanel/ForAmountLabel:  for 100?", Play.Run());
+		Play.Run("tap " + B + "ConfirmPanel/ConfirmButton", "frames 1");
+		Assert.Null(Program.Find(B + "ConfirmPanel"));
 		Assert.Equal(gold - 100, HQ.center.currency.gold);
 		Assert.Equal(1, HQ.center.mapState.specialItemStates["Gold Potion"].amount);
-		Assert.True(gems < 3);
+		Play.Run("tap " + I + "ItemWidget1/ItemButton", "frames 1");
+		Assert.Null(Program.Find(B + "ConfirmPanel"));
 		Assert.Equal(gems, HQ.center.currency.gems);
 		Assert.Equal(0, HQ.center.mapState.specialItemStates["Gem Potion"].amount);
 	}
@@ -122,8 +120,9 @@ public class BattlePrepTests
 		Pick(1, 3, 5);
 		Play.Run("tap " + B + "BackButton", "tap " + MapTests.P + "FightButton", "frames 5");
 		Assert.Equal("power_shockwave power_teleport power_avoidance", Slots(W + "SelectedPowers/"));
-		HQ.center.prepareForAttack(MapTests.Island("Island_18").myState, 20);
-		HQ.center.prepareItemDefListsAndCountEnabledItems();
-		Assert.Equal(0, HQ.center.powersData.itemDefs.Count(d => d.selected));
+		// the island won before, played again
+		Play.Run("tap " + B + "BackButton", "tap " + MapTests.P + "CloseButton", "frames 60", "tap " + MapTests.M + "Island_2", "frames 60", "tap " + MapTests.P + "FightButton", "frames 5");
+		Assert.Contains(W + "Counter: 0/3", Play.Run());
+		Assert.Equal("", Slots(W + "SelectedPowers/"));
 	}
 }
