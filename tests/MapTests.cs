@@ -220,11 +220,17 @@ public class MapTests
 		Play.Run("frames 300");
 	}
 
-	[Fact]
-	public void BaronBloodKilledOnHisIslandStaysDeadAfterARestartThenComesBackUndeadAttacksAndTakesAnIsland()
+	// A saved game with Island_2 and Island_4 won and gems for revives, on the map with the shop and the daily reward closed.
+	internal static void ToBaronBlood()
 	{
 		ToMap(() => { Won("Island_2", 2); Won("Island_4", 5); HQ.center.tutorialState.shopUpgradeTutorialDone = true; HQ.center.currency.gems = 500; });
 		Play.Run("frames 400", "key Escape", "frames 60", "tap " + C + "DailyRewardsConfirmPanel/CollectButton", "frames 60");
+	}
+
+	[Fact]
+	public void BaronBloodKilledOnHisIslandStaysDeadAfterARestartThenComesBackUndeadAttacksAndTakesAnIsland()
+	{
+		ToBaronBlood();
 		Fight("Island_6");
 		Battle();
 		StrategyWorldState world = HQ.strategy.worldState;
