@@ -1668,12 +1668,11 @@ public class ItemShopGUI : MonoBehaviour {
 
         if (itemShopButtonGUI.notEnoughCurrency && !itemState.upgrading) {
 			tabToReturn = this.tabAlertKind;
-			bool shortOfGems = itemState.GetCostGold(itemState.currentLevel + 1) <= 0;
-			lastSheetLoaded = shortOfGems ? Sheets.realGemsItemSheet.realMoneyItemDefinitions : Sheets.realCoinsItemSheet.realMoneyItemDefinitions;
-			lastTabClict = shortOfGems ? 1 : 0;
+			lastSheetLoaded = Sheets.realCoinsItemSheet.realMoneyItemDefinitions;
+			lastTabClict = 0;
 			SendGAEvents.instanc.OpenRMStore ("insufficient_funds");
 			HQ.center.uiManager.itemShopGUI.SetRealMoneyStore (
-				lastSheetLoaded,
+				Sheets.realCoinsItemSheet.realMoneyItemDefinitions,
 				RealMoneyShop.RMCalledFromLocation.SHOP,true,true,"coins", true);
 			HQ.center.uiManager.itemShopGUI.switchTabTo (Alert.Kind.RM_STORE);
             return;
@@ -1752,9 +1751,7 @@ public class ItemShopGUI : MonoBehaviour {
             HQ.center.currency.gems -= resource;
         }
         if (currencyType != string.Empty) { //if something paid, then upgrade..
-            if (itemState.upgrading) itemState.FinishUpgrade();
-            else if (itemState.getNextLevelDefinition().upgradeTime > 0) { itemState.StartUpgrade(); itemGUI.upgradeBarGUI.StartUpgradeGUIUpdate(); }
-            else itemState.LevelUp();
+            itemState.LevelUp();
             AudioController.Play("Upgrade_Shop_Item");
             itemGUI.blink();
             switch (itemState.alertKind) {

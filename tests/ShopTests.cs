@@ -40,11 +40,7 @@ public class ShopTests
 
 	static bool On(string path) { return Program.Find(path) != null; }
 	static ShopItemState Stat(string hero, int kind) { return HQ.center.mapState.heroStatsStates[hero].statStates[kind]; }
-	static ShopItemState Fireball { get { return HQ.center.mapState.floorItemStates[(int)Floor.Kind.ROLLING_FIREBALL]; } }
 	static string[] Equipped { get { return HQ.center.playerState.equippedItems.Select(e => e.itemType + " " + e.name).ToArray(); } }
-
-	// The time an upgrade takes passes (the upgrades run on the clock).
-	static void Wait(ShopItemState item, int seconds) { item.upgradeStartTime = item.upgradeStartTime.AddSeconds(-seconds); }
 
 	static string Trade(string item)
 	{
@@ -88,60 +84,6 @@ public class ShopTests
 		Assert.Equal(3, Stat("Hero1", 0).currentLevel);
 		Assert.DoesNotContain(Card + "2/PriceLabel", after);
 		Assert.False(On(Card + "2/BuyButton"));
-	}
-
-	[Fact]
-	public void TooFewGemsOpensTheStoreOnItsGemsTab()
-	{
-		ToShop(() => HQ.center.currency.gems = 2);
-		Buy(2);
-		string store = Play.Run("tap " + Card + "2/BuyButton", "frames 10");
-		Assert.Contains(S + "TabLabel: SHOP", store);
-		Assert.Contains("RMItemButton2/NameLabel: Chest of Gems", store);
-		Assert.Equal(2, HQ.center.currency.gems);
-		Assert.Equal(2, Stat("Hero1", 0).currentLevel);
-	}
-
-	[Fact]
-	public void TimedUpgradeCountsDownAndARushFinishesItOnce()
-	{
-		ToShop();
-		Play.Run("tap " + S + "TabsPanel/FloorsButton", "frames 3");
-		Assert.Matches(@"TimerLabel: 00:0(1:00|0:59)", Buy(2));
-		Assert.Equal(850, HQ.center.currency.gold);
-		Assert.True(Fireball.upgrading);
-		Assert.Equal(1, Fireball.currentLevel);
-		Wait(Fireball, 30);
-		string half = Play.Run("frames 2");
-		Assert.Matches(@"TimerLabel: 00:00:(29|30)", half);
-		Assert.Contains("UpgradeBar/RushPriceLabel: 2", half);
-		Play.Run("tap " + Card + "2/BuyButton", "frames 3");
-		Wait(Fireball, 100);
-		Play.Run("frames 5");
-		Assert.Equal(848, HQ.center.currency.gold);
-		Assert.Equal(2, Fireball.currentLevel);
-		Assert.False(Fireball.upgrading);
-		Assert.Empty(HQ.center.upgradingItems);
-	}
-
-	[Fact]
-	public void AFinishedUpgradeRaisesADoneAlertOnItsTabAndCardThatClearsOnceSeen()
-	{
-		ToShop();
-		Play.Run("tap " + S + "TabsPanel/FloorsButton", "frames 3");
-		Buy(2);
-		Play.Run("tap " + S + "TabsPanel/PowersButton", "frames 3");
-		Wait(Fireball, 61);
-		Play.Run("frames 3");
-		Assert.Equal(2, Fireball.currentLevel);
-		Assert.Contains(HQ.center.alerts, a => a.kind == Alert.Kind.FLOOR && a.name == "Fireball Cannon" && a.phase == Alert.Phase.DONE);
-		Assert.True(On(S + "TabsPanel/FloorsButton/AlertSprite"));
-		Play.Run("tap " + S + "TabsPanel/FloorsButton", "frames 3");
-		Assert.False(On(S + "TabsPanel/FloorsButton/AlertSprite"));
-		Assert.True(On(Card + "2/AlertSprite"));
-		Play.Run("tap " + S + "TabsPanel/PowersButton", "frames 3");
-		Assert.DoesNotContain(HQ.center.alerts, a => a.kind == Alert.Kind.FLOOR);
-		Assert.False(On(S + "TabsPanel/FloorsButton/AlertSprite"));
 	}
 
 	[Fact]
@@ -225,19 +167,6 @@ public class ShopTests
 		Assert.Contains("RMItemButton2/NameLabel: Bag of Coins", store);
 		Assert.Equal(50, HQ.center.currency.gold);
 		Assert.Equal(1, Stat("Hero1", 0).currentLevel);
-	}
-
-	[Fact]
-	public void ARushCostsCoinsAndCannotBeAffordedWithoutThem()
-	{
-		ToShop();
-		Play.Run("tap " + S + "TabsPanel/FloorsButton", "frames 3");
-		Buy(2);
-		HQ.center.currency.gold = 0;
-		string store = Play.Run("frames 2", "tap " + Card + "2/BuyButton", "frames 10");
-		Assert.Contains("RMItemButton2/NameLabel: Bag of Coins", store);
-		Assert.True(Fireball.upgrading);
-		Assert.Equal(1, Fireball.currentLevel);
 	}
 
 	[Fact]
