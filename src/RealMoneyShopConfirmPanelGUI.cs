@@ -246,7 +246,7 @@ public class RealMoneyShopConfirmPanelGUI : MonoBehaviour {
 				
 		RealMoneyShop.restoreItem = false;
 		
-		if (RealMoneyShop.closeOnSUCCESS) {closePanel();}
+		if (RealMoneyShop.closeOnSUCCESS && discription == "SUCCESS") {closePanel();}
 		}
 		
 	}

@@ -159,7 +159,7 @@ public class ShopTests
 	// Rules the jobs rest on.
 
 	[Fact]
-	public void TooFewCoinsOpensTheStoreOnItsCoinsTabAndTakesNothing()
+	public void TooFewCoinsOpensTheStoreOnItsCoinsTabWhereAFailedPurchaseSaysSoAndABoughtPackLeadsBack()
 	{
 		string heroes = ToShop(() => HQ.center.currency.gold = 50);
 		Assert.Contains(Card + "2/PriceLabel: 100", heroes);
@@ -167,6 +167,12 @@ public class ShopTests
 		Assert.Contains("RMItemButton2/NameLabel: Bag of Coins", store);
 		Assert.Equal(50, HQ.center.currency.gold);
 		Assert.Equal(1, Stat("Hero1", 0).currentLevel);
+		string failed = Play.Run("tap " + RM + "GroupToMove/RealMoneyShopScrollView/RMItemButton2/BuyButton", "frames 3");
+		Assert.Contains(RM + "RMConfirmPanel/ForAmountLabel: Failed", failed);
+		Play.Run("tap " + RM + "RMConfirmPanel/OKButton", "frames 2");
+		TabTale.GameApplication.Instance.BillingService.SetPurchasedForTest("com.norsano.hightower.coinspack");
+		Assert.Contains(S + "TabLabel: HEROES", Play.Run("frames 10"));
+		Assert.Equal(1050, HQ.center.currency.gold);
 	}
 
 	[Fact]
