@@ -275,6 +275,7 @@ public class MainMenu : GameView {
         {
             SetMainText("Tap to play");
         }
+        HQ.center.socialSyncCompletedSignal.RemoveListener(OnSocialSync);
         inputBlocked = false;
         updater -= TimeOut;
     }

@@ -38,21 +38,15 @@ public class TitleTests
 		Assert.Equal(1, Time.timeScale);
 	}
 
+	// The login fails; a second Facebook login has no sync to wait for: the focus given back after its dialog frees the title 3 s later.
 	[Fact]
 	public void FacebookAndGooglePlayButtonsSayConnectingThenTapToPlay()
 	{
-		Play.Start();
-		Play.Run("frames 1");
-		string seen = null;
-		HQ.center.socialSyncCompletedSignal.AddListener(() => seen = "fb " + Title());
-		HQ.center.authenticateSignal.AddListener((ok, text) => seen = "gp " + Title());
-		Play.Run("frames 300");
-		foreach (string button in new[] { "touch 150 227", "touch 150 227", "touch 490 227" })
-		{
-			seen = null;
-			Assert.Contains("Camera/tapToPlay: Tap to play", Play.Run(button, "frames 1"));
-			Assert.Equal((button == "touch 490 227" ? "gp" : "fb") + " Connecting...", seen);
-		}
+		Play.ToTitle();
+		Assert.Contains("Camera/tapToPlay: Tap to play", Play.Run("touch 150 227", "frames 1"));
+		Assert.Contains("Camera/tapToPlay: Connecting...", Play.Run("touch 150 227", "frames 1", "touch 320 700", "frames 80"));
+		Assert.Contains("Camera/tapToPlay: Tap to play", Play.Run("frames 10"));
+		Assert.Contains("Camera/tapToPlay: Tap to play", Play.Run("touch 490 227", "frames 1"));
 		Assert.Null(Program.Find("Camera/gpButton"));
 		Assert.NotNull(Program.Find("Camera/fbButton"));
 		Play.Run("touch 320 700", "frames 30");

@@ -1,4 +1,4 @@
-// Stand-in for TabTale's framework: the social network (Facebook) and social service (Google Play) sign-ins, never logged in: Login and Authenticate fail at once and say so through their signals.
+// Stand-in for TabTale's framework: the social network (Facebook) and social service (Google Play) sign-ins, never logged in: Login and Authenticate fail at once and say so through their signals; Login's dialog takes the focus away and gives it back.
 using strange.extensions.signal.impl;
 using UnityEngine;
 
@@ -35,10 +35,13 @@ namespace TabTale
 			get { return false; }
 		}
 
+		// The login dialog takes the focus away and gives it back.
 		public void Login()
 		{
+			Engine.Focus(false);
 			Debug.Log("SocialNetwork: no network here, login failed");
 			socialSyncCompletedSignal.Dispatch();
+			Engine.Focus(true);
 		}
 	}
 

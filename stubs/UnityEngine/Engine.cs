@@ -1,4 +1,4 @@
-// Stand-in for the Unity engine: the host's side of it (scene and prefab tables, the frame loop, input, reset) and its inner workings.
+// Stand-in for the Unity engine: the host's side of it (scene and prefab tables, the frame loop, input, focus, reset) and its inner workings.
 using System;
 using System.Collections;
 using System.Collections.Generic;
@@ -250,15 +250,18 @@ namespace UnityEngine
 				Components(child.gameObject, list);
 		}
 
-		static void Each(string message)
+		static void Each(string message, params object[] args)
 		{
 			foreach (Component c in live.ToArray())
 			{
 				MonoBehaviour mb = c as MonoBehaviour;
 				if (mb != null && mb.live && mb.started && !mb.destroyed)
-					Call(mb, message);
+					Call(mb, message, args);
 			}
 		}
+
+		// The application loses or gets back the focus (a dialog of the phone's over it).
+		internal static void Focus(bool focus) { Each("OnApplicationFocus", focus); }
 
 		static MethodInfo Method(Type type, string name, int args)
 		{
