@@ -10,8 +10,7 @@ public static class Program
 	public static void Main(string[] args)
 	{
 		Start("save");
-		string line;
-		while ((line = Console.ReadLine()) != null && Run(line, Console.Out))
+		while (Run(Console.ReadLine() ?? "quit", Console.Out))
 		{
 		}
 	}
@@ -67,6 +66,7 @@ public static class Program
 			Show(output);
 			break;
 		case "quit":
+			Engine.Quit();
 			return false;
 		case "":
 			break;

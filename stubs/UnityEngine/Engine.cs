@@ -1,4 +1,4 @@
-// Stand-in for the Unity engine: the host's side of it (scene and prefab tables, the frame loop, input, focus, reset) and its inner workings.
+// Stand-in for the Unity engine: the host's side of it (scene and prefab tables, the frame loop, input, focus, quit, reset) and its inner workings.
 using System;
 using System.Collections;
 using System.Collections.Generic;
@@ -262,6 +262,15 @@ namespace UnityEngine
 
 		// The application loses or gets back the focus (a dialog of the phone's over it).
 		internal static void Focus(bool focus) { Each("OnApplicationFocus", focus); }
+
+		// The application quits: every object is destroyed, the newest first; OnDisable and OnDestroy run.
+		public static void Quit()
+		{
+			GameObject[] all = roots.ToArray();
+			Array.Reverse(all);
+			foreach (GameObject root in all)
+				DestroyNow(root);
+		}
 
 		static MethodInfo Method(Type type, string name, int args)
 		{
