@@ -145,13 +145,20 @@ public class ShopTests
 		Play.Run("tap " + L + "ArmorList/ItemPanel2/ItemButton", "frames 2");
 		Trade("ItemWidget");
 		Play.Run("tap " + L + "ItemList/ItemWidget/ItemButton", "frames 2");
-		// what the battle does as it starts (Game.Start)
-		HQ.center.activateEquippedItemsForBattle();
+		// the shop closed, the next island's level through its popup and the battle screen (three powers chosen)
+		const string W = MapTests.C + "BattleScreen/PowersPanel/ScrollViewPowers/";
+		Play.Run("tap " + S + "TabsPanel/StatsButton", "frames 100", "tap " + MapTests.M + "Island_18", "frames 60", "tap " + MapTests.P + "FightButton", "frames 5",
+			"tap " + W + "ItemWidget/ItemButton", "tap " + W + "ItemWidget1/ItemButton", "tap " + W + "ItemWidget3/ItemButton", "tap " + MapTests.C + "BattleScreen/BattleButton", "frames 100");
+		Assert.Equal("level", Application.loadedLevelName);
 		Assert.Equal(Armory.Kind.ARMOR_2, HQ.center.equippedArmorKind);
 		Assert.Equal(Armory.Kind.SWORD_1, HQ.center.equippedWeaponKind);
-		Assert.Equal("Gold Potion", Assert.Single(HQ.boosts[Boost.Kind.GOLD_DROP]).name);
-		Assert.Equal(15, HQ.center.AddGold(10, Game.ResourceOrigin.DROP));
-		HQ.center.spendEquippedItems();
+		// the first coins the hero picks up: a drop of 10 and half as much again
+		int gold = HQ.center.currency.gold;
+		for (int i = 0; i < 400 && HQ.center.currency.gold == gold; i++)
+			Play.Run("frames 10");
+		Assert.Equal(gold + 15, HQ.center.currency.gold);
+		for (int i = 0; i < 400 && !Game.manager.isGameOver; i++)
+			Play.Run("frames 10");
 		Assert.Equal(0, HQ.center.mapState.specialItemStates["Gold Potion"].amount);
 		Assert.Equal(new[] { "ARMOR Chain Mail", "SWORD Iron Sword" }, Equipped);
 	}

@@ -28,8 +28,10 @@ public class TitleTests
 	public void ASavedGameGoesToTheMap()
 	{
 		string save = Play.ToTitle();
+		// the tutorial level plays itself out to its victory, which saves the game
 		Play.Run("touch 320 700", "frames 30");
-		EventManager.manager.allWavesKilled();
+		for (int i = 0; i < 400 && !Game.manager.isGameOver; i++)
+			Play.Run("frames 10");
 		Play.ToTitle(save);
 		Assert.Contains("Camera/tapToPlay: Tap to play", Play.Run());
 		Play.Run("touch 320 700", "frames 30");
