@@ -12,10 +12,12 @@ public class TitleTests
 	{
 		Play.Start();
 		Assert.Contains(Tables.tips, tip => Play.Run("frames 2").Contains("Camera/loadingTip: " + tip));
-		Assert.Contains("Camera/tapToPlay: Tap to play", Play.Run("frames 300"));
+		// the back key on the title is not the level's
+		Assert.Contains("Camera/tapToPlay: Tap to play", Play.Run("frames 300", "key Escape"));
 		Play.Run("touch 320 700", "frames 30");
 		HQ hq = HQ.center;
 		Assert.Equal("level", Application.loadedLevelName);
+		Assert.False(Game.manager.isPaused);
 		Assert.Equal(1, Time.timeScale);
 		Assert.Equal("SACK_TRAP:1", string.Join(",", hq.playerState.battleFloors.Select(f => f.kind + ":" + f.level)));
 		Assert.Equal("SLIDE:1", string.Join(",", hq.playerState.battlePowers.Select(p => p.kind + ":" + p.level)));
