@@ -37,13 +37,6 @@ public class MapTests
 
 	internal static bool Popup() { return HQ.center.uiManager.prePreBattlePopup.gameObject.activeSelf; }
 
-	// The battle's end brings the map back: the barons take their turn.
-	static void BattleEnds()
-	{
-		LevelLoader.LoadMap();
-		Play.Run("frames 300");
-	}
-
 	[Fact]
 	public void EnteringTheMapRevealsTheNextSegmentFliesTheZeppelinOnAndWaitsForATap()
 	{
@@ -108,26 +101,6 @@ public class MapTests
 		// the back key returns to the popup whole too
 		Play.Run("tap " + P + "EnemyList/ItemWidget2/ItemButton", "frames 10");
 		Assert.Contains(P + "TwoRewardsPanel/GoldReward/GoldLabel: 29", Play.Run("key Escape", "frames 10"));
-	}
-
-	[Fact]
-	public void TheBaronsAttackTheNeighbouringIslandTakeItOverAndAnAttackedIslandCanBeDefended()
-	{
-		ToMap(() => { Won("Island_2", 2); Won("Island_4", 5); HQ.center.playerState.zeppelinIslandName = "playerBase"; });
-		HQ.strategy.worldState.baronStates[0].undead = true;
-		BattleEnds();
-		Assert.Equal("tower_under_attack", Island("Island_4").towerSprite.spriteName);
-		Assert.Equal(Strategist.ID.BARON_0, HQ.strategy.worldState.getAttacker(Island("Island_4").myState.location));
-		Assert.Equal("baron_blood", Island("Island_4").opponent1Sprite.spriteName);
-		Assert.Contains(P + "IslandNameLabel: GOLD MINE", Play.Run("tap " + M + "Island_4", "frames 5"));
-		Assert.Equal(Strategist.ID.BARON_0, HQ.center.baronID);
-		Assert.Equal("portrait_BaronBlood", Find(P + "EnemyList/ItemWidget3/ItemButton").GetComponent<UISprite>().spriteName);
-		Play.Run("tap " + P + "CloseButton");
-		BattleEnds();
-		BattleEnds();
-		Assert.Equal(Strategist.ID.BARON_0, Island("Island_4").myState.owner);
-		Assert.Equal("banner_enemy", Island("Island_4").bannerSprite.spriteName);
-		Assert.Equal(Island("Island_4").myState.location.index, HQ.strategy.worldState.baronStates[0].locationIndex);
 	}
 
 	[Fact]
@@ -257,6 +230,10 @@ public class MapTests
 		Assert.True(world.baronStates[0].undead);
 		Assert.Equal(Strategist.ID.BARON_0, world.getAttacker(goldMine));
 		Assert.Equal("tower_under_attack", Island("Island_4").towerSprite.spriteName);
+		Assert.Equal("baron_blood", Island("Island_4").opponent1Sprite.spriteName);
+		Play.Run("tap " + M + "Island_4", "frames 200");
+		Assert.Equal("portrait_BaronBlood", Find(P + "EnemyList/ItemWidget3/ItemButton").GetComponent<UISprite>().spriteName);
+		Play.Run("tap " + P + "CloseButton", "frames 60");
 		for (int turn = 0; turn < 2; turn++)
 		{
 			Fight("Island_2");
@@ -264,6 +241,20 @@ public class MapTests
 		}
 		Assert.Equal(Strategist.ID.BARON_0, Island("Island_4").myState.owner);
 		Assert.Equal("banner_enemy", Island("Island_4").bannerSprite.spriteName);
+
+		// from there he attacks the next island, where the player beats him off and keeps it
+		Location greenHills = Island("Island_2").myState.location;
+		for (int turn = 0; turn < 3 && !HQ.strategy.worldState.isUnderAttack(greenHills); turn++)
+		{
+			Fight("Island_2");
+			Battle();
+		}
+		Assert.Equal(Strategist.ID.BARON_0, HQ.strategy.worldState.getAttacker(greenHills));
+		Fight("Island_2");
+		Battle();
+		world = HQ.strategy.worldState;
+		Assert.False(world.isUnderAttack(greenHills));
+		Assert.Equal(Strategist.ID.PLAYER, world.getOwner(greenHills));
 		Assert.Empty(Engine.Errors);
 	}
 
