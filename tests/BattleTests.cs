@@ -8,7 +8,7 @@ using Xunit;
 // The level: the tower, the waves, the hero on touches, the win, the loss and the tutorial, as a player plays them.
 public class BattleTests
 {
-	const string UI = "UI Root (2D)/Camera/", Map = UI + "MapPanel/map/", Popup = UI + "PrePreBattlePopup/";
+	const string UI = "UI Root (2D)/Camera/";
 
 	// A new game's tutorial level, just started by the title's touch.
 	static Game Tutorial()
@@ -32,7 +32,7 @@ public class BattleTests
 	// The island's popup on the map and its Fight button: the level starts (at once with three floors and three powers at most).
 	static Game Fight(string island)
 	{
-		Play.Run("tap " + Map + island, "frames 60", "tap " + Popup + "FightButton", "frames 100");
+		Play.Run("tap " + MapTests.M + island, "frames 60", "tap " + MapTests.P + "FightButton", "frames 100");
 		Assert.Equal("level", Application.loadedLevelName);
 		return Game.manager;
 	}
@@ -267,9 +267,7 @@ public class BattleTests
 		Game game = Fight("Island_2");
 		Until(() => Shown("EndSequence/Win/PlayButton"));
 		Play.Run("tap " + UI + "EndSequence/Win/PlayButton", "frames 60", "tap " + UI + "UnlockPopup/CoolButton", "frames 300");
-		string powers = UI + "BattleScreen/PowersPanel/ScrollViewPowers/";
-		Play.Run("tap " + Map + "Island_4", "frames 60", "tap " + Popup + "FightButton", "frames 5",
-			"tap " + powers + "ItemWidget/ItemButton", "tap " + powers + "ItemWidget3/ItemButton", "tap " + powers + "ItemWidget4/ItemButton", "tap " + UI + "BattleScreen/BattleButton", "frames 100");
+		MapTests.Fight("Island_4");
 		game = Game.manager;
 		Assert.Equal(Game.Mode.NO_DAMAGE_TO_BASE, HQ.center.currentIsland.myDefinition.gameMode);
 		Play.Run(Touches(100, 100, 1300));

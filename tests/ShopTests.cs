@@ -146,10 +146,8 @@ public class ShopTests
 		Trade("ItemWidget");
 		Play.Run("tap " + L + "ItemList/ItemWidget/ItemButton", "frames 2");
 		// the shop closed, the next island's level through its popup and the battle screen (three powers chosen)
-		const string W = MapTests.C + "BattleScreen/PowersPanel/ScrollViewPowers/";
-		Play.Run("tap " + S + "TabsPanel/StatsButton", "frames 100", "tap " + MapTests.M + "Island_18", "frames 60", "tap " + MapTests.P + "FightButton", "frames 5",
-			"tap " + W + "ItemWidget/ItemButton", "tap " + W + "ItemWidget1/ItemButton", "tap " + W + "ItemWidget3/ItemButton", "tap " + MapTests.C + "BattleScreen/BattleButton", "frames 100");
-		Assert.Equal("level", Application.loadedLevelName);
+		Play.Run("tap " + S + "TabsPanel/StatsButton", "frames 100");
+		MapTests.Fight("Island_18");
 		Assert.Equal(Armory.Kind.ARMOR_2, HQ.center.equippedArmorKind);
 		Assert.Equal(Armory.Kind.SWORD_1, HQ.center.equippedWeaponKind);
 		// the first coins the hero picks up: a drop of 10 and half as much again

@@ -98,7 +98,7 @@ namespace LitJson
 				JObject entry = JObject.Load(reader);
 				MethodInfo create = Method(type);
 				ParameterInfo field = create.GetParameters()[0];
-				object value = entry[field.Name] == null ? Create(type) : create.Invoke(null, new[] { entry[field.Name].ToObject(field.ParameterType) });
+				object value = create.Invoke(null, new[] { entry[field.Name].ToObject(field.ParameterType) });
 				serializer.Populate(entry.CreateReader(), value);
 				return value;
 			}
