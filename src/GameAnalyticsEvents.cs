@@ -67,7 +67,7 @@ public class GameAnalyticsEvents
 		float eventValue = 0;
 
 		GameAnalyticsSDK.GameAnalytics.NewDesignEvent(
-			"level_hero:" + getWorldID() + ":" + formatedLevelID() + ":" + outcome, 
+			"level_end:" + getWorldID() + ":" + formatedLevelID() + ":" + outcome, 
 			eventValue);
 	}
 
@@ -136,7 +136,7 @@ public class GameAnalyticsEvents
 
 	public void heroStatUpgradeLevel(string heroID, string statID, int level)
 	{
-		GameAnalyticsSDK.GameAnalytics.NewDesignEvent("hero_skill_level:" + heroID + ":" + statID + ":" + (float)level);
+		GameAnalyticsSDK.GameAnalytics.NewDesignEvent("hero_skill_level:" + heroID + ":" + statID, level);
 	}
 
 	public void tutorialShopStep1()

@@ -176,6 +176,7 @@ public class HQ : Atom
 		modelSync.modelSyncCompletedSignal.AddListener(OnModelUpdated);
 		socialSyncCompletedSignal.RemoveListener (OnSocialSyncCompleted);
 		socialSyncCompletedSignal.AddListener (OnSocialSyncCompleted);
+		publishingEventHandler.sessionStartPopupSignal.RemoveListener(OnCB);
 		publishingEventHandler.sessionStartPopupSignal.AddListener(OnCB);
 
 		currentIsland = null;
@@ -684,7 +685,7 @@ public class HQ : Atom
 					{
 						hero.purchased = true;
 						bool brandNew = true;
-                        EventManager.manager.HeroBoughtSuccess("Hero3");
+                        EventManager.manager.HeroBoughtSuccess(heroDef.prefabName);
 						Alert alert = Alert.createAlert(Alert.Kind.HERO_UNLOCKED, Alert.Phase.NEW, 0, heroDef.prefabName, heroDef.prefabName, out brandNew);
 						
 						if (alert != null && brandNew && center.uiManager != null && center.uiManager.itemShopGUI != null)

@@ -54,7 +54,8 @@ public class HeroStatsState
     {
         foreach (KeyValuePair<string, ShopItemState> pair in statStatesSerialised)
         {
-            var heroStatsDef = Sheets.heroStatsSheet.heroStatsDefs[heroId];
+            HeroStatsDef heroStatsDef;
+            Sheets.heroStatsSheet.heroStatsDefs.TryGetValue(heroId, out heroStatsDef);
             if (heroStatsDef != null)
             {
                 var statDef = heroStatsDef.statItemDefs [pair.Value.kindStr];

@@ -41,7 +41,7 @@ public class LoadingCounterInit : MonoBehaviour {
 			}
 			else
 			{
-				loadingCounter += (int)incrementBy;
+				loadingCounter = Mathf.Min(loadingCounter + (int)incrementBy, 99);
 				counterText = loadingCounter + "%";
 				loadingCounterText.text = counterText;
 				loadingCounterShadow.text = counterText;

@@ -38,10 +38,10 @@ public class RateUs : MonoBehaviour, IRateUsService
 	private void CheckLastAppVersionUpdatedByService()
 	{
 		string currentVersion = PsdkSerializedData.Instance.bundleVersion;
-		int currentVersionNumber = Int32.Parse(currentVersion.Replace(".", string.Empty));
+		Version currentVersionNumber = new Version(currentVersion);
 		
-		int rateUsServiceLastVersionNumber;
-		bool isParsed = Int32.TryParse(HQ.center.rateUsModel.LastUpdateVersion.Replace(".", string.Empty), out rateUsServiceLastVersionNumber);
+		Version rateUsServiceLastVersionNumber;
+		bool isParsed = Version.TryParse(HQ.center.rateUsModel.LastUpdateVersion, out rateUsServiceLastVersionNumber);
 		
 		if (!isParsed) {
 			Debug.LogWarning("[RateUsService] Warning - Could not parse last version updated by rate us service");

@@ -121,6 +121,11 @@ public class SettingPanelGUI : MonoBehaviour {
         HQ.center.socialNetwork.Login();
     }
 
+    void OnDestroy()
+    {
+        HQ.center.socialSyncCompletedSignal.RemoveListener(OnFBAuthenticate);
+    }
+
     void OnFBAuthenticate()
     {
         Debug.LogWarning("######## FB auth");
