@@ -63,7 +63,8 @@ public class HeroStatsState
             }
 
             int index = int.Parse(pair.Key);
-            statStates [index] = pair.Value;
+            if (pair.Value.definition != null)
+                statStates [index] = pair.Value;
         }
         statStatesSerialised.Clear();
     }
