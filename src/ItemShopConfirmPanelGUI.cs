@@ -75,7 +75,7 @@ public class ItemShopConfirmPanelGUI : MonoBehaviour
 			toSpend = toPayGold;
 			resource = "gold";
 			HQ.center.currency.gold -= toPayGold;
-		} else if (availableGems >= toPayGems) {
+		} else if (toPayGold <= 0 && availableGems >= toPayGems) {
 			toSpend = toPayGems;
 			resource = "gems";
 			HQ.center.currency.gems -= toPayGems;

@@ -1745,7 +1745,7 @@ public class ItemShopGUI : MonoBehaviour {
 			GameAnalyticsSDK.GameAnalytics.NewResourceEvent(GameAnalyticsSDK.GA_Resource.GAResourceFlowType.GAResourceFlowTypeSink, "COINS", cost,
 				eventType, itemLevelkind);
         }
-        else if (ownedGems >= resource) {
+        else if (cost <= 0 && ownedGems >= resource) {
             paid = resource;
             currencyType = "gems";
             HQ.center.currency.gems -= resource;

@@ -180,6 +180,20 @@ public class ShopTests
 		Assert.Equal(1050, HQ.center.currency.gold);
 	}
 
+	// The card's price shown while the coins were enough, the coins then spent on a special item: the price is not taken from the gems, nor given.
+	[Fact]
+	public void AGoldPriceTheCoinsNoLongerCoverIsNotBoughtForNothing()
+	{
+		ToShop(() => HQ.center.currency.gold = 150);
+		Play.Run("tap " + Card + "2/DescButton", "frames 3");
+		Trade("ItemWidget");
+		Assert.Equal(50, HQ.center.currency.gold);
+		Play.Run("tap " + Card + "2/BuyButton", "frames 3");
+		Assert.Equal(1, Stat("Hero1", 0).currentLevel);
+		Assert.Equal(50, HQ.center.currency.gold);
+		Assert.Equal(20, HQ.center.currency.gems);
+	}
+
 	[Fact]
 	public void SellingTheLastOfAnEquippedItemUnequipsIt()
 	{
