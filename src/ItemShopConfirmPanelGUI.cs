@@ -30,7 +30,7 @@ public class ItemShopConfirmPanelGUI : MonoBehaviour
 		
 		if (itemState.upgrading) {
 			toPayGems = 0;
-			GameObject upgradeBarObj = itemShopGUI.lastBuyButtonClicked.transform.Find("UpgradeBar").gameObject;
+			GameObject upgradeBarObj = this.transform.parent.GetComponent<ItemShopGUI>().lastBuyButtonClicked.transform.Find("UpgradeBar").gameObject;
 			ItemShopUpgradeBarGUI upgradeBar = upgradeBarObj.GetComponent<ItemShopUpgradeBarGUI>();
 			toPayGold = upgradeBar.calculateRushPrice(-1f);
 		} else {
@@ -109,18 +109,19 @@ public class ItemShopConfirmPanelGUI : MonoBehaviour
 	{
 		if(RealMoneyShop.realMoneyShop==null){
 
-			GameObject.Find("ConfirmPanel").gameObject.SetActive(true);
-			GameObject.Find("ConfirmButton").gameObject.SetActive(false);
-			GameObject.Find("CancelButton").gameObject.SetActive(false);
-			GameObject.Find("OKButton").gameObject.SetActive(true);
-			GameObject.Find("GoldIconSprite").gameObject.SetActive(false);
-			GameObject.Find("GemIconSprite").gameObject.SetActive(false);
+			Transform panel = HQ.center.uiManager.itemShopConfirmPanelGUI.transform;
+			panel.gameObject.SetActive(true);
+			panel.Find("ConfirmButton").gameObject.SetActive(false);
+			panel.Find("CancelButton").gameObject.SetActive(false);
+			panel.Find("OKButton").gameObject.SetActive(true);
+			panel.Find("GoldIconSprite").gameObject.SetActive(false);
+			panel.Find("GemIconSprite").gameObject.SetActive(false);
 	
-			GameObject itemText = GameObject.Find("BuyItemNameLabel").gameObject;
+			GameObject itemText = panel.Find("BuyItemNameLabel").gameObject;
 			UILabel itemLabel = itemText.GetComponent<UILabel>();
            itemLabel.text =RealMoneyShop.GetRealitemdefinition(itemId).name;
 	
-			GameObject forAmountText =GameObject.Find("ForAmountLabel").gameObject;
+			GameObject forAmountText =panel.Find("ForAmountLabel").gameObject;
 			UILabel forAmountLabel = forAmountText.GetComponent<UILabel>();
 	        forAmountLabel.text =string.Empty;
 	        forAmountLabel.text = discription;
