@@ -154,6 +154,9 @@ public class ShopItemState
 		writer.WritePropertyName("upgrading");
 		writer.Write(upgrading);
 
+		writer.WritePropertyName("upgradeStartTime");
+		writer.Write(upgradeStartTime.ToString("o"));
+
 		writer.WritePropertyName("alertRaised");
 		writer.Write(alertRaised);
 
@@ -172,7 +175,7 @@ public class ShopItemState
     public void InitFromFloors()
     {
         Debug.LogWarning("GAGAGAGA>>>>>  " + kindStr);
-        ShopItemDefinition floorDef = Sheets.floorItemSheet.shopItemDefinitions[kindStr];
+        ShopItemDefinition floorDef = Sheets.floorItemSheet.shopItemDefinitions.ContainsKey(kindStr) ? Sheets.floorItemSheet.shopItemDefinitions[kindStr] : null;
 
         if (floorDef != null)
         Initialize(floorDef);
@@ -181,7 +184,7 @@ public class ShopItemState
     public void InitFromPowers()
     {
         Debug.LogWarning("GAGAGAGA>>>>>  " + kindStr);
-        ShopItemDefinition powerDef = Sheets.powerItemSheet.shopItemDefinitions[kindStr];
+        ShopItemDefinition powerDef = Sheets.powerItemSheet.shopItemDefinitions.ContainsKey(kindStr) ? Sheets.powerItemSheet.shopItemDefinitions[kindStr] : null;
         
         if (powerDef != null)
             Initialize(powerDef);
@@ -189,7 +192,7 @@ public class ShopItemState
 
 	public void InitFromArmory()
 	{
-		ShopItemDefinition armoryDef = Sheets.armoryItemSheet.shopItemDefinitions[kindStr];
+		ShopItemDefinition armoryDef = Sheets.armoryItemSheet.shopItemDefinitions.ContainsKey(kindStr) ? Sheets.armoryItemSheet.shopItemDefinitions[kindStr] : null;
 
 		if (armoryDef != null)
 			Initialize(armoryDef);

@@ -72,7 +72,8 @@ public class MapStateData : IStateData
 		{
 			int key = Int32.Parse(it.Key);
 			it.Value.InitFromFloors();
-			floorItemStates[key] = it.Value;
+			if (it.Value.definition != null)
+				floorItemStates[key] = it.Value;
 		}
 		floorItemStatesSerialised.Clear();
 		
@@ -92,7 +93,8 @@ public class MapStateData : IStateData
 		{
 			int key = Int32.Parse(it.Key);
 			it.Value.InitFromPowers();
-			powerItemStates[key] = it.Value;
+			if (it.Value.definition != null)
+				powerItemStates[key] = it.Value;
 		}
 		powerItemStatesSerialised.Clear();
 		
@@ -111,7 +113,8 @@ public class MapStateData : IStateData
 		{
 			int key = Int32.Parse(it.Key);
 			it.Value.InitFromArmory();
-			armoryItemStates[key] = it.Value;
+			if (it.Value.definition != null)
+				armoryItemStates[key] = it.Value;
 		}
 		armoryItemStatesSerialised.Clear();
 
