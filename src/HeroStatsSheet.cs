@@ -30,7 +30,7 @@ public class HeroStatsSheet : ConfigModel<HeroStatsDef>
                 try
                 {
                     List <HeroStatsDef> list = _configs.Cast <HeroStatsDef> ().ToList ();
-                    _heroStatsDefs = list.ToDictionary(def => def.GetId());
+                    _heroStatsDefs = list.Where(def => def != null).GroupBy(def => def.GetId()).ToDictionary(group => group.Key, group => group.Last());
                 } catch (Exception)
                 {
                     _heroStatsDefs = new Dictionary<string, HeroStatsDef> ();

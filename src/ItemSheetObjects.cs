@@ -93,7 +93,7 @@ public class RealMoneyItemSheet<T> : ConfigModel<T> where T : RealMoneyItemDefin
             try
             {
                 List<RealMoneyItemDefinition> defs = _configs.Cast<RealMoneyItemDefinition>().ToList();
-                _realMoneyItemDefinitions = defs.ToDictionary(def => def.GetId());
+                _realMoneyItemDefinitions = defs.Where(def => def != null).GroupBy(def => def.GetId()).ToDictionary(group => group.Key, group => group.Last());
             }
             catch (Exception e)
             {

@@ -17,7 +17,7 @@ public class ShopItemSheet<T> : ConfigModel<T> where T : ShopItemDefinition, ICo
             try
             {
                 List<ShopItemDefinition> list = _configs.Cast<ShopItemDefinition>().ToList();            
-                _shopItemDefinitions = list.ToDictionary(def => def.GetId());
+                _shopItemDefinitions = list.Where(def => def != null).GroupBy(def => def.GetId()).ToDictionary(group => group.Key, group => group.Last());
             }catch(System.Exception){//using try catch as backup to make sure that if only one config is null there is no exception thrown
                 _shopItemDefinitions = new Dictionary<string, ShopItemDefinition>();
             }
