@@ -105,6 +105,9 @@ public class RealMoneyItemDefinition : IConfigData
         writer.WriteStartElement(DescTagName);
         writer.WriteAttributeString("desc", description);
         writer.WriteEndElement();
+        writer.WriteStartElement(ItemIDTagName);
+        writer.WriteAttributeString("id", id);
+        writer.WriteEndElement();
 
         foreach (RealMoneyAward award in Award)
         {

@@ -333,7 +333,7 @@ public class ShopItemLevel
 		writer.WriteAttributeString("costOre", costOre.ToString());
 		writer.WriteAttributeString("upgradeTime", upgradeTime.ToString());
 		writer.WriteAttributeString("rushCost", rushCost.ToString());
-		writer.WriteAttributeString("iconName", iconName.ToString());
+		writer.WriteAttributeString("iconName", iconName);
 
 		// Description
 		writer.WriteStartElement(DescTagName);

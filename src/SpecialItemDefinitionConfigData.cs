@@ -83,8 +83,11 @@ public class SpecialItemDefinition
 		writer.WriteAttributeString("playerLevelReq", playerLevelReq.ToString());
 		writer.WriteAttributeString("costGold", costGold.ToString());
 		writer.WriteAttributeString("costGems", costGems.ToString());
-		writer.WriteAttributeString("iconName", iconName.ToString());
+		writer.WriteAttributeString("iconName", iconName);
 		writer.WriteAttributeString("alwaysAvailable", alwaysAvailable.ToString());
+		writer.WriteStartElement(ShopItemLevel.DescTagName);
+		writer.WriteAttributeString("desc", description);
+		writer.WriteEndElement();
 		writer.WriteEndElement();
 	}
 
