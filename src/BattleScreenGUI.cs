@@ -242,7 +242,7 @@ public class BattleScreenGUI : MonoBehaviour
 				
 				//calculate the offset of the new template by aligning it to the right of the previous template
 				Vector3 widthOffset = new Vector3(slotSpriteBounds.size.x * (1 + selectionSpacingFactor), 0, 0);
-				Vector3 relativeOffset = localToWorld.MultiplyPoint3x4(widthOffset);
+				Vector3 relativeOffset = localToWorld.MultiplyVector(widthOffset);
 				Vector3 newTemplatePosition = nextTemplateGO.transform.position + relativeOffset;                
 				
 				//set new template position
@@ -273,7 +273,7 @@ public class BattleScreenGUI : MonoBehaviour
 		for(int i = 0; i < scrollView.transform.childCount; i++)
 		{
 			GameObject itemTemplateGO = scrollView.transform.GetChild(i).gameObject;
-			UIEventListener.Get(itemTemplateGO).onClick -= onClickSlotIconHandler;
+			UIEventListener.Get(itemTemplateGO.transform.Find("ItemIcon").gameObject).onClick -= onClickSlotIconHandler;
 		}
 	}
 
@@ -394,7 +394,7 @@ public class BattleScreenGUI : MonoBehaviour
 			floorExtension = "/" + 0;
 		
 		floorsCounter.text = numFloorsSelected.ToString() + floorExtension;
-		powersCounter.text = numPowersSelected.ToString() + "/" + 3;
+		powersCounter.text = numPowersSelected.ToString() + "/" + trueMaxPowers;
 
 		floorsCounter.gradientTop = (numFloorsSelected == trueMaxFloors) ? litFontGradientTop : unlitFontGradientTop;
 		floorsCounter.gradientBottom = (numFloorsSelected == trueMaxFloors) ? litFontGradientBottom : unlitFontGradientBottom;

@@ -202,7 +202,7 @@ public class BattleScreenItemListData
 			}
 			else
 			{
-				itemDef.available = powerState.currentLevel > 0;
+				itemDef.available = itemDef.isDragon ? itemDef.available : powerState.currentLevel > 0;
 				itemDef.preSelected = false;
 			}
 			

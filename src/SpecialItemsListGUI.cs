@@ -68,6 +68,7 @@ public class SpecialItemsListGUI : MonoBehaviour{
 		referentSystem = HQ.center.uiManager.uiRoot.transform;
 		listWidget = GetComponent<UIWidget>();
 		Vector3[] initialScrollViewCorners = listWidget.GetSides(referentSystem);
+		initialScrollViewBounds = new Bounds(initialScrollViewCorners[0], Vector3.zero);
 		for (int i = 0; i < 3; i++)
 			initialScrollViewBounds.Encapsulate(initialScrollViewCorners[i]);
 	}
@@ -178,7 +179,7 @@ public class SpecialItemsListGUI : MonoBehaviour{
 				
 				Bounds scrollViewBounds = initialScrollViewBounds;
 				Vector3 offsetVector = new Vector3(templateItemBounds.size.x, 0, 0);
-				Vector3 offsetVectorInWorld = toWorld.MultiplyPoint3x4(offsetVector);
+				Vector3 offsetVectorInWorld = toWorld.MultiplyVector(offsetVector);
 				Vector3 currentItemPos = previousItem.transform.position+offsetVectorInWorld;
 				currentItem.transform.position = currentItemPos;
 				currentItem.name = "ItemPanel" + i;
@@ -194,7 +195,7 @@ public class SpecialItemsListGUI : MonoBehaviour{
 			if(secondaryBounds.max.x>initialScrollViewBounds.max.x){
 				//need to wrap around
 				Vector3 wrapOffsetVector = new Vector3(0, templateItemBounds.size.y, 0);
-				Vector3 wrapOffsetVectorInWorld = toWorld.MultiplyPoint3x4(wrapOffsetVector);
+				Vector3 wrapOffsetVectorInWorld = toWorld.MultiplyVector(wrapOffsetVector);
 				Vector3 wrappedPos = new Vector3(templateItemWidget.transform.position.x, currentItem.transform.position.y-wrapOffsetVectorInWorld.y, 0);
 				currentItem.transform.position = wrappedPos;
 				//need to put this back cos it just got lost

@@ -21,5 +21,7 @@ namespace UnityEngine
 		Vector3 Turn(Vector3 v) { return x * v.x + y * v.y + z * v.z; }
 
 		public Vector3 MultiplyPoint3x4(Vector3 p) { return Turn(p) + t; }
+
+		public Vector3 MultiplyVector(Vector3 v) { return Turn(v); }
 	}
 }
