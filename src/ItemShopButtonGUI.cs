@@ -192,7 +192,7 @@ public class ItemShopButtonGUI : MonoBehaviour
                 blinkTimePassed += HQ.deltaTime;
             }
             
-            if (blinkTimePassed > blinkFrameDuration) blinkFrame ++;
+            if (blinkTimePassed > blinkFrameDuration) { blinkFrame ++; blinkTimePassed = 0; }
 
             if (blinkFrame != blinkLastFrame)
             {

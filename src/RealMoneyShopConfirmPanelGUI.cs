@@ -65,7 +65,7 @@ public class RealMoneyShopConfirmPanelGUI : MonoBehaviour {
 		forAmountLabel = rmConfirmPanel.transform.FindChild("ForAmountLabel").gameObject;
 		UILabel forAmountLbl = forAmountLabel.GetComponent<UILabel>();
 		string coinString = toReceiveGold > 0 ? toReceiveGold.ToString() : toReceiveGems.ToString();
-        string gemString = toReceiveGold > 0 ? toReceiveGold.ToString() : toReceiveGems.ToString();
+        string gemString = toReceiveGems > 0 ? toReceiveGems.ToString() : toReceiveGold.ToString();
 		
 		
 		

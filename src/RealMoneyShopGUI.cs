@@ -433,7 +433,7 @@ public class RealMoneyShopGUI : MonoBehaviour {
     public void onGemsPlusButtonClickHandler()
     {
         SendGAEvents.instanc.OpenRMStore("counter");
-        RealMoneyShop.LoadRealMoneyStore(Sheets.realGemsItemSheetClone, RealMoneyShop.RMCalledFromLocation.MAP_PLUS_BUTTON, false, false, "coins", false);
+        RealMoneyShop.LoadRealMoneyStore(Sheets.realGemsItemSheetClone, RealMoneyShop.RMCalledFromLocation.MAP_PLUS_BUTTON, false, false, "gems", false);
 
         switchToTab(Tab.GEMS);
     }
