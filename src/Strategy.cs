@@ -305,7 +305,12 @@ public class Strategy : MonoBehaviour {
 								attackTasteAdded = 1;
 							} else {
 								worldState.killBaron(attackerID);
+								worldState.finishAttack(loc);
 								HQ.center.uiManager.announce(ownerName + " KILLED  " + attackerName + "!", loc.mapIsland.name, Alert.Kind.MAP);
+								if (!imaginary){
+									RefreshMapVisuals();
+								}
+								continue;
 							}
 						}
 
@@ -316,7 +321,7 @@ public class Strategy : MonoBehaviour {
 							if (!imaginary){
 								RefreshMapVisuals();
 							}
-							return;
+							continue;
 
 						} else {
 							List<Location> chosen_questionable_locs = new List<Location>(ownersRetreatChoices);
