@@ -378,9 +378,9 @@ public class Strategy : MonoBehaviour {
 	public void takeOverIsland(StrategyWorldState worldState, string name, Strategist.ID newOwner) {
 		Location loc = HQ.strategy.namedLocations [name];
 		
+		takeOverStructure (loc.name, newOwner);
 		worldState.setOwner (loc.index, newOwner);
 		worldState.finishAttack (loc);
-		takeOverStructure (loc.name, newOwner);
 
 		if (Sheets.mapSheet.islandDefinitions [name].isDragon) {
 			takeOverDragon (name, newOwner);
@@ -435,13 +435,15 @@ public class Strategy : MonoBehaviour {
 
 		int change = 0;
 		if (newOwner == Strategist.ID.PLAYER) {
-			change = 1;
+			change = worldState.getOwner(loc) == Strategist.ID.PLAYER? 0: 1;
 		} else if (worldState.getOwner(loc) == Strategist.ID.PLAYER) {
 			change = -1;
 		}
-		StructureState structState = HQ.center.mapState.structures[structDef.name];
+		StructureState structState;
+		HQ.center.mapState.structures.TryGetValue(structDef.name, out structState);
 		if (structState == null) {
 			structState = new StructureState(structDef.name);
+			HQ.center.mapState.structures[structDef.name] = structState;
 		}
 		structState.amount += change;
 	}

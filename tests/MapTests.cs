@@ -221,6 +221,7 @@ public class MapTests
 
 		// each battle is a turn of the barons': he comes back undead where he died, and from his other island attacks the player's
 		Location goldMine = Island("Island_4").myState.location;
+		int mines = HQ.center.mapState.structures["GoldMine"].amount;
 		for (int turn = 0; turn < 14 && !world.isUnderAttack(goldMine); turn++)
 		{
 			Fight("Island_2");
@@ -241,6 +242,8 @@ public class MapTests
 		}
 		Assert.Equal(Strategist.ID.BARON_0, Island("Island_4").myState.owner);
 		Assert.Equal("banner_enemy", Island("Island_4").bannerSprite.spriteName);
+		// the player has a gold mine fewer
+		Assert.Equal(mines - 1, HQ.center.mapState.structures["GoldMine"].amount);
 
 		// from there he attacks the next island, where the player beats him off and keeps it
 		Location greenHills = Island("Island_2").myState.location;
