@@ -481,7 +481,7 @@ public class Strategy : MonoBehaviour {
 		}
 		
 		worldState = mutableWS;
-		if (prevLocationIndex != -1) {
+		if (prevLocationIndex != -1 && locations[prevLocationIndex].mapIsland != null) {
 			MapIsland MapIsl = locations[prevLocationIndex].mapIsland.GetComponent<MapIsland>();
 			MapIsl.RefreshVisuals();
 		}
@@ -528,7 +528,7 @@ public class Strategy : MonoBehaviour {
 				if (imaginedWorldState.getOwner(action.targetLocation) == Strategist.ID.PLAYER && imaginedWorldState.towerHeights[action.targetLocation.index] == 0) {
 					ann = myName + " HAS ATTACKED " + isl + "!";
 				} else if (imaginedWorldState.getBarons(action.targetLocation.index).Count == 1) {
-					ann = myName + " HAS CHALLENGED " + Sheets.mapSheet.baronDefs[otherID.ToString()].name.ToUpper() + "!";
+					ann = myName + " HAS CHALLENGED " + Sheets.mapSheet.baronDefs[imaginedWorldState.getBarons(action.targetLocation.index)[0].ToString()].name.ToUpper() + "!";
 				} else {
 					ann = myName + " HAS ATTACKED " + isl + "!";
 				}
@@ -668,7 +668,7 @@ public class Strategy : MonoBehaviour {
 				applyActionToRealWorld(sched.action, worldState);
 			}
 			GameObject targetIsland = (sched.action != null)? sched.action.targetLocation.mapIsland: null;
-			string targetName = (sched.action != null)? targetIsland.name: string.Empty;
+			string targetName = (targetIsland != null)? targetIsland.name: string.Empty;
 			if (sched.announcementText != string.Empty) {
 				HQ.center.uiManager.announce(sched.announcementText, targetName, Alert.Kind.MAP);
 			}
