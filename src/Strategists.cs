@@ -197,7 +197,7 @@ public class Strategist
 					}
 				}
 
-				foreach (Location neighbour in HQ.strategy.locations)
+				foreach (Location neighbour in candidate.neighbors)
 				{
 					ID ownerOfNeighbour = worldState.getOwner(neighbour);
 				
