@@ -369,12 +369,12 @@ public class MapIsland : Atom {
         }
 
         if (map.mapSequencePhase <= Map.MapSequencePhase.VUE_CONFIRMED) {
-            if (zeppelinHere() || (((myState.name == "playerBase" && !HQ.center.mapTutorialFinished)))) {
+            if (bannerSprite != null && (zeppelinHere() || (((myState.name == "playerBase" && !HQ.center.mapTutorialFinished))))) {
                 map.bannerGlow.transform.localPosition = bannerSprite.transform.localPosition;
                 map.bannerGlow.depth = islandSprite.depth + 8;
             }
         } else {
-            if (accessible && HQ.strategy.worldState.neverConqueredByPlayer(myState.location)) {
+            if (bannerSprite != null && accessible && HQ.strategy.worldState.neverConqueredByPlayer(myState.location)) {
                 bannerSprite.spriteName = "banner_yellow";
                 map.bannerGlow.transform.localPosition = bannerSprite.transform.localPosition;
                 map.bannerGlow.depth = islandSprite.depth + 8;
