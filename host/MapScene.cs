@@ -152,6 +152,13 @@ public static class MapScene
 		map.movingCoverClouds = Build.Add<UISprite>(M + "/MovingCoverClouds");
 		map.movingCoverClouds.height = 600;
 		Build.Off(M + "/MovingCoverClouds");
+		// the sky behind the map, and a cloud to drift down across the screen between them (off: its random speed would change the draws of every run on the map)
+		Build.Obj(C + "/SkyPanel/skyBg").transform.localPosition = new Vector3(0, 0, 100);
+		Build.Off(C + "/SkyPanel/Cloud", typeof(MapCloud)).transform.localPosition = new Vector3(0, 0, 50);
+		map.minParalaxLowClouds = 0.5f;
+		map.maxParalaxLowClouds = 1;
+		map.minSpeedLowClouds = map.maxSpeedLowClouds = 150;
+		map.cloudWrapXFactor = map.cloudWrapYFactor = 0.6f;
 		Build.Obj(M + "/IslandNumbers/BannerGlow", typeof(UISprite));
 		for (int i = 0; i < islands.Length; i++)
 		{

@@ -113,7 +113,7 @@ public class MapCloud : MonoBehaviour
 
 		if(perspPos.x < -screenWrapWidth)
 		{
-			perspPos.x = screenWrapWidth + (-screenWrapWidth - perspPos.x);
+			perspPos.x = screenWrapWidth - (-screenWrapWidth - perspPos.x);
 			worldPos.x = perspPos.x / usedParalax + mapDelta.x;
 		}
 		else if(perspPos.x > screenWrapWidth)
@@ -124,7 +124,7 @@ public class MapCloud : MonoBehaviour
 		
 		if(perspPos.y < -screenWrapHeight)
 		{
-			perspPos.y = screenWrapHeight + (-screenWrapHeight - perspPos.y );
+			perspPos.y = screenWrapHeight - (-screenWrapHeight - perspPos.y );
 			worldPos.y = perspPos.y / usedParalax + mapDelta.y;
 
 		}

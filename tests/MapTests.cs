@@ -57,6 +57,21 @@ public class MapTests
 	}
 
 	[Fact]
+	public void ACloudDriftingPastTheBottomOfTheScreenComesBackInAtTheTop()
+	{
+		ToMap();
+		Transform cloud = Find(C + "SkyPanel").transform.Find("Cloud");
+		cloud.gameObject.SetActive(true);
+		float top = 0.6f * Screen.height, highest = float.MinValue;
+		for (int i = 0; i < 400; i++)
+		{
+			Play.Run("frames 1");
+			highest = Math.Max(highest, cloud.localPosition.y);
+		}
+		Assert.InRange(highest, top - 10, top);
+	}
+
+	[Fact]
 	public void TheMapScrollsUpToItsLastSegmentAndTheZeppelinButtonScrollsBackToTheZeppelin()
 	{
 		ToMap(() => Won("Island_2", 2));
