@@ -225,7 +225,7 @@ namespace TabTale
 					islandState = new IslandState();
 					islandState.myTower = towerDef;
 
-					islandState.name = "Island_" + islands.Count;
+					islandState.name = name;
 					islands[islandState.name] = islandState; 
 
 
@@ -243,7 +243,7 @@ namespace TabTale
                 islandState = new IslandState();
 				islandState.myTower = towerDef;
 
-				islandState.name = "Island_" + islands.Count;
+				islandState.name = name;
                 islands[islandState.name] = islandState;
             }
 
