@@ -133,6 +133,9 @@ public class BaronState
 			writer.WritePropertyName("maxTurnsToRestInPeace");
 			writer.Write(this.maxTurnsToRestInPeace);
 
+			writer.WritePropertyName("minTurnsToRestInPeace");
+			writer.Write(this.minTurnsToRestInPeace);
+
 			writer.WritePropertyName("maxTurnsToCome");
 			writer.Write(this.maxTurnsToCome);
 

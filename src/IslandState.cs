@@ -48,7 +48,7 @@ public class IslandState
 		if (owner == Strategist.ID.PLAYER)
 		{
 			supplies = Mathf.Min(supplies + time, myDefinition.maxSupplies);
-			readyToCollect = supplies >= myDefinition.maxSupplies;
+			readyToCollect = myDefinition.maxSupplies > 0 && supplies >= myDefinition.maxSupplies;
 		}
 	}
 

@@ -22,6 +22,10 @@ public class MapSheet : TabTale.IConfigData
     {
         mapDefinitions.Clear();
         islandDefinitions.Clear();
+        baronDefs.Clear();
+        dragonDefs.Clear();
+        structureDefs.Clear();
+        heroDefs.Clear();
 
         UnityEngine.Object mapData = Resources.Load("MapSheet");
         TextAsset mapAsset = mapData as TextAsset;
