@@ -305,7 +305,12 @@ public class Strategy : MonoBehaviour {
 								attackTasteAdded = 1;
 							} else {
 								worldState.killBaron(attackerID);
+								worldState.finishAttack(loc);
 								HQ.center.uiManager.announce(ownerName + " KILLED  " + attackerName + "!", loc.mapIsland.name, Alert.Kind.MAP);
+								if (!imaginary){
+									RefreshMapVisuals();
+								}
+								continue;
 							}
 						}
 
@@ -316,7 +321,7 @@ public class Strategy : MonoBehaviour {
 							if (!imaginary){
 								RefreshMapVisuals();
 							}
-							return;
+							continue;
 
 						} else {
 							List<Location> chosen_questionable_locs = new List<Location>(ownersRetreatChoices);
@@ -373,9 +378,9 @@ public class Strategy : MonoBehaviour {
 	public void takeOverIsland(StrategyWorldState worldState, string name, Strategist.ID newOwner) {
 		Location loc = HQ.strategy.namedLocations [name];
 		
+		takeOverStructure (loc.name, newOwner);
 		worldState.setOwner (loc.index, newOwner);
 		worldState.finishAttack (loc);
-		takeOverStructure (loc.name, newOwner);
 
 		if (Sheets.mapSheet.islandDefinitions [name].isDragon) {
 			takeOverDragon (name, newOwner);
@@ -430,13 +435,15 @@ public class Strategy : MonoBehaviour {
 
 		int change = 0;
 		if (newOwner == Strategist.ID.PLAYER) {
-			change = 1;
+			change = worldState.getOwner(loc) == Strategist.ID.PLAYER? 0: 1;
 		} else if (worldState.getOwner(loc) == Strategist.ID.PLAYER) {
 			change = -1;
 		}
-		StructureState structState = HQ.center.mapState.structures[structDef.name];
+		StructureState structState;
+		HQ.center.mapState.structures.TryGetValue(structDef.name, out structState);
 		if (structState == null) {
 			structState = new StructureState(structDef.name);
+			HQ.center.mapState.structures[structDef.name] = structState;
 		}
 		structState.amount += change;
 	}
@@ -474,7 +481,7 @@ public class Strategy : MonoBehaviour {
 		}
 		
 		worldState = mutableWS;
-		if (prevLocationIndex != -1) {
+		if (prevLocationIndex != -1 && locations[prevLocationIndex].mapIsland != null) {
 			MapIsland MapIsl = locations[prevLocationIndex].mapIsland.GetComponent<MapIsland>();
 			MapIsl.RefreshVisuals();
 		}
@@ -521,7 +528,7 @@ public class Strategy : MonoBehaviour {
 				if (imaginedWorldState.getOwner(action.targetLocation) == Strategist.ID.PLAYER && imaginedWorldState.towerHeights[action.targetLocation.index] == 0) {
 					ann = myName + " HAS ATTACKED " + isl + "!";
 				} else if (imaginedWorldState.getBarons(action.targetLocation.index).Count == 1) {
-					ann = myName + " HAS CHALLENGED " + Sheets.mapSheet.baronDefs[otherID.ToString()].name.ToUpper() + "!";
+					ann = myName + " HAS CHALLENGED " + Sheets.mapSheet.baronDefs[imaginedWorldState.getBarons(action.targetLocation.index)[0].ToString()].name.ToUpper() + "!";
 				} else {
 					ann = myName + " HAS ATTACKED " + isl + "!";
 				}
@@ -661,7 +668,7 @@ public class Strategy : MonoBehaviour {
 				applyActionToRealWorld(sched.action, worldState);
 			}
 			GameObject targetIsland = (sched.action != null)? sched.action.targetLocation.mapIsland: null;
-			string targetName = (sched.action != null)? targetIsland.name: string.Empty;
+			string targetName = (targetIsland != null)? targetIsland.name: string.Empty;
 			if (sched.announcementText != string.Empty) {
 				HQ.center.uiManager.announce(sched.announcementText, targetName, Alert.Kind.MAP);
 			}

@@ -57,6 +57,21 @@ public class MapTests
 	}
 
 	[Fact]
+	public void ACloudDriftingPastTheBottomOfTheScreenComesBackInAtTheTop()
+	{
+		ToMap();
+		Transform cloud = Find(C + "SkyPanel").transform.Find("Cloud");
+		cloud.gameObject.SetActive(true);
+		float top = 0.6f * Screen.height, highest = float.MinValue;
+		for (int i = 0; i < 400; i++)
+		{
+			Play.Run("frames 1");
+			highest = Math.Max(highest, cloud.localPosition.y);
+		}
+		Assert.InRange(highest, top - 10, top);
+	}
+
+	[Fact]
 	public void TheMapScrollsUpToItsLastSegmentAndTheZeppelinButtonScrollsBackToTheZeppelin()
 	{
 		ToMap(() => Won("Island_2", 2));
@@ -221,6 +236,7 @@ public class MapTests
 
 		// each battle is a turn of the barons': he comes back undead where he died, and from his other island attacks the player's
 		Location goldMine = Island("Island_4").myState.location;
+		int mines = HQ.center.mapState.structures["GoldMine"].amount;
 		for (int turn = 0; turn < 14 && !world.isUnderAttack(goldMine); turn++)
 		{
 			Fight("Island_2");
@@ -241,6 +257,8 @@ public class MapTests
 		}
 		Assert.Equal(Strategist.ID.BARON_0, Island("Island_4").myState.owner);
 		Assert.Equal("banner_enemy", Island("Island_4").bannerSprite.spriteName);
+		// the player has a gold mine fewer
+		Assert.Equal(mines - 1, HQ.center.mapState.structures["GoldMine"].amount);
 
 		// from there he attacks the next island, where the player beats him off and keeps it
 		Location greenHills = Island("Island_2").myState.location;
