@@ -975,6 +975,8 @@ public class HumanPlayer : Character
 		RemoveAction(actions[AgentAction.Kind.PlayerInput]);
         RemoveAction(actions[AgentAction.Kind.Stunned]);
 		RemoveAction(actions[AgentAction.Kind.SpecialAttack_1]);
+		RemoveAction(actions[AgentAction.Kind.GriffinStorm]);
+		RemoveAction(actions[AgentAction.Kind.LightningBall]);
 		StopAnimations();
 		PlayAnimation("die");
 		EventManager.manager.playerKilled();

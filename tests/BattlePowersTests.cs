@@ -339,4 +339,23 @@ public class BattlePowersTests
 		Assert.Equal(armor - 10, hero.traits.armor);
 		Assert.Equal(15, hero.currentWeapon.damage.physicalDmg);
 	}
+
+	// The hero struck down while he calls the griffins: the power ends with him, no storm comes and he neither walks nor fights.
+	// (His health is brought to one hit point, as in BattleTests: the knight's next blow, 1.5 s after the last, falls in the 1 s of the call.)
+	[Fact]
+	public void TheHeroKilledWhileCallingTheGriffinsStaysDown()
+	{
+		Game game = Level("Island_2", new Floor.Kind[0], new[] { PowerSheet.Kind.GRIFFIN_STORM });
+		HumanPlayer hero = game.thePlayer;
+		float health = hero.traits.health;
+		Assert.True(Until(() => hero.traits.health < health, 60));
+		Play.Run("frames 24");
+		hero.traits.health = 1;
+		Tap(InGameUI.manager.power1Button);
+		Assert.True(hero.actions[AgentAction.Kind.GriffinStorm].isActive);
+		Assert.True(Until(() => hero.isDead, 0.9f));
+		Play.Run("frames 30");
+		Assert.Null(Program.Find("GriffinStorm(Clone)"));
+		Assert.DoesNotContain(new[] { AgentAction.Kind.GriffinStorm, AgentAction.Kind.Move, AgentAction.Kind.Attack, AgentAction.Kind.PlayerInput }, k => hero.actions[k].isActive);
+	}
 }
