@@ -296,7 +296,8 @@ public class Wave {
 			timeLeft = -1;
 			
 			foreach(WaveGroup w in this.groups)
-				w.Start();
+				if(w.startType == WaveGroup.StartType.AFTER_WAVE_START || w == this.groups[0])
+					w.Start();
 			
 			this.updateTask = StandardUpdate;
 		}

@@ -358,4 +358,19 @@ public class BattlePowersTests
 		Assert.Null(Program.Find("GriffinStorm(Clone)"));
 		Assert.DoesNotContain(new[] { AgentAction.Kind.GriffinStorm, AgentAction.Kind.Move, AgentAction.Kind.Attack, AgentAction.Kind.PlayerInput }, k => hero.actions[k].isActive);
 	}
+
+	// The second wave's groups come one after the other, each its offset after the one before: the knights, a mage 1 s later, the other mage 1 s after him.
+	[Fact]
+	public void AWavesGroupsComeEachItsOffsetAfterThePreviousOne()
+	{
+		Level("Island_4", new[] { Floor.Kind.STANDARD_STONE, Floor.Kind.STANDARD_STONE }, new PowerSheet.Kind[0]);
+		WaveManager waves = WaveManager.manager;
+		Assert.True(Until(() => waves.totalSpawned >= 5, 60));
+		float knights = Time.time;
+		Assert.True(Until(() => waves.totalSpawned >= 6, 3));
+		Assert.Equal(6, waves.totalSpawned);
+		Assert.InRange(Time.time - knights, 0.9f, 1.1f);
+		Assert.True(Until(() => waves.totalSpawned == 7, 3));
+		Assert.InRange(Time.time - knights, 1.9f, 2.1f);
+	}
 }
