@@ -395,6 +395,8 @@ public class Wave {
 		
 	    foreach (System.Xml.XmlNode attributes in xml.ChildNodes)
 		{
+			if(attributes.Name != WaveGroup.TagName)
+				continue;
 			WaveGroup wg = WaveGroup.CreateFromXml(attributes);
 			if(wg != null)
 				this.groups.Add(wg);
