@@ -28,7 +28,7 @@ public class Weapon {
 		if (xattr != null)
 			this.name = xattr.Value;
 		
-		this.level = 0;
+		this.level = 1;
 		xattr = xml.Attributes["level"];
 		if (xattr != null)
 			int.TryParse(xattr.Value, out this.level);
