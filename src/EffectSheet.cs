@@ -101,6 +101,8 @@ public class EffectSheet {
 
 		if(this.damage != null)
 			copy.damage = this.damage.Clone();
+		if(this.modifier != null)
+			copy.modifier = this.modifier.Clone();
 
 		return copy;
 	}
