@@ -193,7 +193,7 @@ public class EffectSheet {
 			bool.TryParse( attrib.Value, out selfOrientToCamera);
 		}
 
-		if( kind == Kind.DAMAGE) {
+		if( (kind & Kind.DAMAGE) != 0) {
 			foreach( XmlNode node in xml.ChildNodes) {
 				if( node.Name == Damage.TagName) {
 					damage = Damage.CreateFrom( node);
@@ -201,7 +201,7 @@ public class EffectSheet {
 			}
 		}
 
-		if( kind == Kind.MODIFIER) {
+		if( (kind & Kind.MODIFIER) != 0) {
 			foreach( XmlNode node in xml.ChildNodes) {
 				if( node.Name == TraitModifier.TagName) {
 					modifier = TraitModifier.CreateFromXml( node);
@@ -231,11 +231,11 @@ public class EffectSheet {
 		writer.WriteAttributeString( "attachedToTag", attachedToTag.ToString());
 		writer.WriteAttributeString( "selfOrientToCamera", selfOrientToCamera.ToString());
 
-		if( kind == Kind.DAMAGE && damage != null) {
+		if( (kind & Kind.DAMAGE) != 0 && damage != null) {
 			damage.Save( writer);
 		}
 
-		if( kind == Kind.MODIFIER && modifier != null) {
+		if( (kind & Kind.MODIFIER) != 0 && modifier != null) {
 			modifier.Save( writer);
 		}
 
