@@ -32,6 +32,7 @@ public class GriffinStormPower : PowerSheet {
 		GriffinStormPower clone = new GriffinStormPower();
 		CloneBaseData(clone);
 		clone.duration = duration;
+		clone.radius = radius;
 		clone.timeBetweenGriffins = timeBetweenGriffins;
 		
 		return clone;
