@@ -1,5 +1,6 @@
 using System.Xml;
 using UnityEngine;
+using System.Globalization;
 
 public class AvoidancePower : PowerSheet
 {
@@ -34,7 +35,7 @@ public class AvoidancePower : PowerSheet
         XmlAttribute att = null;
         att = xml.Attributes["duration"];
         if (att != null)
-            float.TryParse(att.Value, out duration);
+            float.TryParse(att.Value, NumberStyles.Float, CultureInfo.InvariantCulture, out duration);
         foreach (XmlNode node in xml.ChildNodes)
         {
             if (node.Name == "StartEffect")
@@ -72,7 +73,7 @@ public class AvoidancePower : PowerSheet
 
     public override void SaveData(XmlWriter writer)
     {
-        writer.WriteAttributeString("duration", duration.ToString());
+        writer.WriteAttributeString("duration", duration.ToString(CultureInfo.InvariantCulture));
         if (startEffect != null)
         {
             writer.WriteStartElement("StartEffect");

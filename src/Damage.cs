@@ -211,14 +211,14 @@ public class Damage
 			this.baseValue = 0;
 			xattr = xml.Attributes["baseValue"];
 			if (xattr != null)
-				float.TryParse(xattr.Value, out this.baseValue);
+				float.TryParse(xattr.Value, System.Globalization.NumberStyles.Float, System.Globalization.CultureInfo.InvariantCulture, out this.baseValue);
 			
 			this.physical = this.baseValue;
 		
 			this.baseMagicValue = 0;
 			xattr = xml.Attributes["baseMagicValue"];
 			if (xattr != null)
-				float.TryParse(xattr.Value, out this.baseMagicValue);
+				float.TryParse(xattr.Value, System.Globalization.NumberStyles.Float, System.Globalization.CultureInfo.InvariantCulture, out this.baseMagicValue);
 			
 			this.magic = this.baseMagicValue;
 			
@@ -226,17 +226,17 @@ public class Damage
 			this.radius = 0;
 			xattr = xml.Attributes["radius"];
 			if (xattr != null)
-				float.TryParse(xattr.Value, out this.radius);
+				float.TryParse(xattr.Value, System.Globalization.NumberStyles.Float, System.Globalization.CultureInfo.InvariantCulture, out this.radius);
 			
 			this.stunTime = -1;
 			xattr = xml.Attributes["stunTime"];
 			if (xattr != null)
-				float.TryParse(xattr.Value, out this.stunTime);
+				float.TryParse(xattr.Value, System.Globalization.NumberStyles.Float, System.Globalization.CultureInfo.InvariantCulture, out this.stunTime);
 			
 			this.knockOffChance = 0;
 			xattr = xml.Attributes["knockOffChance"];
 			if (xattr != null)
-				float.TryParse(xattr.Value, out this.knockOffChance);
+				float.TryParse(xattr.Value, System.Globalization.NumberStyles.Float, System.Globalization.CultureInfo.InvariantCulture, out this.knockOffChance);
 			
 			foreach (System.Xml.XmlNode child in xml.ChildNodes)
 			{
@@ -251,12 +251,12 @@ public class Damage
 		
 		writer.WriteAttributeString("range", this.range.ToString());
 		writer.WriteAttributeString("impact", this.impact.ToString());
-		writer.WriteAttributeString("baseValue", this.baseValue.ToString());
-		writer.WriteAttributeString("baseMagicValue", this.baseMagicValue.ToString());
-		writer.WriteAttributeString("radius", this.radius.ToString());
+		writer.WriteAttributeString("baseValue", this.baseValue.ToString(System.Globalization.CultureInfo.InvariantCulture));
+		writer.WriteAttributeString("baseMagicValue", this.baseMagicValue.ToString(System.Globalization.CultureInfo.InvariantCulture));
+		writer.WriteAttributeString("radius", this.radius.ToString(System.Globalization.CultureInfo.InvariantCulture));
 		if (stunTime > 0)
-			writer.WriteAttributeString("stunTime", this.stunTime.ToString());
-		writer.WriteAttributeString("knockOffChance", this.knockOffChance.ToString());
+			writer.WriteAttributeString("stunTime", this.stunTime.ToString(System.Globalization.CultureInfo.InvariantCulture));
+		writer.WriteAttributeString("knockOffChance", this.knockOffChance.ToString(System.Globalization.CultureInfo.InvariantCulture));
 		
 		this.knockbackTime.Save(writer, "knockbackTime");
 		

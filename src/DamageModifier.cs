@@ -1,5 +1,6 @@
 using System.Xml;
 using LitJson;
+using System.Globalization;
 
 // raises a damage (a character's weapon damage when none is given) while it lasts
 public class DamageModifier : TraitModifier
@@ -16,20 +17,20 @@ public class DamageModifier : TraitModifier
 	{
 		base.Load(xml);
 		XmlAttribute att = xml.Attributes["physical"];
-		if (att != null) float.TryParse(att.Value, out physical);
+		if (att != null) float.TryParse(att.Value, NumberStyles.Float, CultureInfo.InvariantCulture, out physical);
 		att = xml.Attributes["physicalPct"];
 		if (att != null) int.TryParse(att.Value, out physicalPct);
 		att = xml.Attributes["magic"];
-		if (att != null) float.TryParse(att.Value, out magic);
+		if (att != null) float.TryParse(att.Value, NumberStyles.Float, CultureInfo.InvariantCulture, out magic);
 		att = xml.Attributes["magicPct"];
 		if (att != null) int.TryParse(att.Value, out magicPct);
 	}
 
 	protected override void SaveData(XmlWriter writer)
 	{
-		writer.WriteAttributeString("physical", physical.ToString());
+		writer.WriteAttributeString("physical", physical.ToString(CultureInfo.InvariantCulture));
 		writer.WriteAttributeString("physicalPct", physicalPct.ToString());
-		writer.WriteAttributeString("magic", magic.ToString());
+		writer.WriteAttributeString("magic", magic.ToString(CultureInfo.InvariantCulture));
 		writer.WriteAttributeString("magicPct", magicPct.ToString());
 	}
 

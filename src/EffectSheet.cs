@@ -1,6 +1,7 @@
 using UnityEngine;
 using System.Xml;
 using LitJson;
+using System.Globalization;
 
 [System.Serializable]
 public class EffectSheet {
@@ -138,7 +139,7 @@ public class EffectSheet {
 		timeBetweenCopies = 0;
 		attrib = xml.Attributes["timeBetweenCopies"];
 		if( attrib != null) {
-			float.TryParse( attrib.Value, out timeBetweenCopies);
+			float.TryParse( attrib.Value, NumberStyles.Float, CultureInfo.InvariantCulture, out timeBetweenCopies);
 		}
 
 		objectName = string.Empty;
@@ -156,7 +157,7 @@ public class EffectSheet {
 		lifeTime = 0;
 		attrib = xml.Attributes["lifeTime"];
 		if( attrib != null) {
-			float.TryParse( attrib.Value, out lifeTime);
+			float.TryParse( attrib.Value, NumberStyles.Float, CultureInfo.InvariantCulture, out lifeTime);
 		}
 
 		selfSustained = true;
@@ -217,11 +218,11 @@ public class EffectSheet {
 		writer.WriteAttributeString( "occurance", occurance.ToString());
 
 		writer.WriteAttributeString( "copies", copies.ToString());
-		writer.WriteAttributeString( "timeBetweenCopies", timeBetweenCopies.ToString());
+		writer.WriteAttributeString( "timeBetweenCopies", timeBetweenCopies.ToString(CultureInfo.InvariantCulture));
 
 		writer.WriteAttributeString( "objectName", objectName);
 		writer.WriteAttributeString( "level", level.ToString());
-		writer.WriteAttributeString( "lifeTime", lifeTime.ToString());
+		writer.WriteAttributeString( "lifeTime", lifeTime.ToString(CultureInfo.InvariantCulture));
 		writer.WriteAttributeString( "selfSustained", selfSustained.ToString());
 
 		writer.WriteAttributeString( "location", location.ToString());

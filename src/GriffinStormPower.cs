@@ -1,5 +1,6 @@
 using System.Xml;
 using UnityEngine;
+using System.Globalization;
 
 
 /// <summary>
@@ -42,17 +43,17 @@ public class GriffinStormPower : PowerSheet {
 		XmlAttribute att = null;		
 
 		att = xml.Attributes["duration"];
-		if (att != null) float.TryParse(att.Value, out duration);
+		if (att != null) float.TryParse(att.Value, NumberStyles.Float, CultureInfo.InvariantCulture, out duration);
 		
 		att = xml.Attributes["timeBetweenGriffins"];
-		if (att != null) float.TryParse(att.Value, out timeBetweenGriffins);
+		if (att != null) float.TryParse(att.Value, NumberStyles.Float, CultureInfo.InvariantCulture, out timeBetweenGriffins);
 		
 	}
 	
 	public override void SaveData(XmlWriter writer) {
 		
-		writer.WriteAttributeString("duration", duration.ToString());
-		writer.WriteAttributeString("timeBetweenGriffins", timeBetweenGriffins.ToString());
+		writer.WriteAttributeString("duration", duration.ToString(CultureInfo.InvariantCulture));
+		writer.WriteAttributeString("timeBetweenGriffins", timeBetweenGriffins.ToString(CultureInfo.InvariantCulture));
 		
 	}
 	#endregion

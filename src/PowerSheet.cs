@@ -2,6 +2,7 @@ using System;
 using System.Xml;
 using TabTale;
 using UnityEngine;
+using System.Globalization;
 
 /// <summary>
 /// Base of the hero's and barons' powers: one sheet per kind and level.
@@ -85,7 +86,7 @@ public abstract class PowerSheet : IConfigData
 		XmlAttribute att = xml.Attributes["level"];
 		if (att != null) int.TryParse(att.Value, out level);
 		att = xml.Attributes["cooldown"];
-		if (att != null) float.TryParse(att.Value, out cooldown);
+		if (att != null) float.TryParse(att.Value, NumberStyles.Float, CultureInfo.InvariantCulture, out cooldown);
 		LoadData(xml);
 	}
 

@@ -1,4 +1,5 @@
 using System.Xml;
+using System.Globalization;
 
 [System.Serializable]
 public class Range
@@ -16,17 +17,17 @@ public class Range
 	{
 		XmlAttribute attr = xml.Attributes["min"];
 		if (attr != null)
-			float.TryParse(attr.Value, out min);
+			float.TryParse(attr.Value, NumberStyles.Float, CultureInfo.InvariantCulture, out min);
 		attr = xml.Attributes["max"];
 		if (attr != null)
-			float.TryParse(attr.Value, out max);
+			float.TryParse(attr.Value, NumberStyles.Float, CultureInfo.InvariantCulture, out max);
 	}
 
 	public void Save(XmlWriter writer, string name)
 	{
 		writer.WriteStartElement(name);
-		writer.WriteAttributeString("min", min.ToString());
-		writer.WriteAttributeString("max", max.ToString());
+		writer.WriteAttributeString("min", min.ToString(CultureInfo.InvariantCulture));
+		writer.WriteAttributeString("max", max.ToString(CultureInfo.InvariantCulture));
 		writer.WriteEndElement();
 	}
 }

@@ -1,5 +1,6 @@
 using System.Xml;
 using UnityEngine;
+using System.Globalization;
 
 
 /// <summary>
@@ -67,13 +68,13 @@ public class SlidePower : PowerSheet {
 		XmlAttribute att = null;		
 	
 		att = xml.Attributes["speed"];
-		if (att != null) float.TryParse(att.Value, out speed);	
+		if (att != null) float.TryParse(att.Value, NumberStyles.Float, CultureInfo.InvariantCulture, out speed);	
 		
 		att = xml.Attributes["weaponName"];
 		if (att != null) weaponName = att.Value;
 			
 		att = xml.Attributes["duration"];
-		if (att != null) float.TryParse(att.Value, out duration);
+		if (att != null) float.TryParse(att.Value, NumberStyles.Float, CultureInfo.InvariantCulture, out duration);
 		
 		foreach (XmlNode info in xml.ChildNodes) {
 			if (info.Name == "Fire") {
@@ -90,8 +91,8 @@ public class SlidePower : PowerSheet {
 	}
 	
 	public override void SaveData(XmlWriter writer) {
-		writer.WriteAttributeString("speed", speed.ToString());
-		writer.WriteAttributeString("duration", duration.ToString());
+		writer.WriteAttributeString("speed", speed.ToString(CultureInfo.InvariantCulture));
+		writer.WriteAttributeString("duration", duration.ToString(CultureInfo.InvariantCulture));
 		writer.WriteAttributeString("weaponName", weaponName);
 		if (fireEffect != null) {
 			writer.WriteStartElement("Fire");

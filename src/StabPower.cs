@@ -1,5 +1,6 @@
 using System.Xml;
 using UnityEngine;
+using System.Globalization;
 
 public class StabPower : PowerSheet
 {
@@ -43,10 +44,10 @@ public class StabPower : PowerSheet
             int.TryParse(att.Value, out damageIncreasePercent);
         att = xml.Attributes["damageDelay"];
         if (att != null)
-            float.TryParse(att.Value, out damageDelay);
+            float.TryParse(att.Value, NumberStyles.Float, CultureInfo.InvariantCulture, out damageDelay);
         att = xml.Attributes["radius"];
         if (att != null)
-            float.TryParse(att.Value, out radius);
+            float.TryParse(att.Value, NumberStyles.Float, CultureInfo.InvariantCulture, out radius);
         foreach (XmlNode node in xml.ChildNodes)
         {
             if (node.Name == "Fire")
@@ -95,8 +96,8 @@ public class StabPower : PowerSheet
     public override void SaveData(XmlWriter writer)
     {
         writer.WriteAttributeString("damageIncreasePercent", damageIncreasePercent.ToString());
-        writer.WriteAttributeString("damageDelay", damageDelay.ToString());
-        writer.WriteAttributeString("radius", radius.ToString());
+        writer.WriteAttributeString("damageDelay", damageDelay.ToString(CultureInfo.InvariantCulture));
+        writer.WriteAttributeString("radius", radius.ToString(CultureInfo.InvariantCulture));
         if (fireEffect != null)
         {
             writer.WriteStartElement("Fire");

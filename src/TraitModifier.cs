@@ -2,6 +2,7 @@ using System;
 using System.Xml;
 using LitJson;
 using UnityEngine;
+using System.Globalization;
 
 // a change to an agent's traits for a time (PositiveInfinity: the whole battle); HEALTH raises the base health
 [Serializable]
@@ -51,20 +52,21 @@ public class TraitModifier
 	public virtual void Load(XmlNode xml)
 	{
 		XmlAttribute att = xml.Attributes["lifeTime"];
-		if (att != null) float.TryParse(att.Value, out lifeTime);
+		if (att != null && !float.TryParse(att.Value, NumberStyles.Float, CultureInfo.InvariantCulture, out lifeTime))
+			lifeTime = float.PositiveInfinity;
 		att = xml.Attributes["change"];
-		if (att != null) float.TryParse(att.Value, out change);
+		if (att != null) float.TryParse(att.Value, NumberStyles.Float, CultureInfo.InvariantCulture, out change);
 		att = xml.Attributes["percentChange"];
-		if (att != null) float.TryParse(att.Value, out percentChange);
+		if (att != null) float.TryParse(att.Value, NumberStyles.Float, CultureInfo.InvariantCulture, out percentChange);
 	}
 
 	public void Save(XmlWriter writer)
 	{
 		writer.WriteStartElement(TagName);
 		writer.WriteAttributeString("kind", kind.ToString());
-		writer.WriteAttributeString("lifeTime", lifeTime.ToString());
-		writer.WriteAttributeString("change", change.ToString());
-		writer.WriteAttributeString("percentChange", percentChange.ToString());
+		writer.WriteAttributeString("lifeTime", lifeTime.ToString(CultureInfo.InvariantCulture));
+		writer.WriteAttributeString("change", change.ToString(CultureInfo.InvariantCulture));
+		writer.WriteAttributeString("percentChange", percentChange.ToString(CultureInfo.InvariantCulture));
 		SaveData(writer);
 		writer.WriteEndElement();
 	}

@@ -166,7 +166,7 @@ public class WaveGroup {
 		this.startTimeOffset = 0;
 		xattr = xml.Attributes["startTimeOffset"];
         if (xattr != null)
-			float.TryParse(xattr.Value, out this.startTimeOffset);
+			float.TryParse(xattr.Value, System.Globalization.NumberStyles.Float, System.Globalization.CultureInfo.InvariantCulture, out this.startTimeOffset);
 
 	    foreach (System.Xml.XmlNode attributes in xml.ChildNodes)
 		{
@@ -185,7 +185,7 @@ public class WaveGroup {
 		writer.WriteStartElement(WaveGroup.TagName);
 		writer.WriteAttributeString("order", this.order.ToString());
 		writer.WriteAttributeString("startType", this.startType.ToString());
-		writer.WriteAttributeString("startTimeOffset", this.startTimeOffset.ToString());
+		writer.WriteAttributeString("startTimeOffset", this.startTimeOffset.ToString(System.Globalization.CultureInfo.InvariantCulture));
 		
 		foreach(SpawnDef s in this.spawns)
 			s.Save(writer);
@@ -391,7 +391,7 @@ public class Wave {
 		
 		xattr = xml.Attributes["timeOffset"];
         if (xattr != null)
-			float.TryParse(xattr.Value, out this.timeOffset);
+			float.TryParse(xattr.Value, System.Globalization.NumberStyles.Float, System.Globalization.CultureInfo.InvariantCulture, out this.timeOffset);
 		
 	    foreach (System.Xml.XmlNode attributes in xml.ChildNodes)
 		{
@@ -409,7 +409,7 @@ public class Wave {
 		writer.WriteAttributeString("name", this.name);
 		writer.WriteAttributeString("order", this.order.ToString());
 		writer.WriteAttributeString("startType", this.startType.ToString());
-		writer.WriteAttributeString("timeOffset", this.timeOffset.ToString());
+		writer.WriteAttributeString("timeOffset", this.timeOffset.ToString(System.Globalization.CultureInfo.InvariantCulture));
 		
 		foreach(WaveGroup wg in this.groups)
 			wg.Save(writer);

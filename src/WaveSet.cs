@@ -83,7 +83,7 @@ public class WaveSet {
 		xattr = xml.Attributes["waitAtStart"];
 		waitAtStart = 0;
 		if( xattr != null)
-			float.TryParse(xattr.Value, out this.waitAtStart);
+			float.TryParse(xattr.Value, System.Globalization.NumberStyles.Float, System.Globalization.CultureInfo.InvariantCulture, out this.waitAtStart);
 		
 		
 		xattr = xml.Attributes["itemLevelMin"];
@@ -118,7 +118,7 @@ public class WaveSet {
 		writer.WriteAttributeString("goldMax", this.goldMax.ToString());
 		writer.WriteAttributeString("gemsMin", this.gemsMin.ToString());
 		writer.WriteAttributeString("gemsMax", this.gemsMax.ToString());
-		writer.WriteAttributeString("waitAtStart", this.waitAtStart.ToString());
+		writer.WriteAttributeString("waitAtStart", this.waitAtStart.ToString(System.Globalization.CultureInfo.InvariantCulture));
 		writer.WriteAttributeString("itemLevelMin", this.itemLevelMin.ToString());
 		writer.WriteAttributeString("itemLevelMax", this.itemLevelMax.ToString());
 		

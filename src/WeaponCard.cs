@@ -125,22 +125,22 @@ public class WeaponCard {
 		this.prepareTime = 0;
 		xattr = xml.Attributes["prepareTime"];
 		if (xattr != null)
-			float.TryParse(xattr.Value, out this.prepareTime);
+			float.TryParse(xattr.Value, System.Globalization.NumberStyles.Float, System.Globalization.CultureInfo.InvariantCulture, out this.prepareTime);
 		
 		this.cooldown = 0;
 		xattr = xml.Attributes["cooldown"];
 		if (xattr != null)
-			float.TryParse(xattr.Value, out this.cooldown);
+			float.TryParse(xattr.Value, System.Globalization.NumberStyles.Float, System.Globalization.CultureInfo.InvariantCulture, out this.cooldown);
 		
 		this.minRange = 0;
 		xattr = xml.Attributes["minRange"];
 		if (xattr != null)
-			float.TryParse(xattr.Value, out this.minRange);
+			float.TryParse(xattr.Value, System.Globalization.NumberStyles.Float, System.Globalization.CultureInfo.InvariantCulture, out this.minRange);
 		
 		this.maxRange = 0;
 		xattr = xml.Attributes["maxRange"];
 		if (xattr != null)
-			float.TryParse(xattr.Value, out this.maxRange);
+			float.TryParse(xattr.Value, System.Globalization.NumberStyles.Float, System.Globalization.CultureInfo.InvariantCulture, out this.maxRange);
 		
 		foreach (System.Xml.XmlNode child in xml.ChildNodes)
 		{
@@ -168,10 +168,10 @@ public class WeaponCard {
 		writer.WriteStartElement(WeaponCard.TagName);
 				
 		writer.WriteAttributeString("level", this.level.ToString());
-		writer.WriteAttributeString("prepareTime", this.prepareTime.ToString());
-		writer.WriteAttributeString("cooldown", this.cooldown.ToString());
-		writer.WriteAttributeString("minRange", this.minRange.ToString());
-		writer.WriteAttributeString("maxRange", this.maxRange.ToString());
+		writer.WriteAttributeString("prepareTime", this.prepareTime.ToString(System.Globalization.CultureInfo.InvariantCulture));
+		writer.WriteAttributeString("cooldown", this.cooldown.ToString(System.Globalization.CultureInfo.InvariantCulture));
+		writer.WriteAttributeString("minRange", this.minRange.ToString(System.Globalization.CultureInfo.InvariantCulture));
+		writer.WriteAttributeString("maxRange", this.maxRange.ToString(System.Globalization.CultureInfo.InvariantCulture));
 		
 		this.damage.Save(writer);
 		if (this.fireEffects != null && this.fireEffects.Count != 0)
