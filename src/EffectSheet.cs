@@ -1,6 +1,7 @@
 using UnityEngine;
 using System.Xml;
 using LitJson;
+using System.Globalization;
 
 [System.Serializable]
 public class EffectSheet {
@@ -101,6 +102,8 @@ public class EffectSheet {
 
 		if(this.damage != null)
 			copy.damage = this.damage.Clone();
+		if(this.modifier != null)
+			copy.modifier = this.modifier.Clone();
 
 		return copy;
 	}
@@ -136,7 +139,7 @@ public class EffectSheet {
 		timeBetweenCopies = 0;
 		attrib = xml.Attributes["timeBetweenCopies"];
 		if( attrib != null) {
-			float.TryParse( attrib.Value, out timeBetweenCopies);
+			float.TryParse( attrib.Value, NumberStyles.Float, CultureInfo.InvariantCulture, out timeBetweenCopies);
 		}
 
 		objectName = string.Empty;
@@ -154,7 +157,7 @@ public class EffectSheet {
 		lifeTime = 0;
 		attrib = xml.Attributes["lifeTime"];
 		if( attrib != null) {
-			float.TryParse( attrib.Value, out lifeTime);
+			float.TryParse( attrib.Value, NumberStyles.Float, CultureInfo.InvariantCulture, out lifeTime);
 		}
 
 		selfSustained = true;
@@ -191,7 +194,7 @@ public class EffectSheet {
 			bool.TryParse( attrib.Value, out selfOrientToCamera);
 		}
 
-		if( kind == Kind.DAMAGE) {
+		if( (kind & Kind.DAMAGE) != 0) {
 			foreach( XmlNode node in xml.ChildNodes) {
 				if( node.Name == Damage.TagName) {
 					damage = Damage.CreateFrom( node);
@@ -199,7 +202,7 @@ public class EffectSheet {
 			}
 		}
 
-		if( kind == Kind.MODIFIER) {
+		if( (kind & Kind.MODIFIER) != 0) {
 			foreach( XmlNode node in xml.ChildNodes) {
 				if( node.Name == TraitModifier.TagName) {
 					modifier = TraitModifier.CreateFromXml( node);
@@ -215,11 +218,11 @@ public class EffectSheet {
 		writer.WriteAttributeString( "occurance", occurance.ToString());
 
 		writer.WriteAttributeString( "copies", copies.ToString());
-		writer.WriteAttributeString( "timeBetweenCopies", timeBetweenCopies.ToString());
+		writer.WriteAttributeString( "timeBetweenCopies", timeBetweenCopies.ToString(CultureInfo.InvariantCulture));
 
 		writer.WriteAttributeString( "objectName", objectName);
 		writer.WriteAttributeString( "level", level.ToString());
-		writer.WriteAttributeString( "lifeTime", lifeTime.ToString());
+		writer.WriteAttributeString( "lifeTime", lifeTime.ToString(CultureInfo.InvariantCulture));
 		writer.WriteAttributeString( "selfSustained", selfSustained.ToString());
 
 		writer.WriteAttributeString( "location", location.ToString());
@@ -229,11 +232,11 @@ public class EffectSheet {
 		writer.WriteAttributeString( "attachedToTag", attachedToTag.ToString());
 		writer.WriteAttributeString( "selfOrientToCamera", selfOrientToCamera.ToString());
 
-		if( kind == Kind.DAMAGE && damage != null) {
+		if( (kind & Kind.DAMAGE) != 0 && damage != null) {
 			damage.Save( writer);
 		}
 
-		if( kind == Kind.MODIFIER && modifier != null) {
+		if( (kind & Kind.MODIFIER) != 0 && modifier != null) {
 			modifier.Save( writer);
 		}
 
