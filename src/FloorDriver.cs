@@ -300,6 +300,7 @@ public class FloorDriver : Driver
 				}
 				else
 				{
+					state.currentFloor.CheckOut(myAgent);
 					state.currentFloor = null;
 				}
 			}
@@ -463,16 +464,20 @@ public class FloorDriver : Driver
 		}
 		if (state.targetWaypoint != null)
 		{
+			if (state.currentFloor != null)
+			{
+				state.currentFloor.CheckOut(myAgent);
+			}
 			state.currentFloor = state.targetWaypoint.myFloor;
+			state.currentFloor.CheckIn(myAgent);
 		}
 	}
 	
 	public override void Deactivate ()
 	{
+		state.deactivated = true;
 		if (state.currentFloor != null)
 		{
-			state.deactivated = true;
-
 			state.currentFloor.CheckOut(myAgent);
 			state.currentFloor = null;
 			state.direction = EDirection.NONE;

@@ -276,6 +276,41 @@ public class BattleTests
 		Assert.False(game.theBase.isDead);
 	}
 
+	// The floors that count the agent as walking on them.
+	static Floor[] CountedOn(Agent agent) { return Tower.sharedTower.floors.Where(f => f.agents.Contains(agent)).ToArray(); }
+
+	// With a pack's ore at the start and the sack trap's second level and the castle floor bought: the sack trap built at the hero's
+	// floor and, the hero walked up onto it, upgraded; then, the hero walked down to the ground, the castle built above it, whose guard
+	// walks down to the ground's last step and past it.
+	[Fact]
+	public void TheFloorsCountTheAgentsWalkingOnThemThroughAnUpgradeAndAGuardsWalkDown()
+	{
+		MapTests.ToMap(() =>
+		{
+			HQ.center.mapState.floorItemStates[(int)Floor.Kind.SACK_TRAP].currentLevel = 2;
+			HQ.center.mapState.floorItemStates[(int)Floor.Kind.Castle].currentLevel = 1;
+			HQ.center.playerState.startGameOre = 90;
+		});
+		MapTests.Fight("Island_2");
+		Tower tower = Tower.sharedTower;
+		HumanPlayer hero = Game.manager.thePlayer;
+		Play.Run("tap " + UI + "BuildPanel/Floor1Button");
+		for (int i = 0; i < 90 && hero.transform.position.y < tower.floors[3].transform.position.y + 0.5f; i++)
+			Play.Run("touch 100 100");
+		Play.Run("frames 1", "tap " + UI + "BuildPanel/UpgradeButton");
+		Assert.Equal(2, tower.floors[3].level);
+		Assert.Equal(new[] { tower.floors[3] }, CountedOn(hero));
+		Assert.Same(tower.floors[3], hero.driver.state.currentFloor);
+		Play.Run(Touches(500, 100, 1500));
+		Play.Run("tap " + UI + "BuildPanel/Floor2Button");
+		NPC guard = tower.floors[1].joinedAlly as NPC;
+		Until(() => guard.floorDriver.state.currentFloor == tower.groundFloor);
+		Assert.Equal(new[] { tower.groundFloor }, CountedOn(guard));
+		Until(() => guard.floorDriver.state.currentFloor == null);
+		Assert.False(guard.isDead);
+		Assert.Empty(CountedOn(guard));
+	}
+
 	[Fact]
 	public void TheLevelIsWonWhenTheLastEnemiesDieBeforeTheLastWaveHasFinished()
 	{
