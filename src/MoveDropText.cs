@@ -39,9 +39,9 @@ public class MoveDropText : MonoBehaviour {
         mytransform.LookAt(mytransform.position + Camera.main.transform.rotation * Vector3.forward,
                     Camera.main.transform.rotation * Vector3.up);
 
-        if (smallText0.color.a == 0f) {
-            if (smallText1.color.a == 0f) {
-                if (smallText2.color.a == 0f) {
+        if (smallText0.color.a <= 0f) {
+            if (smallText1.color.a <= 0f) {
+                if (smallText2.color.a <= 0f) {
                     Destroy(gameObject);
                 }
             }

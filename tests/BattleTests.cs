@@ -198,6 +198,8 @@ public class BattleTests
 		Assert.False(Shown("PrincessBubble"));
 		Assert.Contains(UI + "PrincessBubble/SpeechBubble/Label: You did it! The tower is safe!", Until(() => game.isGameOver));
 		Until(() => Shown("EndSequence/Win/PlayButton"));
+		// the "+5" of each ore drop collected rises, fades out and is gone
+		Assert.DoesNotContain(Engine.Objects().Select(o => o.GetComponent<TextMesh>()), t => t != null && t.GetComponent<MoveDropText>() != null && t.color.a <= 0);
 		Play.Run("tap " + UI + "EndSequence/Win/PlayButton", "frames 60", "tap " + UI + "UnlockPopup/CoolButton", "frames 100");
 		Assert.Equal("map", Application.loadedLevelName);
 		Assert.False(HQ.center.playerState.PlayerIsInTutorialLevel);
