@@ -131,7 +131,7 @@ public class FloorDriver : Driver
 		}
 		
 		Vector3 diff = state.targetWaypoint.transform.position - mytransform.position;
-		mytransform.LookAt(new Vector3(diff.x,mytransform.position.y,diff.z));
+		mytransform.LookAt(mytransform.position + new Vector3(diff.x,0,diff.z));
 		mytransform.position += diff.normalized*Game.deltaTime*speed;
 		
 		Vector3 diffAfter = state.targetWaypoint.transform.position - mytransform.position;
@@ -172,7 +172,7 @@ public class FloorDriver : Driver
 		target.y = y;
 		
 		Vector3 toTarget = target - mytransform.position;
-		mytransform.LookAt(new Vector3(toTarget.x,mytransform.position.y,toTarget.z));
+		mytransform.LookAt(mytransform.position + new Vector3(toTarget.x,0,toTarget.z));
 		mytransform.position += toTarget.normalized*Game.deltaTime*speed;
 		
 		Vector3 toTargetAfter = target - mytransform.position;
@@ -209,7 +209,7 @@ public class FloorDriver : Driver
 		}
 		
 		Vector3 toTarget = targetPos - mytransform.position;
-		mytransform.LookAt(new Vector3(toTarget.x,mytransform.position.y,toTarget.z));
+		mytransform.LookAt(mytransform.position + new Vector3(toTarget.x,0,toTarget.z));
 		mytransform.position += toTarget.normalized*Game.deltaTime*speed;
 		
 		Vector3 toTargetAfter = targetPos - mytransform.position;

@@ -61,7 +61,7 @@ public class Imp : NPC {
 	private void Jumpout(AgentAction action) {
 		ImpJumpOut iAction = (ImpJumpOut)action;
 		Vector3 toTarget = iAction.endPoint.position - mytransform.position;
-		mytransform.LookAt(new Vector3(toTarget.x, mytransform.position.y, toTarget.z));
+		mytransform.LookAt(mytransform.position + new Vector3(toTarget.x, 0, toTarget.z));
 		mytransform.position += toTarget.normalized * Game.deltaTime * (traits.speed * 2);
 
 		Vector3 toTarget2 = iAction.endPoint.position - mytransform.position;
