@@ -64,6 +64,7 @@ public class Gyrocopter : Agent
   {
     GyroFire gyroFire = (GyroFire) action;
     gyroFire.framecounter = 0;
+    gyroFire.wpIndex = 0;
     gyroFire.fired = false;
     PlayAnimation("shoot");
     gyroFire.targetFloor = Tower.sharedTower.GetFloorAtHeight(mytransform.position.y);
