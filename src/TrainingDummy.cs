@@ -80,6 +80,7 @@ public class TrainingDummy : Agent
 			timeBetweenHits -= Game.deltaTime;
 			if(timeBetweenHits <= 0f)
 			{
+				timesHit = 0;
 				textDisplay.text = timesHit + "/" + howManyHits;
 				textDisplayShadow.text = timesHit + "/" + howManyHits;
 			}
