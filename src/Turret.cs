@@ -121,7 +121,7 @@ public class Turret : Agent
         }
 
         cooldownLeft = weapon.cooldown;
-        copiesLeft = projectileEffect.copies;
+        copiesLeft = projectileEffect != null ? projectileEffect.copies : 1;
         FireOne();
     }
 
@@ -183,13 +183,13 @@ public class Turret : Agent
             return;
         }
 
-        if (projectileEffect.location == EffectSheet.Location.PARENT_TAG)
+        if (projectileEffect != null && projectileEffect.location == EffectSheet.Location.PARENT_TAG)
             weapon.FireAt(target, this, null, GetLocator());
         else
             weapon.FireAt(target, this, null, null);
 
         copiesLeft -= 1;
-        timer = projectileEffect.timeBetweenCopies;
+        timer = projectileEffect != null ? projectileEffect.timeBetweenCopies : 0;
     }
 
     private Locator GetLocator()

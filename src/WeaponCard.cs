@@ -67,6 +67,7 @@ public class WeaponCard {
 		{
 			this.InitDamage();
 			
+			if(this.fireEffects != null)
 			foreach(EffectSheet eff in this.fireEffects)
 			{
 				if(eff.kind == EffectSheet.Kind.PROJECTILE)
