@@ -32,7 +32,7 @@ public class Activity  {
 				started = true;
 				stopped = false;
 				if (autoUpdate) {
-						Activity activity = ActivityCenter.GetByName(name);
+						Activity activity = name != string.Empty ? ActivityCenter.GetByName(name) : ActivityCenter.GetUpdating(this);
 						if (activity == null) {
 								ActivityCenter.Add(this);
 						}

@@ -76,6 +76,9 @@ public class ActivityCenter : Atom {
 				}
 				return null;
 		}
+		public static Activity GetUpdating(Activity activity) {
+				return center.activities.Contains(activity) && !center.removed.Contains(activity) ? activity : null;
+		}
 		public static Activity GetFinishedByName(string name) {
 				foreach (Activity finishedActivity in center.finished) {
 						if (finishedActivity.name == name)
