@@ -21,7 +21,7 @@ public class MovementBlocker : MonoBehaviour {
         if (agent != null && !agent.traits.unblockable) {
             if (agent.mytransform.position.y > mytransform.position.y && blocksDown) {
                 agent.driver.BlockDirection(EDirection.DOWN, 3);
-            } else if (blocksUp) {
+            } else if (blocksUp && agent.mytransform.position.y <= mytransform.position.y) {
                 agent.driver.BlockDirection(EDirection.UP, 3);
             }
         }
@@ -32,7 +32,7 @@ public class MovementBlocker : MonoBehaviour {
         if (agent != null && !agent.traits.unblockable) {
             if (agent.mytransform.position.y > mytransform.position.y && blocksDown) {
                 agent.driver.BlockDirection(EDirection.DOWN, 3);
-            } else if (blocksUp) {
+            } else if (blocksUp && agent.mytransform.position.y <= mytransform.position.y) {
                 agent.driver.BlockDirection(EDirection.UP, 3);
             }
         }
