@@ -21,14 +21,14 @@ public class DamageEffectActivity : Activity {
 		}
 		timer = 8;
 		state = State.RED;
-		renderer.sharedMaterial.color = Color.red;
+		renderer.material.color = Color.red;
 	}
 
 	public override void Update() {
 		if (state == State.RED) {
 			timer--;
 			if (timer <= 0) {
-				renderer.sharedMaterial.color = Color.white;
+				renderer.material.color = Color.white;
 				state = State.IDLE;
 			}
 		}

@@ -13,12 +13,27 @@ namespace UnityEngine
 	public abstract class Renderer : Component
 	{
 		public bool enabled = true;
-		Material material;
+		Material shared;
+		bool own;
 
 		public Material sharedMaterial
 		{
-			get { return material ?? (material = new Material()); }
-			set { material = value; }
+			get { return shared ?? (shared = new Material()); }
+			set { shared = value; own = false; }
+		}
+
+		// the renderer's own copy of its material, made when first asked for; the shared material is that copy from then on
+		public Material material
+		{
+			get
+			{
+				if (!own)
+				{
+					shared = new Material { color = sharedMaterial.color };
+					own = true;
+				}
+				return shared;
+			}
 		}
 	}
 
