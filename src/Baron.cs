@@ -354,7 +354,7 @@ public class Baron : NPC
 			
 			for (int i = 0; i < power.numberOfTremors; ++i)
 			{
-				int rFloor = Random.Range(min, max);
+				int rFloor = Random.Range(min, max + 1);
 				self.floorTargets.Add(rFloor);
 			}
 			
@@ -395,11 +395,11 @@ public class Baron : NPC
 		{
 			if (anim.IsPlaying("summon") == false)
 			{
-				int rTIndex = Random.Range(0, self.floorTargets.Count-1);
+				int rTIndex = Random.Range(0, self.floorTargets.Count);
 				int targetFloor = self.floorTargets[rTIndex];
 				Floor theFloor = Tower.sharedTower.floors[targetFloor];
 				self.floorTargets.RemoveAt(rTIndex);
-				var wIndex = Random.Range(0, theFloor.waypoints.Count-1);
+				var wIndex = Random.Range(0, theFloor.waypoints.Count);
 				
 				Vector3 floorPos = theFloor.waypoints[wIndex].transform.position;
 
@@ -685,7 +685,7 @@ public class Baron : NPC
 	{
 		if (message != Message.CHANGE_FACTION)
 		{
-			base.Receive(message, sender, args);
+			return base.Receive(message, sender, args);
 		}
 		
 		return null;
