@@ -23,8 +23,8 @@ public class Icicle : MonoBehaviour {
 		anim["grow"].speed = growSpeed;
 		anim.Play("grow");
 		mytransform = transform;
-		Floor floor = Tower.sharedTower.floors[UnityEngine.Random.Range(1, Tower.sharedTower.floors.Count - 2)];
-		Waypoint point = floor.waypoints[UnityEngine.Random.Range(0, floor.waypoints.Count-1)];
+		Floor floor = Tower.sharedTower.floors[UnityEngine.Random.Range(1, Tower.sharedTower.floors.Count - 1)];
+		Waypoint point = floor.waypoints[UnityEngine.Random.Range(0, floor.waypoints.Count)];
 		mytransform.position = new Vector3(0, point.transform.position.y, 0);
 		mytransform.LookAt(point.transform.position);
         mytransform.position = point.transform.position;
