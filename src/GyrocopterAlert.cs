@@ -20,7 +20,7 @@ public class GyrocopterAlert : Atom
     mytransform.parent = CameraCtrl.sharedControl.gyroLocatorRightAlert;
     mytransform.rotation = CameraCtrl.sharedControl.gyroLocatorRightAlert.rotation;
     mytransform.localPosition = Vector3.zero;
-    targetY = mytransform.position.y;
+    targetY = position.y;
   }
 
   private void Update()
