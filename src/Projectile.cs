@@ -159,6 +159,11 @@ public class Projectile : Agent {
 		
 		if (floorDriver.state.endOfTheRoad) {
 			if (mytransform.position.y < Tower.sharedTower.groundFloor.mytransform.position.y + 3.6f) {
+				if (firedEffects != null) {
+					foreach (GameObject firedEffect in firedEffects) {
+						UnityEngine.Object.Destroy(firedEffect);
+					}
+				}
 				ProjectileFactory.factory.Dispose(this);
 			}
 		}
@@ -190,6 +195,7 @@ public class Projectile : Agent {
 		if (floorDriver.state.targetWaypoint == null) {
 			if (mytransform.position.y < Tower.sharedTower.groundFloor.mytransform.position.y + 3.6f) {
 				Explode();
+				return;
 			}
 		}
 		
