@@ -72,7 +72,7 @@ public class Timer : Activity {
 
 		public void DecreaseTimerInPercent(float percent) {
 				// bigger percent => less time
-				time -= ((percent / 100) * originalTime);
+				time = Mathf.Max(0f, time - ((percent / 100) * originalTime));
 		}
 
 		public float percent {
