@@ -358,8 +358,7 @@ public class Tower : MonoBehaviour
 				foreach(UILabel b in arrayLabels)
 				{
 					int currentPrice = 0;
-					Int32.TryParse(b.text, out currentPrice);
-					if(currentPrice >= Game.manager.Ore)
+					if(Int32.TryParse(b.text, out currentPrice) && currentPrice <= Game.manager.Ore)
 					{
 						isTrue = true;
 						break;
@@ -370,7 +369,7 @@ public class Tower : MonoBehaviour
 			}
 		}
 		
-		if(isTrue && buildFloorPointer != null && buildFloorPointerShowed == true)
+		if(!isTrue && buildFloorPointer != null && buildFloorPointerShowed == true)
 		{
 			buildFloorPointerShowed = false;
 			buildFloorPointer.gameObject.SetActive(false);
@@ -606,7 +605,9 @@ public class Tower : MonoBehaviour
 	
 	public int GetFloorIndexFromWorldPos(Vector3 pos)
 	{
-		int floorIndex = (int)(pos.y / FLOOR_OFFSET);
+		int floorIndex = floors.Count - 1;
+		while(floorIndex > 0 && floors[floorIndex].mytransform.position.y > pos.y)
+			floorIndex--;
 		return floorIndex;
 	}
 	
