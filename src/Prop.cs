@@ -19,7 +19,7 @@ public class Prop : Agent {
 	public bool lookAtCamera = false;
 	
 	protected virtual void Start () {
-		if (!lookAtCamera) {
+		if (!lookAtCamera && defaultAnimation.Length == 0) {
 			this.enabled = false;
 		}
 	}
@@ -31,7 +31,8 @@ public class Prop : Agent {
 	}
 	
 	void LateUpdate () {
-		mytransform.LookAtCamera(null);
+		if (lookAtCamera)
+			mytransform.LookAtCamera(null);
 	}
 	
 	public override object Receive( Message message, Atom sender, params object[] args) {
