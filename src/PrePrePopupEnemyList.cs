@@ -220,7 +220,7 @@ public class PrePrePopupEnemyList : MonoBehaviour
                 gameObject2.transform.localScale = gameObject.transform.localScale;
                 Vector3 size = templateItemBounds.size;
                 Vector3 vector = new Vector3(size.x * (1f + spacingXFactor), 0f, 0f);
-                Vector3 b = toWorld.MultiplyPoint3x4(vector);
+                Vector3 b = toWorld.MultiplyVector(vector);
                 Vector3 vector2 = gameObject.transform.position + b;
                 gameObject2.transform.position = vector2;
                 gameObject2.name = "ItemWidget" + num2;
@@ -240,7 +240,7 @@ public class PrePrePopupEnemyList : MonoBehaviour
                 {
                     Vector3 size2 = templateItemBounds.size;
                     Vector3 vector3 = new Vector3(0f, size2.y * (1f + spacingYFactor), 0f);
-                    Vector3 vector4 = toWorld.MultiplyPoint3x4(vector3);
+                    Vector3 vector4 = toWorld.MultiplyVector(vector3);
                     Vector3 position = templateItem.transform.position;
                     float x3 = position.x;
                     Vector3 position2 = gameObject2.transform.position;

@@ -53,12 +53,15 @@ public class AchievementTests
 		Assert.Equal(new[] { "idontdrinkwine" }, social.progressReports.Select(r => r.Key.Substring(r.Key.LastIndexOf('.') + 1)));
 		Assert.Contains("progression GAProgressionStatusComplete Map1 9", log);
 		Assert.Contains("design level_hero:world_001:level_009:Hero1 100", log);
-		for (int i = 0; i < 100 && got.ToArray().Count(r => r.StartsWith("/analytics/")) < 2; i++)
+		System.Func<string, bool> win = r => r.StartsWith("/analytics/levelReport?gsdkVersion=1.0 ") && r.Contains("\"level\":9,") && r.Contains("\"win\":true");
+		System.Func<string, bool> revive = r => r.StartsWith("/analytics/reviveReport?gsdkVersion=1.0 ") && r.Contains("\"lifeUsed\":true");
+		System.Func<System.Func<string, bool>, bool> has = f => { lock (got) return got.Any(f); };
+		for (int i = 0; i < 250 && !(has(win) && has(revive)); i++)
 			Task.Delay(20).Wait();
 		lock (got)
 		{
-			Assert.Contains(got, r => r.StartsWith("/analytics/levelReport?gsdkVersion=1.0 ") && r.Contains("\"level\":9,") && r.Contains("\"win\":true"));
-			Assert.Contains(got, r => r.StartsWith("/analytics/reviveReport?gsdkVersion=1.0 ") && r.Contains("\"lifeUsed\":true"));
+			Assert.Contains(got, r => win(r));
+			Assert.Contains(got, r => revive(r));
 		}
 		string kills = string.Join(",", tracker.deathCountForEveryEnemy.OrderBy(p => p.Key));
 		Play.ToTitle(Application.persistentDataPath);
