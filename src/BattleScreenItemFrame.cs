@@ -2,7 +2,7 @@ using UnityEngine;
 
 public class BattleScreenItemFrame : MonoBehaviour
 {
-	bool enlarged;
+	bool pulsing;
 	Vector3 enlargedScale;
 	Vector3 normalScale;
 	float scaleAmount = 0.02f;
@@ -28,18 +28,18 @@ public class BattleScreenItemFrame : MonoBehaviour
 
 	public void startPulsing() 
 	{ 
-		enlarged = true;
+		pulsing = true;
 		time = 0;
 	}
 	
 	public void stopPulsing() 
 	{ 
-		enlarged = false;
+		pulsing = false;
 	}
 	
 	void Update() 
 	{ 
-		if(enlarged)
+		if(pulsing)
 		{
 			sprite.leftAnchor.target = null;
 			sprite.rightAnchor.target = null;
@@ -47,14 +47,14 @@ public class BattleScreenItemFrame : MonoBehaviour
 			sprite.bottomAnchor.target = null;
 			
 			time += HQ.deltaTime;
-			float cos = Mathf.Sin(time*15);
-			if(cos>0.99f)
+			float sin = Mathf.Sin(time*15);
+			if(sin>0.99f)
 				pulseCounter++;
 			
-			Vector3 sinScale = new Vector3(1 + cos*scaleAmount, 1 + cos*scaleAmount, 1);
+			Vector3 sinScale = new Vector3(1 + sin*scaleAmount, 1 + sin*scaleAmount, 1);
 			transform.localScale = sinScale;
 			
-			if(pulseCounter>1 && cos>-0.1f && cos<0.1f )
+			if(pulseCounter>1 && sin>-0.1f && sin<0.1f )
 				stopPulsing();
 		}
 		else
