@@ -19,9 +19,9 @@ public class EnemyGuideBook : IConfigData {
 	public int physicalArmor;
     public EnemyGuideBook() { }
 	public static EnemyGuideBook CreateFrom(XmlNode xml){
-		EnemyGuideBook attChoice = new EnemyGuideBook();
-		attChoice.Load(xml);
-		return attChoice;
+		EnemyGuideBook enemy = new EnemyGuideBook();
+		enemy.Load(xml);
+		return enemy;
 	}
 	
 	public string GetTableName() {
@@ -34,8 +34,7 @@ public class EnemyGuideBook : IConfigData {
 	
 	public IConfigData Clone() {
 		string json = JsonMapper.ToJson(this, true);
-		EnemyGuideBook returnObj = JsonMapper.ToObject<EnemyGuideBook>(json, true);
-		return returnObj;
+		return JsonMapper.ToObject<EnemyGuideBook>(json, true);
 	}
 
 	public void Load(XmlNode xml){
@@ -74,11 +73,11 @@ public class EnemyGuideBook : IConfigData {
 			int.TryParse(attribute.Value, out this.physicalArmor);
 		}
 		
-		foreach (XmlNode name in xml.ChildNodes){
-			if (name.Name == "Description"){
-				foreach (XmlNode internalName in name.ChildNodes){
+		foreach (XmlNode child in xml.ChildNodes){
+			if (child.Name == "Description"){
+				foreach (XmlNode textNode in child.ChildNodes){
 					{
-						this.description = internalName.InnerText;
+						this.description = textNode.InnerText;
 					}
 				}
 			}

@@ -26,14 +26,13 @@ public class FloorGuideBook: IConfigData{
 	
 	public IConfigData Clone() {
 		string json = JsonMapper.ToJson(this, true);
-		FloorGuideBook returnObj = JsonMapper.ToObject<FloorGuideBook>(json, true);
-		return returnObj;
+		return JsonMapper.ToObject<FloorGuideBook>(json, true);
 	}
 
     public static FloorGuideBook CreateFrom(XmlNode xml){
-		FloorGuideBook attChoice = new FloorGuideBook();
-		attChoice.Load(xml);
-		return attChoice;
+		FloorGuideBook floor = new FloorGuideBook();
+		floor.Load(xml);
+		return floor;
 	}
 	
 	public void Load(XmlNode xml){
@@ -64,11 +63,11 @@ public class FloorGuideBook: IConfigData{
 			int.TryParse(attribute.Value, out this.magicDamage);
 		}
 		
-		foreach (XmlNode name in xml.ChildNodes){
-			if (name.Name == "Description"){
-				foreach (XmlNode internalName in name.ChildNodes){
+		foreach (XmlNode child in xml.ChildNodes){
+			if (child.Name == "Description"){
+				foreach (XmlNode textNode in child.ChildNodes){
 					{
-						this.description = internalName.InnerText;
+						this.description = textNode.InnerText;
 					}
 				}
 			}

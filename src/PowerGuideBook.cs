@@ -25,14 +25,13 @@ public class PowerGuideBook: IConfigData {
 	
 	public IConfigData Clone() {
 		string json = JsonMapper.ToJson(this, true);
-		PowerGuideBook returnObj = JsonMapper.ToObject<PowerGuideBook>(json, true);
-		return returnObj;
+		return JsonMapper.ToObject<PowerGuideBook>(json, true);
 	}
 
     public static PowerGuideBook CreateFrom(XmlNode xml){
-		PowerGuideBook attChoice = new PowerGuideBook();
-		attChoice.Load(xml);
-		return attChoice;
+		PowerGuideBook power = new PowerGuideBook();
+		power.Load(xml);
+		return power;
 	}
 	
 	public void Load(XmlNode xml){
@@ -59,11 +58,11 @@ public class PowerGuideBook: IConfigData {
 			int.TryParse(attribute.Value, out this.magicDamage);
 		}
 		
-		foreach (XmlNode name in xml.ChildNodes){
-			if (name.Name == "Description"){
-				foreach (XmlNode internalName in name.ChildNodes){
+		foreach (XmlNode child in xml.ChildNodes){
+			if (child.Name == "Description"){
+				foreach (XmlNode textNode in child.ChildNodes){
 					{
-						this.description = internalName.InnerText;
+						this.description = textNode.InnerText;
 					}
 				}
 			}
