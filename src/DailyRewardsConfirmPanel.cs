@@ -58,17 +58,17 @@ public class DailyRewardsConfirmPanel : MonoBehaviour
 		
 		panel.UpdateAnchors();
 		dRPanel = dRPanelObj.GetComponent<DailyRewardsConfirmPanel>();
-		dRPanel.StartMyCorutin();
+		dRPanel.StartSlideIn();
 	}
 	
 	
 	
-	void StartMyCorutin ()
+	void StartSlideIn ()
 	{
-		StartCoroutine (WaitFrameToOpenRateUs ());
+		StartCoroutine (WaitFramesToSlideIn ());
 	}
 	
-	System.Collections.IEnumerator WaitFrameToOpenRateUs ()
+	System.Collections.IEnumerator WaitFramesToSlideIn ()
 	{
 		yield return new WaitForEndOfFrame ();
 		
@@ -90,10 +90,10 @@ public class DailyRewardsConfirmPanel : MonoBehaviour
 	public void onWatchClockLabel()
 	{
 		SendGAEvents.instanc.DailyRewardPopUp(DailyRewardGUI.dailyrewardGUI.fbState, "rv_available", "rv_watched");
-		TabTale.GameApplication.Instance.RewardedAds.Show (TabTale.ApplicationLocation.RewardedAds, OnReviveAdsResult, true);
+		TabTale.GameApplication.Instance.RewardedAds.Show (TabTale.ApplicationLocation.RewardedAds, OnRewardedAdsResult, true);
 	}
 
-	private void OnReviveAdsResult (TabTale.IModalHandle handle, PopupResult result) {
+	private void OnRewardedAdsResult (TabTale.IModalHandle handle, PopupResult result) {
 
 		Debug.Log("Received Rewarded Ads result");
 		if(result.Result == PopupEndResult.ContentConsumed)
