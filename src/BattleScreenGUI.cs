@@ -216,7 +216,7 @@ public class BattleScreenGUI : MonoBehaviour
 	public void createIconTemplates(UIScrollView scrollView, List<GameObject> templateGOList)
 	{
 		GameObject  saveTemplateGO    = null;
-		GameObject  nextTemplateGO    = null;
+		GameObject  previousTemplateGO    = null;
 		Bounds slotSpriteBounds = default(Bounds);
 
 		Matrix4x4 localToWorld;
@@ -236,14 +236,14 @@ public class BattleScreenGUI : MonoBehaviour
 			else
 			{
 				//create an new object as a duplicate of itemTemplateGO                
-				saveTemplateGO = (GameObject)GameObject.Instantiate(nextTemplateGO, nextTemplateGO.transform.position, nextTemplateGO.transform.rotation);
-				saveTemplateGO.transform.parent = nextTemplateGO.transform.parent;
-				saveTemplateGO.transform.localScale = nextTemplateGO.transform.localScale;
+				saveTemplateGO = (GameObject)GameObject.Instantiate(previousTemplateGO, previousTemplateGO.transform.position, previousTemplateGO.transform.rotation);
+				saveTemplateGO.transform.parent = previousTemplateGO.transform.parent;
+				saveTemplateGO.transform.localScale = previousTemplateGO.transform.localScale;
 				
 				//calculate the offset of the new template by aligning it to the right of the previous template
 				Vector3 widthOffset = new Vector3(slotSpriteBounds.size.x * (1 + selectionSpacingFactor), 0, 0);
 				Vector3 relativeOffset = localToWorld.MultiplyVector(widthOffset);
-				Vector3 newTemplatePosition = nextTemplateGO.transform.position + relativeOffset;                
+				Vector3 newTemplatePosition = previousTemplateGO.transform.position + relativeOffset;                
 				
 				//set new template position
 				saveTemplateGO.transform.position = newTemplatePosition;
@@ -261,7 +261,7 @@ public class BattleScreenGUI : MonoBehaviour
 			//Add a click event on the Item to deselect it
 			GameObject itemSprite    = saveTemplateGO.transform.Find("ItemIcon").gameObject;
 			UIEventListener.Get(itemSprite).onClick += onClickSlotIconHandler;		
-			nextTemplateGO = saveTemplateGO;
+			previousTemplateGO = saveTemplateGO;
 		}        
 	}
 
@@ -552,12 +552,12 @@ public class BattleScreenGUI : MonoBehaviour
 			HQ.center.showBSTutorialArrow = HQ.strategy.worldState.neverConqueredByPlayer(island2);
 		}
 		
-		floorSelectionTutorial = HQ.center.numFloorsEnabled > 3;
+		floorSelectionTutorial = HQ.center.numFloorsEnabled > MAX_SELECTED_ITEMS;
 
 		bool powersAboveFour = HQ.center.numPowersEnabled > 4;
 
 		int numSelectablePowers = HQ.center.numDragonsEnabled > 0 ? HQ.center.numPowersEnabled + 1 : HQ.center.numPowersEnabled;
-		powerSelectionTutorial = numSelectablePowers > 3;
+		powerSelectionTutorial = numSelectablePowers > MAX_SELECTED_ITEMS;
 		
 		if(!HQ.center.tutorialState.floorSelectionTutorialDone && floorSelectionTutorial)
 		{
@@ -599,26 +599,26 @@ public class BattleScreenGUI : MonoBehaviour
 
 	public bool floorsTutorialNotReachedYet()
 	{
-		return HQ.center.numFloorsEnabled <= 3;
+		return HQ.center.numFloorsEnabled <= MAX_SELECTED_ITEMS;
 	}
 	
 	public bool powersTutorialNotReachedYet()
 	{
 		int numSelectablePowers = HQ.center.numDragonsEnabled > 0 ? HQ.center.numPowersEnabled + 1 : HQ.center.numPowersEnabled;
-		return numSelectablePowers <= 3;
+		return numSelectablePowers <= MAX_SELECTED_ITEMS;
 	}
 
 	public bool inFloorsTutorial()
 	{
 		return (!HQ.center.tutorialState.floorSelectionTutorialDone
-		        && HQ.center.numFloorsEnabled > 3);
+		        && HQ.center.numFloorsEnabled > MAX_SELECTED_ITEMS);
 	}
 	
 	public bool inPowersTutorial()
 	{
 		int numSelectablePowers = HQ.center.numDragonsEnabled > 0 ? HQ.center.numPowersEnabled + 1 : HQ.center.numPowersEnabled;
 		return (!HQ.center.tutorialState.powerSelectionTutorialDone
-		        && numSelectablePowers > 3 );
+		        && numSelectablePowers > MAX_SELECTED_ITEMS );
 	}
 
 	public void hideTutorialObjects()
