@@ -388,7 +388,7 @@ public class RealMoneyShopGUI : MonoBehaviour {
 
             realShopGUI.SetShopTabs(true);
 
-            switchToTab(tempOnButtClick);
+            switchToTab(requestedTab);
         }
     }
     #endregion						
@@ -447,11 +447,11 @@ public class RealMoneyShopGUI : MonoBehaviour {
         ALLITEMS,
     };
 
-    private Tab tempOnButtClick = Tab.EXTRAS;
+    private Tab requestedTab = Tab.EXTRAS;
 
     public void switchToTab(Tab buttonClicked)
     {
-        tempOnButtClick = buttonClicked;
+        requestedTab = buttonClicked;
         if (tabsAreShow)
         {
             for (int i = 0; i < shopTabs.Length; i ++)
@@ -660,7 +660,7 @@ public class RealMoneyShopGUI : MonoBehaviour {
         {
             UIButton itemButton = rmItemButton.GetComponent<UIButton>();
 
-            if (rmItemButton.transform.FindChild("BuyButton").GetComponent<RealMoneyShopBuyButtonGUI>().itemState.kind == 0)
+            if (rmItemButton.transform.FindChild("BuyButton").GetComponent<RealMoneyShopBuyButtonGUI>().itemState.kind == (int)RealMoneyItemSheetUtil.Kind.COINS)
             {
                 if (rmItemButton.transform.FindChild("BuyButton").GetComponent<RealMoneyShopBuyButtonGUI>().itemState.id == "VideoCoins")
                 {
@@ -743,7 +743,7 @@ public class RealMoneyShopGUI : MonoBehaviour {
            
             if (_award.kind == (int)RealMoneyAward.Kind.Coins)
             {
-                if (itemState.kind == 3 || itemState.kind == 2)
+                if (itemState.kind == (int)RealMoneyItemSheetUtil.Kind.HERO || itemState.kind == (int)RealMoneyItemSheetUtil.Kind.BOOSTER)
                 {
                     button.transform.FindChild("GoldIcon").gameObject.SetActive(false);
                 }
@@ -758,7 +758,7 @@ public class RealMoneyShopGUI : MonoBehaviour {
 
             if (_award.kind == (int)RealMoneyAward.Kind.Gems)
             {
-                if (itemState.kind == 3 || itemState.kind == 2)
+                if (itemState.kind == (int)RealMoneyItemSheetUtil.Kind.HERO || itemState.kind == (int)RealMoneyItemSheetUtil.Kind.BOOSTER)
                 {
                     button.transform.FindChild("GemIcon").gameObject.SetActive(false);          
                 }
@@ -771,12 +771,12 @@ public class RealMoneyShopGUI : MonoBehaviour {
             }
         }
 
-        if (itemState.kind == 2)
+        if (itemState.kind == (int)RealMoneyItemSheetUtil.Kind.BOOSTER)
         {
             descLabel.gameObject.SetActive(true);
             rewardLabel.gameObject.SetActive(false);
         }
-        else if(itemState.kind == 3)
+        else if(itemState.kind == (int)RealMoneyItemSheetUtil.Kind.HERO)
         {
             descLabel.gameObject.SetActive(true);
             rewardLabel.gameObject.SetActive(false);
