@@ -19,7 +19,7 @@ public class RealMoneyShopConfirmPanelGUI : MonoBehaviour {
 	
 	private RealMoneyItemDefinition chosenItemState;
 	
-	private RealMoneyShopGUI itemShopGUI;
+	private RealMoneyShopGUI realMoneyShopGUI;
 	
 	public void openPanel(RealMoneyItemDefinition itemState) {
 		
@@ -96,11 +96,11 @@ public class RealMoneyShopConfirmPanelGUI : MonoBehaviour {
             base.gameObject.transform.FindChild("GemIconSprite").gameObject.SetActive(toReceiveGems > 0);
         }
 		
-		GameObject parentTransform = base.transform.parent.gameObject;
+		GameObject parentGO = base.transform.parent.gameObject;
 
-        itemShopGUI = parentTransform.GetComponent<RealMoneyShopGUI>();
+        realMoneyShopGUI = parentGO.GetComponent<RealMoneyShopGUI>();
 		
-		itemShopGUI.SetEnabledForAllButtons(false);
+		realMoneyShopGUI.SetEnabledForAllButtons(false);
 	}
 	
 	
