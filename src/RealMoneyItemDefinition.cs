@@ -132,7 +132,7 @@ public class RealMoneyItemDefinition : IConfigData
 	}
 }
 
-public class CoinsRealMoneyItemDefinition : global::RealMoneyItemDefinition
+public class CoinsRealMoneyItemDefinition : RealMoneyItemDefinition
 {
 	public CoinsRealMoneyItemDefinition()
 	{
@@ -156,7 +156,7 @@ public class CoinsRealMoneyItemDefinition : global::RealMoneyItemDefinition
 	}
 }
 
-public class GemsRealMoneyItemDefinition : global::RealMoneyItemDefinition
+public class GemsRealMoneyItemDefinition : RealMoneyItemDefinition
 {
 	public GemsRealMoneyItemDefinition()
 	{
@@ -180,7 +180,7 @@ public class GemsRealMoneyItemDefinition : global::RealMoneyItemDefinition
 	}
 }
 
-public class BoosterRealMoneyItemDefinition : global::RealMoneyItemDefinition
+public class BoosterRealMoneyItemDefinition : RealMoneyItemDefinition
 {
 	public BoosterRealMoneyItemDefinition()
 	{
@@ -204,7 +204,7 @@ public class BoosterRealMoneyItemDefinition : global::RealMoneyItemDefinition
 	}
 }
 
-public class HeroRealMoneyItemDefinition : global::RealMoneyItemDefinition
+public class HeroRealMoneyItemDefinition : RealMoneyItemDefinition
 {
 	public HeroRealMoneyItemDefinition()
 	{
