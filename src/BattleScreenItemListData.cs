@@ -228,13 +228,13 @@ public class BattleScreenItemListData
 		
 		int numEnabled = numPowersEnabled + numDragonsEnabled;
 		bool inNewIsland = HQ.center.playerState.preBattleSelectionsLastIslandName != HQ.center.currentIsland.name && HQ.center.playerState.preBattleSelectionsResetDone != true;
-		bool showAllItems = numEnabled > 3; // on bridges with 3 or less floors, the player has no choice.
-		if( showAllItems && inNewIsland )
+		bool showPlayerSelectionOnly = numEnabled > 3; // on bridges with 3 or less floors, the player has no choice.
+		if( showPlayerSelectionOnly && inNewIsland )
 		{
 			// always clear the player selection when entering a new district
 			HQ.center.playerState.battlePowers.Clear();
 		}
-		if( showAllItems && inNewIsland && numPrechosenPowers == 0 )
+		if( showPlayerSelectionOnly && inNewIsland && numPrechosenPowers == 0 )
 		{
 			// no prechosen floors, nothing to show here
 			return ;
@@ -250,7 +250,7 @@ public class BattleScreenItemListData
 			}
 		}
 		maxToSelect = maxToSelect - preSelectedItems.Count;
-		if( showAllItems && inNewIsland)
+		if( showPlayerSelectionOnly && inNewIsland)
 		{
 			// don't put the player floors in the order selected list for new districts
 			return ;
@@ -259,11 +259,11 @@ public class BattleScreenItemListData
 		foreach(BattleScreenItemDefinition itemDef in itemDefs)
 		{
 			bool select = false;
-			if( showAllItems == false )
+			if( showPlayerSelectionOnly == false )
 			{
 				select = itemDef.available && itemDef.preSelected == false;
 			}
-			else if( showAllItems == true && itemDef.preSelected == false )
+			else if( showPlayerSelectionOnly == true && itemDef.preSelected == false )
 			{
 				foreach(BattlePower bp in HQ.center.playerState.battlePowers)
 				{
