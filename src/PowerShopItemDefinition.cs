@@ -1,4 +1,3 @@
-using JalteRix;
 using TabTale;
 
 public class PowerShopItemDefinition : ShopItemDefinition, IConfigData

@@ -3,7 +3,6 @@ using System.Xml;
 using UnityEngine;
 using TabTale;
 using System;
-using JalteRix;
 
 [Serializable]
 public class ShopItemDefinition : IConfigData

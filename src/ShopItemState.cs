@@ -1,6 +1,5 @@
 using UnityEngine;
 using System;
-using JalteRix;
 using LitJson;
 using TabTale;
 

@@ -2,7 +2,6 @@ using UnityEngine;
 using System.Xml;
 using System;
 using System.Collections.Generic;
-using JalteRix;
 
 [Serializable]
 public class SpecialItemDefinition
