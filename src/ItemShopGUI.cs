@@ -717,10 +717,10 @@ public class ItemShopGUI : MonoBehaviour {
     }
 
     public void clearShop() {
-        Transform robot = this.scrollView.transform;
-        int itemCount = robot.childCount;
+        Transform childrenRoot = this.scrollView.transform;
+        int itemCount = childrenRoot.childCount;
         for (int i = 0; i < itemCount; i++) {
-            GameObject itemButton = robot.GetChild(i).gameObject;
+            GameObject itemButton = childrenRoot.GetChild(i).gameObject;
 			Transform buyButtonTransform = itemButton.transform.FindChild("BuyButton");
 			if(buyButtonTransform == null) continue;
 			Transform descButtonTransform = itemButton.transform.FindChild("DescButton");
@@ -904,8 +904,8 @@ public class ItemShopGUI : MonoBehaviour {
                 this.heroPanel.SetActive(false);
                 this.parchmentShort.SetActive(false);
                 this.parchmentFull.SetActive(true); //in item shop there's no emboss
-				List<ItemShopCardDef> list = this.getShopItems(Sheets.sortedFloors, HQ.center.mapState.floorItemStates, Alert.Kind.FLOOR);
-				this.fillShop(list);
+				List<ItemShopCardDef> floorCards = this.getShopItems(Sheets.sortedFloors, HQ.center.mapState.floorItemStates, Alert.Kind.FLOOR);
+				this.fillShop(floorCards);
 				subTabindex = 0;
 				tabText = "FLOORS";
 				break;
@@ -916,8 +916,8 @@ public class ItemShopGUI : MonoBehaviour {
                 this.heroPanel.SetActive(false);
                 this.parchmentShort.SetActive(false);
                 this.parchmentFull.SetActive(true); //in item shop there's no emboss
-				List<ItemShopCardDef> list2 = this.getShopItems(Sheets.sortedPowers, HQ.center.mapState.powerItemStates, Alert.Kind.POWER);
-				this.fillShop(list2);
+				List<ItemShopCardDef> powerCards = this.getShopItems(Sheets.sortedPowers, HQ.center.mapState.powerItemStates, Alert.Kind.POWER);
+				this.fillShop(powerCards);
 				subTabindex = 1;
 				tabText = "POWERS";
 				break;
@@ -941,8 +941,8 @@ public class ItemShopGUI : MonoBehaviour {
                     heroId = this.heroList.selectedHeroDef.heroID;
                 }
 
-				List<ItemShopCardDef> list3 = this.getStatsAndPowerItems(heroId);
-				this.fillShop(list3);
+				List<ItemShopCardDef> heroCards = this.getStatsAndPowerItems(heroId);
+				this.fillShop(heroCards);
 				heroNameLabel.text = Sheets.mapSheet.heroDefs[heroId].name;
 				heroDescLabel.text = Sheets.mapSheet.heroDefs[heroId].desc;
 				subTabindex = 2;
@@ -1029,8 +1029,8 @@ public class ItemShopGUI : MonoBehaviour {
 		}
         string bgSuffix = selected ? "_lit" : string.Empty;
         backgroundSprite.spriteName = tabButtonBgSpriteNames[index] + bgSuffix;
-        GameObject sprite2 = button.transform.FindChild("IconSprite").gameObject;
-        sprite2.SetActive(true);
+        GameObject iconObject = button.transform.FindChild("IconSprite").gameObject;
+        iconObject.SetActive(true);
 
         Vector3 pos = button.transform.localPosition;        
         UISprite closeBg = button.transform.FindChild("CloseBg").GetComponent<UISprite>();
@@ -1043,7 +1043,7 @@ public class ItemShopGUI : MonoBehaviour {
             label.color = selected ? Color.white : navbarButtonLabelColor;
         }
         float bgScale = selected ? 1f  : 1.0f;
-        float signX = Mathf.Sign(sprite2.transform.localScale.x);
+        float signX = Mathf.Sign(iconObject.transform.localScale.x);
         backgroundSprite.transform.localScale = new Vector3(signX*bgScale, bgScale, bgScale);
         backgroundSprite.depth = selected ? this.defaultButtonDepth + 6 : this.defaultButtonDepth;
         sprite.depth = backgroundSprite.depth + 1;
@@ -1154,7 +1154,7 @@ public class ItemShopGUI : MonoBehaviour {
 		GameObject refPrefab = this.templateItem;
 		UISprite templateItemBg = this.templateItem.GetComponent<UISprite>();
 		float yPosition = refPrefab.transform.localPosition.y;
-        int wasCloned = 1;
+        int cardNumber = 1;
         foreach(ItemShopCardDef itemCard in itemCards) {
             if(itemCard.itemDef.name == "Standard Stone") {
                 continue;
@@ -1166,14 +1166,14 @@ public class ItemShopGUI : MonoBehaviour {
 
             ShopItemState itemState = itemCard.itemState;
             GameObject itemButton;
-            if(wasCloned == 1) { //let the first row be from a template
+            if(cardNumber == 1) { //let the first row be from a template
                 itemButton = this.templateItem;
             }
             else {
                 itemButton = Instantiate(refPrefab, refPrefab.transform.position, refPrefab.transform.rotation) as GameObject;
 			itemButton.transform.parent = refPrefab.transform.parent;
 			itemButton.transform.localScale = refPrefab.transform.localScale;
-                itemButton.name = "ItemButton" + wasCloned;
+                itemButton.name = "ItemButton" + cardNumber;
 				UnityEngine.GameObject buyButtonGameObject = itemButton.transform.FindChild("BuyButton").gameObject;
 				UnityEngine.GameObject descButtonGameObject = itemButton.transform.FindChild("DescButton").gameObject;
 
@@ -1197,23 +1197,23 @@ public class ItemShopGUI : MonoBehaviour {
 
             refPrefab = itemButton; //from now on use newly cloned card as a refference
             yPosition -= this.templateItemHeight; //but all the cards will be on fixed height distance
-            wasCloned++;
+            cardNumber++;
         }
 		framePassedAfterFilling = false;
     }
 
     public int getNumRows(string text) {
-        int found = 0;
-        int found2 = 0;
-        while(found >= 0) {
-            found = text.IndexOf("\n", found);
-            if (found >= 0)
+        int index = 0;
+        int newlineCount = 0;
+        while(index >= 0) {
+            index = text.IndexOf("\n", index);
+            if (index >= 0)
             {
-                found2++;
-                found++;
+                newlineCount++;
+                index++;
             }
         }
-        return found2 + 1;
+        return newlineCount + 1;
     }
 
     public void FillButtonData(GameObject button, ShopItemState itemState) {
@@ -1335,18 +1335,18 @@ public class ItemShopGUI : MonoBehaviour {
             reqStructureDef = Sheets.mapSheet.structureDefs[reqStructure.structureName];
         }
 
-        MapIsland reafIsland = null;
+        MapIsland unlockIsland = null;
         foreach(Location loc in HQ.strategy.locations) {
             if((reqDragonDef != null && reqDragonDef.birthIslandName == loc.name) || (reqStructureDef != null && loc.structure != null && loc.structure.name == reqStructureDef.name)) {
                 if(loc.mapIsland != null) {
-                    reafIsland = loc.mapIsland.GetComponent<MapIsland>();
+                    unlockIsland = loc.mapIsland.GetComponent<MapIsland>();
                     break;
                 }
             }
         }
 
-        if (reafIsland != null) {
-            lockedLabel.text = "Unlocks at\nisland " + reafIsland.bannerNumberLabel.text;
+        if (unlockIsland != null) {
+            lockedLabel.text = "Unlocks at\nisland " + unlockIsland.bannerNumberLabel.text;
         }
         
         bool unknown = structureLack || notOwnedDragon;
@@ -1482,37 +1482,37 @@ public class ItemShopGUI : MonoBehaviour {
 		Vector3 bLocalPosition = new Vector3 (border.transform.localPosition.x, verticalDelta, border.transform.localPosition.z);
 		border.transform.localPosition = bLocalPosition;
 		
-		UISprite ip = descButton.GetComponent<UISprite> ();
-		ip.spriteName = itemGUI.descOpen ? "item_arrow_up" : "item_arrow_down";
-		ip.bottomAnchor.target = null;
-		Vector3 ipLocalPosition = new Vector3 (ip.transform.localPosition.x, border.transform.localPosition.y, ip.transform.localPosition.z);
-		ip.transform.localPosition = ipLocalPosition;
+		UISprite descButtonSprite = descButton.GetComponent<UISprite> ();
+		descButtonSprite.spriteName = itemGUI.descOpen ? "item_arrow_up" : "item_arrow_down";
+		descButtonSprite.bottomAnchor.target = null;
+		Vector3 descButtonPosition = new Vector3 (descButtonSprite.transform.localPosition.x, border.transform.localPosition.y, descButtonSprite.transform.localPosition.z);
+		descButtonSprite.transform.localPosition = descButtonPosition;
 		upgradeButtonUISprite.UpdateAnchors();
-        foreach (ItemStats itemState2 in itemGUI.itemStats) {
-            itemState2.widget.GetComponent<UIWidget>().UpdateAnchors();
-            itemState2.widget.statNameLabel.UpdateAnchors();
-            itemState2.widget.statValue1Label.UpdateAnchors();
-            itemState2.widget.statValue2Label.UpdateAnchors();
+        foreach (ItemStats itemStat in itemGUI.itemStats) {
+            itemStat.widget.GetComponent<UIWidget>().UpdateAnchors();
+            itemStat.widget.statNameLabel.UpdateAnchors();
+            itemStat.widget.statValue1Label.UpdateAnchors();
+            itemStat.widget.statValue2Label.UpdateAnchors();
         }
-		BoxCollider bc2 =itemGUI.transform.GetComponent<BoxCollider>();
-		Vector3 uls = new Vector3(bc2.center.x - (bc2.size.x / 2),bc2.center.y + (bc2.size.y /2), bc2.center.z  - (bc2.size.z /2));
-		Vector3 ss = new Vector3 (bc2.size.x,itemHeight,bc2.size.z);
-		bc2.size = ss;
-		Vector3 cs = new Vector3(uls.x + ss.x / 2,uls.y - ss.y / 2, uls.z + ss.z / 2);
-		bc2.center = cs;
+		BoxCollider boxCollider =itemGUI.transform.GetComponent<BoxCollider>();
+		Vector3 upperLeftCorner = new Vector3(boxCollider.center.x - (boxCollider.size.x / 2),boxCollider.center.y + (boxCollider.size.y /2), boxCollider.center.z  - (boxCollider.size.z /2));
+		Vector3 newSize = new Vector3 (boxCollider.size.x,itemHeight,boxCollider.size.z);
+		boxCollider.size = newSize;
+		Vector3 newCenter = new Vector3(upperLeftCorner.x + newSize.x / 2,upperLeftCorner.y - newSize.y / 2, upperLeftCorner.z + newSize.z / 2);
+		boxCollider.center = newCenter;
         if(heroIsLocked) {
             basicButton.gameObject.SetActive(false);
             itemIconGray.gameObject.SetActive(true);
             itemIconGray.spriteName = itemIcon.spriteName + "_gray";
         }
 
-        string dragonKind = string.Empty;
+        string heroId = string.Empty;
         if (this.tabAlertKind == Alert.Kind.STATS) {
-            dragonKind = itemState.definition.heroID;
+            heroId = itemState.definition.heroID;
         }
         bool unlockTabAlert = !(this.tabAlertKind == Alert.Kind.STATS && itemState.currentLevel == 0);
         if (unlockTabAlert) { 
-            unlockTabAlert = HQ.center.checkAlerts(itemState.alertKind, itemState.definition.name, dragonKind) != null;
+            unlockTabAlert = HQ.center.checkAlerts(itemState.alertKind, itemState.definition.name, heroId) != null;
         }
         if (heroIsLocked) {
             unlockTabAlert = false;
@@ -1522,13 +1522,13 @@ public class ItemShopGUI : MonoBehaviour {
 
     public void RefreshItems() {
         foreach (GameObject itemButton in this.itemButtons) {
-            GameObject upgradeBar = itemButton.transform.Find("BuyButton").gameObject;
-            ItemShopBuyButtonGUI buyBtn = upgradeBar.GetComponent<ItemShopBuyButtonGUI>();
-            this.FillButtonData(itemButton, buyBtn.itemState);
+            GameObject buyButton = itemButton.transform.Find("BuyButton").gameObject;
+            ItemShopBuyButtonGUI buyButtonGUI = buyButton.GetComponent<ItemShopBuyButtonGUI>();
+            this.FillButtonData(itemButton, buyButtonGUI.itemState);
         }
         foreach (GameObject itemButton in this.itemButtons) {
-             ItemShopButtonGUI ipgui = itemButton.GetComponent<ItemShopButtonGUI>();
-             ipgui.updateAnchors();
+             ItemShopButtonGUI buttonGUI = itemButton.GetComponent<ItemShopButtonGUI>();
+             buttonGUI.updateAnchors();
         }
 
     }
@@ -1537,8 +1537,8 @@ public class ItemShopGUI : MonoBehaviour {
         foreach (GameObject itemButton in this.itemButtons) {
             UIButton itemUIButton = itemButton.GetComponent<UIButton>();
             itemUIButton.isEnabled = enabled;
-            UIButton descUIButton = itemUIButton.transform.Find("BuyButton").GetComponent<UIButton>();
-            descUIButton.isEnabled = enabled;
+            UIButton buyUIButton = itemUIButton.transform.Find("BuyButton").GetComponent<UIButton>();
+            buyUIButton.isEnabled = enabled;
         }
     }
 
@@ -1557,36 +1557,36 @@ public class ItemShopGUI : MonoBehaviour {
         
         AudioController.Play("button");
         //align list
-        Transform robot = this.scrollView.transform;
-        int itemCount = robot.childCount;
+        Transform childrenRoot = this.scrollView.transform;
+        int itemCount = childrenRoot.childCount;
         float lastItemButtonY = this.templateItem.transform.localPosition.y;
         for(int i = 0; i < itemCount; i++) {          
-            GameObject itemButton = robot.GetChild(i).gameObject;
+            GameObject itemButton = childrenRoot.GetChild(i).gameObject;
             
-            ItemShopButtonGUI itemGUIz = itemButton.GetComponent<ItemShopButtonGUI>();
-            if(itemGUIz == null) continue;
-            GameObject itemDescButton = itemGUIz.transform.FindChild("DescButton").gameObject;
-            Vector3 newPosition = new Vector3(itemGUIz.transform.localPosition.x, lastItemButtonY, itemGUIz.transform.localPosition.z);
-            itemGUIz.transform.localPosition = newPosition;
+            ItemShopButtonGUI buttonGUI = itemButton.GetComponent<ItemShopButtonGUI>();
+            if(buttonGUI == null) continue;
+            GameObject itemDescButton = buttonGUI.transform.FindChild("DescButton").gameObject;
+            Vector3 newPosition = new Vector3(buttonGUI.transform.localPosition.x, lastItemButtonY, buttonGUI.transform.localPosition.z);
+            buttonGUI.transform.localPosition = newPosition;
 
             float itemButtonHeight = this.templateItemHeight;
-            if (itemGUIz.descOpen)
-                itemButtonHeight = this.calculateItemHeightDependingOnDescription(itemGUIz);
+            if (buttonGUI.descOpen)
+                itemButtonHeight = this.calculateItemHeightDependingOnDescription(buttonGUI);
 
             //expand if tapped
             bool willChangeState = false;
             bool parentPositionSeted = false;
             
             if (itemDescButton == tappedDescButton) {
-                itemGUIz.descOpen = !itemGUIz.descOpen;
-                this.FillButtonData(itemButton, itemGUIz.itemState);
-                itemButtonHeight = this.calculateItemHeightDependingOnDescription(itemGUIz);
+                buttonGUI.descOpen = !buttonGUI.descOpen;
+                this.FillButtonData(itemButton, buttonGUI.itemState);
+                itemButtonHeight = this.calculateItemHeightDependingOnDescription(buttonGUI);
             }
             else { //contract
-                if (itemGUIz.descOpen) {
-                    itemGUIz.descOpen = false;
-                    this.FillButtonData(itemButton, itemGUIz.itemState);
-                    itemButtonHeight = this.calculateItemHeightDependingOnDescription(itemGUIz);
+                if (buttonGUI.descOpen) {
+                    buttonGUI.descOpen = false;
+                    this.FillButtonData(itemButton, buttonGUI.itemState);
+                    itemButtonHeight = this.calculateItemHeightDependingOnDescription(buttonGUI);
                 }
             }
 
@@ -1701,26 +1701,26 @@ public class ItemShopGUI : MonoBehaviour {
     }
 
     private void softPurchase(ItemShopButtonGUI itemGUI) {
-        int cost;
-        int resource;
+        int costGold;
+        int costGems;
 
         ShopItemState itemState = itemGUI.buyButton.gameObject.GetComponent<ItemShopBuyButtonGUI>().itemState;
         if (itemState.upgrading) {
-            resource = 0;
-            cost = itemGUI.upgradeBarGUI.calculateRushPrice();
+            costGems = 0;
+            costGold = itemGUI.upgradeBarGUI.calculateRushPrice();
         }
         else {
-            cost = itemState.GetCostGold(itemState.currentLevel + 1);
-            resource = itemState.GetCostGem(itemState.currentLevel + 1);
+            costGold = itemState.GetCostGold(itemState.currentLevel + 1);
+            costGems = itemState.GetCostGem(itemState.currentLevel + 1);
         }
         int paid = 0;
         string currencyType = string.Empty;
         int ownedGold = HQ.center.currency.gold;
         int ownedGems = HQ.center.currency.gems;
-		if (cost > 0 && ownedGold >= cost) {
-			paid = cost;
+		if (costGold > 0 && ownedGold >= costGold) {
+			paid = costGold;
             currencyType = "gold";
-			HQ.center.currency.gold -= cost;
+			HQ.center.currency.gold -= costGold;
 
 			string eventType = string.Empty;
 			string itemLevelkind = string.Empty;
@@ -1742,13 +1742,13 @@ public class ItemShopGUI : MonoBehaviour {
 				break;
 			}
 
-			GameAnalyticsSDK.GameAnalytics.NewResourceEvent(GameAnalyticsSDK.GA_Resource.GAResourceFlowType.GAResourceFlowTypeSink, "COINS", cost,
+			GameAnalyticsSDK.GameAnalytics.NewResourceEvent(GameAnalyticsSDK.GA_Resource.GAResourceFlowType.GAResourceFlowTypeSink, "COINS", costGold,
 				eventType, itemLevelkind);
         }
-        else if (cost <= 0 && ownedGems >= resource) {
-            paid = resource;
+        else if (costGold <= 0 && ownedGems >= costGems) {
+            paid = costGems;
             currencyType = "gems";
-            HQ.center.currency.gems -= resource;
+            HQ.center.currency.gems -= costGems;
         }
         if (currencyType != string.Empty) { //if something paid, then upgrade..
             itemState.LevelUp();
@@ -1780,8 +1780,8 @@ public class ItemShopGUI : MonoBehaviour {
             ShopItemDefinition itemDefinition = null;
 
             if(itemState.definition.shopType == ShopItemSheetUtil.ShopType.FLOOR_SHOP) {
-                Floor.Kind myKind = (Floor.Kind)itemState.definition.kind;
-                if(Sheets.floorItemSheet.shopItemDefinitions.TryGetValue(myKind.ToString(), out itemDefinition) && itemDefinition != null) {
+                Floor.Kind floorKind = (Floor.Kind)itemState.definition.kind;
+                if(Sheets.floorItemSheet.shopItemDefinitions.TryGetValue(floorKind.ToString(), out itemDefinition) && itemDefinition != null) {
                     int itemDemandKind = itemState.definition.kind;
                     Debug.Log("Kind >>>> " + itemDemandKind);
                     EventManager.manager.FloorAchiveUpgraded(HQ.center.mapState.floorItemStates[itemDemandKind].currentLevel.ToString());
@@ -1791,9 +1791,9 @@ public class ItemShopGUI : MonoBehaviour {
     }
 
     private void enableScrolling(bool scrollingEnabled) {
-        foreach (GameObject itemTransform in this.itemButtons) {
-            UIDragScrollView uiscrollView = itemTransform.GetComponent<UIDragScrollView>();
-            uiscrollView.enabled = scrollingEnabled;
+        foreach (GameObject itemButton in this.itemButtons) {
+            UIDragScrollView dragScrollView = itemButton.GetComponent<UIDragScrollView>();
+            dragScrollView.enabled = scrollingEnabled;
         }
     }
 }
