@@ -218,7 +218,7 @@ public class ItemShopButtonGUI : MonoBehaviour
         // current row position
         int row = 0;
 
-        GameObject lastItemShop = statsWidget.gameObject;
+        GameObject lastStatsWidget = statsWidget.gameObject;
 		UIWidget statsWidgetUIWidget = statsWidget.GetComponent<UIWidget>();
 
 		Transform anchorSavedTarget = statsWidgetUIWidget.topAnchor.target;
@@ -229,31 +229,31 @@ public class ItemShopButtonGUI : MonoBehaviour
         for (int i = 2; i <= 2; i++) { 
 
 			// Instantiate new copy
-            GameObject cr = Instantiate(statsWidget.gameObject, statsWidget.transform.position, statsWidget.transform.rotation) as GameObject;
+            GameObject statsCopy = Instantiate(statsWidget.gameObject, statsWidget.transform.position, statsWidget.transform.rotation) as GameObject;
 
 			// Set Parent & Scale
-            cr.transform.parent = statsWidget.transform.parent;
-            cr.transform.localScale = statsWidget.transform.localScale;
+            statsCopy.transform.parent = statsWidget.transform.parent;
+            statsCopy.transform.localScale = statsWidget.transform.localScale;
 
 			// ID
-            cr.name = "StatsWidget" + i;
-            Debug.Log(cr.name);
+            statsCopy.name = "StatsWidget" + i;
+            Debug.Log(statsCopy.name);
 
 			// Get UIWidget and remove top anchors
-            UIWidget newCrUIWidget = cr.GetComponent<UIWidget>();
-            newCrUIWidget.topAnchor.target = null;
+            UIWidget copyWidget = statsCopy.GetComponent<UIWidget>();
+            copyWidget.topAnchor.target = null;
 
 			// Get slot bounds
-            Bounds bounds = newCrUIWidget.CalculateBounds(transform);
+            Bounds bounds = copyWidget.CalculateBounds(transform);
             
             // Get slot position
             Vector3 slotPos = new Vector3 (statsWidget.transform.localPosition.x + counter * bounds.size.x, 
 				statsWidget.transform.localPosition.y - row*bounds.size.y, 1);
             
             // Change its position
-            cr.transform.localPosition = slotPos;
-            newCrUIWidget.topAnchor.target = anchorSavedTarget;
-            newCrUIWidget.topAnchor.relative = relativeSavedTopAnchor;
+            statsCopy.transform.localPosition = slotPos;
+            copyWidget.topAnchor.target = anchorSavedTarget;
+            copyWidget.topAnchor.relative = relativeSavedTopAnchor;
                      
             counter++;
 
@@ -263,13 +263,13 @@ public class ItemShopButtonGUI : MonoBehaviour
                 counter = 0;
                 row ++;
 
-                anchorSavedTarget = lastItemShop.transform;
+                anchorSavedTarget = lastStatsWidget.transform;
                 relativeSavedTopAnchor = 0;                
             }
             
-            Debug.Log("slotPos: " + slotPos + "  localPos: " + cr.transform.localPosition);
+            Debug.Log("slotPos: " + slotPos + "  localPos: " + statsCopy.transform.localPosition);
             
-            lastItemShop = cr;
+            lastStatsWidget = statsCopy;
 
         }
     }
@@ -296,30 +296,30 @@ public class ItemShopButtonGUI : MonoBehaviour
 	// Shows or hides stats depending on the currency and passed property.
 	public void showStats(bool showStat, bool showUpgradeData) {
         for (int i=0; i<itemStats.Count; i++) {
-            Transform sttr = transform.FindChild("StatsWidget" + (i+1));
-            ItemShopStatsWidget sw = sttr.gameObject.GetComponent<ItemShopStatsWidget>();
-            ItemStats crrStat = itemStats[i];
-            crrStat.widget = sw;
-            if (sw != null) {
+            Transform statsTransform = transform.FindChild("StatsWidget" + (i+1));
+            ItemShopStatsWidget widget = statsTransform.gameObject.GetComponent<ItemShopStatsWidget>();
+            ItemStats stat = itemStats[i];
+            stat.widget = widget;
+            if (widget != null) {
                 // Show stats?
-                sw.gameObject.SetActive(showStat);
+                widget.gameObject.SetActive(showStat);
             
                 // Ok now set up the variables
 
 
-                sw.statNameLabel.text = crrStat.name + ": ";
-                sw.statValue1Label.text = crrStat.value1;
-                sw.arrowLabel.gameObject.SetActive(showStat && showUpgradeData);
-                if (crrStat.value2 != string.Empty) sw.statValue2Label.text = crrStat.value2;
-                sw.statValue2Label.gameObject.SetActive(showStat && showUpgradeData);
+                widget.statNameLabel.text = stat.name + ": ";
+                widget.statValue1Label.text = stat.value1;
+                widget.arrowLabel.gameObject.SetActive(showStat && showUpgradeData);
+                if (stat.value2 != string.Empty) widget.statValue2Label.text = stat.value2;
+                widget.statValue2Label.gameObject.SetActive(showStat && showUpgradeData);
             }
         }
 
         // Everything else set to inactive
         for (int i=itemStats.Count; i < MAX_STATS; i++) {
-            Transform sttr = transform.FindChild("StatsWidget" + (i+1));
-            ItemShopStatsWidget sw = sttr.gameObject.GetComponent<ItemShopStatsWidget>();
-            sw.gameObject.SetActive(false);
+            Transform statsTransform = transform.FindChild("StatsWidget" + (i+1));
+            ItemShopStatsWidget widget = statsTransform.gameObject.GetComponent<ItemShopStatsWidget>();
+            widget.gameObject.SetActive(false);
         }
     }
 

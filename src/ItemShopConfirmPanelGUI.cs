@@ -41,8 +41,8 @@ public class ItemShopConfirmPanelGUI : MonoBehaviour
 		GameObject forAmountText = this.transform.Find("ForAmountLabel").gameObject;
 		UILabel forAmountLabel = forAmountText.GetComponent<UILabel>();
 
-		string currenlyCash = toPayGold > 0 ? toPayGold.ToString() : toPayGems.ToString();
-		forAmountLabel.text = "LEVEL " + (chosenItemState.currentLevel + 1).ToString() + " FOR " + currenlyCash + "?";
+		string price = toPayGold > 0 ? toPayGold.ToString() : toPayGems.ToString();
+		forAmountLabel.text = "LEVEL " + (chosenItemState.currentLevel + 1).ToString() + " FOR " + price + "?";
 		
 		this.transform.Find("GoldIconSprite").gameObject.SetActive(toPayGold > 0);
 		this.transform.Find("GemIconSprite").gameObject.SetActive(toPayGems > 0);

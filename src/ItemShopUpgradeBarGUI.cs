@@ -85,7 +85,7 @@ public class ItemShopUpgradeBarGUI : MonoBehaviour {
         itemShopGUI.FillButtonData(transform.parent.parent.gameObject, itemState);
         uiProgressSprite.fillAmount = progress;
         float secondsLeft = secondsInUpgradeDuration - secondsPassed;
-        string textF = "";
+        string timeText = "";
         float numberOfSecondsInDay = 1 * 24 * 60 * 60;
         float numberOfSecondsInHour = 1 * 60 * 60;
         float numberOfSecondsInMinute = 1 * 60;
@@ -94,8 +94,8 @@ public class ItemShopUpgradeBarGUI : MonoBehaviour {
         float hours = Mathf.Floor((secondsLeft - (days * numberOfSecondsInDay)) / numberOfSecondsInHour);
         float minutes = Mathf.Floor((secondsLeft - (days * numberOfSecondsInDay + hours * numberOfSecondsInHour)) / numberOfSecondsInMinute);
         float seconds = Mathf.Floor((secondsLeft ) - (days * numberOfSecondsInDay + hours * numberOfSecondsInHour + minutes * numberOfSecondsInMinute));
-        textF += ((int)hours).ToString("d2") + ":" + ((int)minutes).ToString("d2") + ":" + ((int)seconds).ToString("d2");
+        timeText += ((int)hours).ToString("d2") + ":" + ((int)minutes).ToString("d2") + ":" + ((int)seconds).ToString("d2");
 
-        uiTimerLabel.text = textF;
+        uiTimerLabel.text = timeText;
     }
 }
