@@ -158,10 +158,10 @@ public class SpecialItemSheet
     {
         foreach (KeyValuePair<string, SpecialItemDefinition> pair in specialItemDefinitions)
         {
-            SpecialItemDefinition spellDef = pair.Value;
-            if (name == spellDef.name)
+            SpecialItemDefinition itemDef = pair.Value;
+            if (name == itemDef.name)
             {
-                return spellDef;
+                return itemDef;
             }
         }
         return null;

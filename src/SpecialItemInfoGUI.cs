@@ -9,11 +9,11 @@ public class SpecialItemInfoGUI : MonoBehaviour {
 		okButton.SetActive(true);
 		UISprite itemSprite = transform.Find("ItemSprite").gameObject.GetComponent<UISprite>();
 		itemSprite.spriteName = itemDefinition.iconName;
-		GameObject skillNameLabel = transform.Find("NameLabel").gameObject;
-		UILabel skillNameUILabel = skillNameLabel.GetComponent<UILabel>();
-		skillNameUILabel.text = itemDefinition.itemName;
-		UILabel skillDescLabel = transform.Find("DescLabel").gameObject.GetComponent<UILabel>();
-		skillDescLabel.text = itemDefinition.description;
+		GameObject itemNameLabel = transform.Find("NameLabel").gameObject;
+		UILabel itemNameUILabel = itemNameLabel.GetComponent<UILabel>();
+		itemNameUILabel.text = itemDefinition.itemName;
+		UILabel itemDescLabel = transform.Find("DescLabel").gameObject.GetComponent<UILabel>();
+		itemDescLabel.text = itemDefinition.description;
 		UILabel lockedLabel = transform.Find("LockedLabel").gameObject.GetComponent<UILabel>();
 		lockedLabel.gameObject.SetActive(itemDefinition.lockedByLevelRequirements);
 		if(itemDefinition.lockedByLevelRequirements){

@@ -131,14 +131,14 @@ public class SpecialItemsListGUI : MonoBehaviour{
 				continue;
 			}
 			if(child==templateItem){
-				GameObject itemB = child.transform.Find("ItemButton").gameObject;
-				UIEventListener.Get(itemB).onClick -= this.onClickItemHandler;
-				GameObject infoB = itemB.transform.Find("InfoButton").gameObject;
-				UIEventListener.Get(infoB).onClick -= this.onClickInfoHandler;
+				GameObject itemButton = child.transform.Find("ItemButton").gameObject;
+				UIEventListener.Get(itemButton).onClick -= this.onClickItemHandler;
+				GameObject infoButton = itemButton.transform.Find("InfoButton").gameObject;
+				UIEventListener.Get(infoButton).onClick -= this.onClickInfoHandler;
 				Transform trade = child.transform.Find("TradeButton");
 				if(trade!=null){
-					GameObject tradeB = trade.gameObject;
-					UIEventListener.Get(tradeB).onClick -= this.onClickTradeHandler;
+					GameObject tradeButton = trade.gameObject;
+					UIEventListener.Get(tradeButton).onClick -= this.onClickTradeHandler;
 				}
 				continue;
 			}
@@ -161,7 +161,7 @@ public class SpecialItemsListGUI : MonoBehaviour{
 		previousItemButton.isEnabled = true;
 		float itemListX = previousItem.transform.localPosition.x;
 		int i = 1;
-		int j = 1;
+		int rowCount = 1;
 		foreach(SpecialItemGUIDef itemDefinition in itemDefinitions){
 			GameObject currentItem;
 			UISprite currentItemSprite;
@@ -190,9 +190,9 @@ public class SpecialItemsListGUI : MonoBehaviour{
 			}
 			currentItemSprite.leftAnchor.target = null;
 			currentItemSprite.topAnchor.target = null;
-			Bounds secondaryBounds = NGUIMath.CalculateRelativeWidgetBounds(referentSystem, currentItem.transform);
+			Bounds currentItemBounds = NGUIMath.CalculateRelativeWidgetBounds(referentSystem, currentItem.transform);
 			
-			if(secondaryBounds.max.x>initialScrollViewBounds.max.x){
+			if(currentItemBounds.max.x>initialScrollViewBounds.max.x){
 				//need to wrap around
 				Vector3 wrapOffsetVector = new Vector3(0, templateItemBounds.size.y, 0);
 				Vector3 wrapOffsetVectorInWorld = toWorld.MultiplyVector(wrapOffsetVector);
@@ -201,18 +201,18 @@ public class SpecialItemsListGUI : MonoBehaviour{
 				//need to put this back cos it just got lost
 				currentItemSprite.leftAnchor.target = null;
 				currentItemSprite.topAnchor.target = null;
-				j++;
+				rowCount++;
 			}
 			else {
 			}
-			BoxCollider docker = GetComponent<BoxCollider>();
-			Vector3 size = docker.size;
-			Vector3 center = docker.center;
+			BoxCollider listCollider = GetComponent<BoxCollider>();
+			Vector3 size = listCollider.size;
+			Vector3 center = listCollider.center;
 			center.y = center.y+size.y/2;
-			size.y=initialColliderHeight*j;
+			size.y=initialColliderHeight*rowCount;
 			center.y-=size.y/2;
-			docker.size=size;
-			docker.center=center;
+			listCollider.size=size;
+			listCollider.center=center;
 			FillItemData(currentItem, itemDefinition);
 			items.Add (currentItem);
 			previousItem = currentItem;
@@ -239,16 +239,16 @@ public class SpecialItemsListGUI : MonoBehaviour{
 	
 	public void onClickInfoHandler (GameObject buttonClicked){
 		GameObject item = buttonClicked.transform.parent.parent.gameObject;
-		SpecialItemGUI pig = item.GetComponent<SpecialItemGUI>();
-		SpecialItemInfoGUI sigui = infoPanel.GetComponent<SpecialItemInfoGUI>();
-		sigui.openPanel(pig.itemDefinition);
+		SpecialItemGUI itemGUI = item.GetComponent<SpecialItemGUI>();
+		SpecialItemInfoGUI infoGUI = infoPanel.GetComponent<SpecialItemInfoGUI>();
+		infoGUI.openPanel(itemGUI.itemDefinition);
 	}
 	
 	public void onClickItemHandler (GameObject buttonClicked){
 		GameObject highlight = buttonClicked.transform.Find("HighlightIcon").gameObject;
-		SpecialItemGUI pig = buttonClicked.transform.parent.GetComponent<SpecialItemGUI>();
+		SpecialItemGUI itemGUI = buttonClicked.transform.parent.GetComponent<SpecialItemGUI>();
 		if(!highlight.activeSelf){
-			if(pig.itemDefinition.amount==0 || pig.itemDefinition.lockedByLevelRequirements) return;
+			if(itemGUI.itemDefinition.amount==0 || itemGUI.itemDefinition.lockedByLevelRequirements) return;
 			//a new one was just selected
 			if(numSelected==maxSelected){
 				//first we need to take off the first one in the selection list if maximum reached
@@ -259,8 +259,8 @@ public class SpecialItemsListGUI : MonoBehaviour{
 				removeButton.SetActive(false);
 				numSelected--;
 			}
-			pig.itemDefinition.selected = true;
-			selectionOrderList.Add(pig.itemDefinition);
+			itemGUI.itemDefinition.selected = true;
+			selectionOrderList.Add(itemGUI.itemDefinition);
 			numSelected++;
 			specialItemsPanelGUI.memorizeEquipped();
 			specialItemsPanelGUI.refreshSelectedItems();
@@ -268,8 +268,8 @@ public class SpecialItemsListGUI : MonoBehaviour{
 
 		}
 		else if(numSelected>minSelected){
-			pig.itemDefinition.selected = false;
-			selectionOrderList.Remove(pig.itemDefinition);
+			itemGUI.itemDefinition.selected = false;
+			selectionOrderList.Remove(itemGUI.itemDefinition);
 			numSelected--;
 			specialItemsPanelGUI.memorizeEquipped();
 			specialItemsPanelGUI.refreshSelectedItems();
@@ -280,15 +280,15 @@ public class SpecialItemsListGUI : MonoBehaviour{
 	public void onClickTradeHandler (GameObject buttonClicked){
 		GameObject item = buttonClicked.transform.parent.gameObject;
 		lastItemClicked = item;
-		SpecialItemGUI pig = item.GetComponent<SpecialItemGUI>();
-		SpecialItemConfirmPanel sicp = confirmPanel.GetComponent<SpecialItemConfirmPanel>();
-		sicp.openPanel(pig.itemDefinition);
+		SpecialItemGUI itemGUI = item.GetComponent<SpecialItemGUI>();
+		SpecialItemConfirmPanel confirmPanelGUI = confirmPanel.GetComponent<SpecialItemConfirmPanel>();
+		confirmPanelGUI.openPanel(itemGUI.itemDefinition);
 	}
 	
 	public void RefreshItems(){
 		foreach(GameObject itemPanel in items){
-			SpecialItemGUI pig = itemPanel.GetComponent<SpecialItemGUI>();
-			FillItemData(itemPanel, pig.itemDefinition);
+			SpecialItemGUI itemGUI = itemPanel.GetComponent<SpecialItemGUI>();
+			FillItemData(itemPanel, itemGUI.itemDefinition);
 		}
 	}
 	
@@ -316,28 +316,28 @@ public class SpecialItemsListGUI : MonoBehaviour{
 			amountBg.color = Color.gray;
 			
 			//unique
-			Transform tu = itemPanel.transform.Find("UniqueLabel");
-			if(tu!=null){
-				UILabel uniqueLabel = tu.GetComponent<UILabel>();
+			Transform uniqueLabelTransform = itemPanel.transform.Find("UniqueLabel");
+			if(uniqueLabelTransform!=null){
+				UILabel uniqueLabel = uniqueLabelTransform.GetComponent<UILabel>();
 				uniqueLabel.color = Color.gray;
 			}
 			
 			//trade
-			Transform tt = itemPanel.transform.Find("TradeButton");
-			if(tt!=null){
-				tt.GetComponent<UIButton>().isEnabled = false;
-				UISprite gemIcon = tt.Find(
+			Transform tradeTransform = itemPanel.transform.Find("TradeButton");
+			if(tradeTransform!=null){
+				tradeTransform.GetComponent<UIButton>().isEnabled = false;
+				UISprite gemIcon = tradeTransform.Find(
 					"GemIcon").GetComponent<UISprite>();
 				gemIcon.color = Color.gray;
-				UISprite goldIcon = tt.Find(
+				UISprite goldIcon = tradeTransform.Find(
 					"GoldIcon").GetComponent<UISprite>();
 				goldIcon.color = Color.gray;
 				
-				UILabel tradeLabel = tt.Find(
+				UILabel tradeLabel = tradeTransform.Find(
 					"TradeLabel").GetComponent<UILabel>();
 				tradeLabel.color = Color.gray;
 
-				UILabel tradePriceLabel = tt.Find(
+				UILabel tradePriceLabel = tradeTransform.Find(
 					"PriceLabel").GetComponent<UILabel>();
 				tradePriceLabel.color = Color.gray;
 			}
@@ -361,9 +361,9 @@ public class SpecialItemsListGUI : MonoBehaviour{
 		locked.gameObject.SetActive(itemDefinition.lockedByLevelRequirements);
 		GameObject itemAmount = null;
 		GameObject itemAmountBg = null;
-		Transform theAmount = itemButton.transform.Find("AmountLabel");
-		if(theAmount!=null){
-			itemAmount = theAmount.gameObject;
+		Transform amountTransform = itemButton.transform.Find("AmountLabel");
+		if(amountTransform!=null){
+			itemAmount = amountTransform.gameObject;
 			itemAmountBg = itemButton.transform.Find("AmountBg").gameObject;
 			UILabel itemAmountLabel= itemAmount.GetComponent<UILabel>();
 			itemAmountLabel.color = Color.white;
@@ -372,20 +372,20 @@ public class SpecialItemsListGUI : MonoBehaviour{
 				"AmountBg").GetComponent<UISprite>();
 			itemAmountBgSprite.color = Color.white;
 		}
-		Transform tu = item.transform.Find("UniqueLabel");
-		if(tu!=null){
-			tu.gameObject.SetActive(false);
+		Transform uniqueLabelTransform = item.transform.Find("UniqueLabel");
+		if(uniqueLabelTransform!=null){
+			uniqueLabelTransform.gameObject.SetActive(false);
 		}
 		
 		GameObject tradeButton = null;
-		Transform tt = item.transform.Find("TradeButton");
+		Transform tradeTransform = item.transform.Find("TradeButton");
 		bool sell = false;
 		UILabel tradeLabel = null;
-		if(tt!=null){
-			tradeButton = tt.gameObject;
+		if(tradeTransform!=null){
+			tradeButton = tradeTransform.gameObject;
 			UIButton tradeButtonButton = tradeButton.GetComponent<UIButton>();
 			tradeButtonButton.isEnabled = true;
-			tradeLabel= tt.Find(
+			tradeLabel= tradeTransform.Find(
 				"TradeLabel").GetComponent<UILabel>();
 			if(itemDefinition.amount==0){
 				tradeLabel.text = "BUY";
@@ -418,7 +418,7 @@ public class SpecialItemsListGUI : MonoBehaviour{
 			priceLabel.SetActive(true);
 			UILabel tradePriceLabel = priceLabel.GetComponent<UILabel>();
 			UILabel tradeTitleLabel = tradeLabel.GetComponent<UILabel>();
-			UIButton tradeButti = tradeButton.GetComponent<UIButton>();
+			UIButton tradeUIButton = tradeButton.GetComponent<UIButton>();
 			bool disable = false;
 			if(itemDefinition.costGold>0){
 				disable = !sell&&(HQ.center.currency.gold < itemDefinition.costGold);
@@ -432,7 +432,7 @@ public class SpecialItemsListGUI : MonoBehaviour{
 				tradePriceLabel.color = disable?Color.red:Color.white;
 				tradeTitleLabel.color = disable?Color.red:Color.white;
 			}
-			tradeButti.isEnabled = sell || (!disable);
+			tradeUIButton.isEnabled = sell || (!disable);
 			goldIcon.color=Color.white;
 			gemIcon.color=Color.white;
 		}

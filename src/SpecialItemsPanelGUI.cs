@@ -112,7 +112,7 @@ public class SpecialItemsPanelGUI : MonoBehaviour
 
 			SpecialItemGUIDef gui = new SpecialItemGUIDef();
 			gui.itemName = state.definition.name;
-			gui.kind = (int)def.kind;
+			gui.kind = def.kind;
 			gui.iconName = levelDef.iconName;
 			gui.alwaysPresent = false;
 			gui.spendable = false;
@@ -309,9 +309,9 @@ public class SpecialItemsPanelGUI : MonoBehaviour
 					hiddenTemplateItem.transform.localScale = selectedTemplateItem.transform.localScale;
 					hiddenTemplateItem.name = "ItemPanel" + i;
 					
-					UISprite uisprite1 = hiddenTemplateItem.GetComponent<UISprite>();
-					uisprite1.leftAnchor.target = selectedTemplateItem.transform;
-					uisprite1.leftAnchor.Set(1.10f, 0);
+					UISprite itemSprite = hiddenTemplateItem.GetComponent<UISprite>();
+					itemSprite.leftAnchor.target = selectedTemplateItem.transform;
+					itemSprite.leftAnchor.Set(1.10f, 0);
 				}
 
 				equippedItemTemplates.Add(hiddenTemplateItem);
