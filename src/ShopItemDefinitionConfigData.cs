@@ -156,9 +156,9 @@ public class DragonRequired
 	public static string DragonReqTagName = "DragonRequired";
 	public static DragonRequired CreateFrom(XmlNode xml)
 	{
-		DragonRequired sr = new DragonRequired();
-		sr.Load(xml);
-		return sr;
+		DragonRequired dragonRequired = new DragonRequired();
+		dragonRequired.Load(xml);
+		return dragonRequired;
 	}
 	public void Load(XmlNode xml)
 	{
@@ -189,9 +189,9 @@ public class ShopItemStat
 	public static string TagName = "Stat";
 	public static ShopItemStat CreateFrom(XmlNode xml)
 	{
-		ShopItemStat shopItemLevel = new ShopItemStat();
-		shopItemLevel.Load(xml);
-		return shopItemLevel;
+		ShopItemStat shopItemStat = new ShopItemStat();
+		shopItemStat.Load(xml);
+		return shopItemStat;
 	}
 	public void Load(XmlNode xml)
 	{
