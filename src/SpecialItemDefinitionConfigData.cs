@@ -2,7 +2,6 @@ using UnityEngine;
 using System.Xml;
 using System;
 using System.Collections.Generic;
-using JalteRix;
 
 [Serializable]
 public class SpecialItemDefinition
@@ -159,10 +158,10 @@ public class SpecialItemSheet
     {
         foreach (KeyValuePair<string, SpecialItemDefinition> pair in specialItemDefinitions)
         {
-            SpecialItemDefinition spellDef = pair.Value;
-            if (name == spellDef.name)
+            SpecialItemDefinition itemDef = pair.Value;
+            if (name == itemDef.name)
             {
-                return spellDef;
+                return itemDef;
             }
         }
         return null;
