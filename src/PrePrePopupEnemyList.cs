@@ -98,42 +98,36 @@ public class PrePrePopupEnemyList : MonoBehaviour
             fillList(itemList);
             listRefilled = true;
         }
-        Bounds bounds = uiScroll.bounds;
-        Bounds bounds2 = bounds;
-        Vector2 vector = bounds2.min;
-        Bounds bounds3 = bounds;
-        Vector2 vector2 = bounds3.max;
-        bool flag = false;
-        bool flag2 = false;
+        Bounds scrollBounds = uiScroll.bounds;
+        Vector2 scrollMin = scrollBounds.min;
+        Vector2 scrollMax = scrollBounds.max;
+        bool itemLeftOfView = false;
+        bool itemRightOfView = false;
         for (int i = 0; i < items.Count; i++)
         {
             PrePrePopupItemDefinition itemDefinition = itemList[i];
-            UISprite uISprite = itemSprites[i];
-            Bounds bounds4 = uISprite.CalculateBounds(referentSystem.transform);
-            Bounds bounds5 = bounds4;
-            Vector3 center = bounds5.center;
-            if (center.x < initialScrollViewBounds.min.x)
+            UISprite itemSprite = itemSprites[i];
+            Bounds itemBounds = itemSprite.CalculateBounds(referentSystem.transform);
+            if (itemBounds.center.x < initialScrollViewBounds.min.x)
             {
-                flag = true;
+                itemLeftOfView = true;
             }
-            Bounds bounds6 = bounds4;
-            Vector3 center2 = bounds6.center;
-            if (center2.x > initialScrollViewBounds.max.x)
+            if (itemBounds.center.x > initialScrollViewBounds.max.x)
             {
-                flag2 = true;
+                itemRightOfView = true;
             }
         }
     }
 
     private void Start()
     {
-        scrollView = base.gameObject;
+        scrollView = gameObject;
         uiScroll = scrollView.GetComponent<UIScrollView>();
         scrollPanel = uiScroll.GetComponent<UIPanel>();
         float width = scrollPanel.width;
-        UIWidget component = templateItem.GetComponent<UIWidget>();
-        spaceBetweenItems = relativeSpaceBetweenItems * component.width;
-        initialTemplateItemLocalPosition = component.transform.localPosition;
+        UIWidget templateWidget = templateItem.GetComponent<UIWidget>();
+        spaceBetweenItems = relativeSpaceBetweenItems * templateWidget.width;
+        initialTemplateItemLocalPosition = templateWidget.transform.localPosition;
         referentSystem = HQ.center.uiManager.uiRoot.transform;
         toWorld = referentSystem.localToWorldMatrix;
         Vector3[] sides = scrollView.GetComponent<UIPanel>().GetSides(referentSystem);
@@ -142,14 +136,13 @@ public class PrePrePopupEnemyList : MonoBehaviour
             initialScrollViewBounds.Encapsulate(sides[i]);
         }
         sides = scrollView.GetComponent<UIPanel>().GetSides(scrollView.transform);
-        int j = 0;
-        for (int num = 3; j < num; j++)
+        for (int j = 0; j < 3; j++)
         {
             initialScrollViewBoundsLocal.Encapsulate(sides[j]);
         }
         if (!measured)
         {
-            templateItemBounds = NGUIMath.CalculateRelativeWidgetBounds(referentSystem, component.transform);
+            templateItemBounds = NGUIMath.CalculateRelativeWidgetBounds(referentSystem, templateWidget.transform);
             measured = true;
         }
         if (!defaultInitialized)
@@ -161,19 +154,19 @@ public class PrePrePopupEnemyList : MonoBehaviour
 
     public void clearList()
     {
-        Transform transform = scrollView.transform;
-        int childCount = transform.childCount;
-        for (int num = 0; num < childCount; num++)
+        Transform scrollTransform = scrollView.transform;
+        int childCount = scrollTransform.childCount;
+        for (int i = 0; i < childCount; i++)
         {
-            GameObject gameObject = transform.GetChild(num).gameObject;
-            if (gameObject == templateItem)
+            GameObject child = scrollTransform.GetChild(i).gameObject;
+            if (child == templateItem)
             {
-                GameObject gameObject2 = gameObject.transform.Find("ItemButton").gameObject;
-                UIEventListener.Get(gameObject2).onClick -= onClickItemHandler;
+                GameObject itemButton = child.transform.Find("ItemButton").gameObject;
+                UIEventListener.Get(itemButton).onClick -= onClickItemHandler;
             }
             else
             {
-                UnityEngine.Object.Destroy(gameObject);
+                UnityEngine.Object.Destroy(child);
             }
         }
         items.Clear();
@@ -185,97 +178,73 @@ public class PrePrePopupEnemyList : MonoBehaviour
         clearList();
         itemInitialPositions.Clear();
         uiScroll.ResetPosition();
-        GameObject gameObject = scrollView.transform.Find("ItemWidget").gameObject;
+        GameObject lastItem = scrollView.transform.Find("ItemWidget").gameObject;
         if (itemDefinitions.Count == 0)
         {
-            gameObject.SetActive(false);
+            lastItem.SetActive(false);
             return;
         }
-        UISprite uISprite = gameObject.transform.Find("ItemButton").gameObject.GetComponent<UISprite>();
-        UIButton component = uISprite.GetComponent<UIButton>();
-        component.isEnabled = true;
-        float num = uISprite.drawingDimensions.x * 2f;
-        Vector3 localPosition = gameObject.transform.localPosition;
-        float x = localPosition.x;
-        int num2 = 1;
-        int num3 = 1;
+        UISprite lastSprite = lastItem.transform.Find("ItemButton").gameObject.GetComponent<UISprite>();
+        lastSprite.GetComponent<UIButton>().isEnabled = true;
+        float num = lastSprite.drawingDimensions.x * 2f;
+        float x = lastItem.transform.localPosition.x;
+        int itemNumber = 1;
+        int rowCount = 1;
         foreach (PrePrePopupItemDefinition itemDefinition in itemDefinitions)
         {
-            GameObject gameObject2;
-            UISprite uISprite2;
-            if (num2 == 1)
+            GameObject item;
+            UISprite itemSprite;
+            if (itemNumber == 1)
             {
-                gameObject2 = templateItem;
-                uISprite2 = uISprite;
-                itemDefinition.itemWidget = gameObject2.gameObject;
-                gameObject2.SetActive(true);
-                uISprite2.leftAnchor.target = null;
-                uISprite2.topAnchor.target = null;
-                gameObject2.transform.localPosition = initialTemplateItemLocalPosition;
+                item = templateItem;
+                itemSprite = lastSprite;
+                itemDefinition.itemWidget = item;
+                item.SetActive(true);
+                itemSprite.leftAnchor.target = null;
+                itemSprite.topAnchor.target = null;
+                item.transform.localPosition = initialTemplateItemLocalPosition;
             }
             else
             {
-                gameObject2 = (UnityEngine.Object.Instantiate(gameObject, gameObject.transform.position, gameObject.transform.rotation) as GameObject);
-                gameObject2.transform.parent = gameObject.transform.parent;
-                gameObject2.transform.localScale = gameObject.transform.localScale;
-                Vector3 size = templateItemBounds.size;
-                Vector3 vector = new Vector3(size.x * (1f + spacingXFactor), 0f, 0f);
-                Vector3 b = toWorld.MultiplyVector(vector);
-                Vector3 vector2 = gameObject.transform.position + b;
-                gameObject2.transform.position = vector2;
-                gameObject2.name = "ItemWidget" + num2;
-                uISprite2 = gameObject2.transform.Find("ItemButton").gameObject.GetComponent<UISprite>();
-                uISprite2.leftAnchor.target = null;
-                uISprite2.topAnchor.target = null;
-                itemDefinition.itemWidget = gameObject2.gameObject;
+                item = (UnityEngine.Object.Instantiate(lastItem, lastItem.transform.position, lastItem.transform.rotation) as GameObject);
+                item.transform.parent = lastItem.transform.parent;
+                item.transform.localScale = lastItem.transform.localScale;
+                Vector3 offset = new Vector3(templateItemBounds.size.x * (1f + spacingXFactor), 0f, 0f);
+                item.transform.position = lastItem.transform.position + toWorld.MultiplyVector(offset);
+                item.name = "ItemWidget" + itemNumber;
+                itemSprite = item.transform.Find("ItemButton").gameObject.GetComponent<UISprite>();
+                itemSprite.leftAnchor.target = null;
+                itemSprite.topAnchor.target = null;
+                itemDefinition.itemWidget = item;
             }
-            Bounds bounds = NGUIMath.CalculateRelativeWidgetBounds(referentSystem, gameObject2.transform);
+            Bounds itemBounds = NGUIMath.CalculateRelativeWidgetBounds(referentSystem, item.transform);
             if (wrapItems)
             {
-                Bounds bounds2 = bounds;
-                Vector3 max = bounds2.max;
-                float x2 = max.x;
-                Vector3 max2 = initialScrollViewBounds.max;
-                if (x2 > max2.x)
+                if (itemBounds.max.x > initialScrollViewBounds.max.x)
                 {
-                    Vector3 size2 = templateItemBounds.size;
-                    Vector3 vector3 = new Vector3(0f, size2.y * (1f + spacingYFactor), 0f);
-                    Vector3 vector4 = toWorld.MultiplyVector(vector3);
-                    Vector3 position = templateItem.transform.position;
-                    float x3 = position.x;
-                    Vector3 position2 = gameObject2.transform.position;
-                    Vector3 vector5 = new Vector3(x3, position2.y - vector4.y, 0f);
-                    gameObject2.transform.position = vector5;
-                    uISprite2.leftAnchor.target = null;
-                    uISprite2.topAnchor.target = null;
-                    num3++;
+                    Vector3 rowOffset = toWorld.MultiplyVector(new Vector3(0f, templateItemBounds.size.y * (1f + spacingYFactor), 0f));
+                    item.transform.position = new Vector3(templateItem.transform.position.x, item.transform.position.y - rowOffset.y, 0f);
+                    itemSprite.leftAnchor.target = null;
+                    itemSprite.topAnchor.target = null;
+                    rowCount++;
                 }
             }
-            FillItemData(gameObject2, itemDefinition);
-            items.Add(gameObject2);
-            itemSprites.Add(uISprite2);
-            gameObject = gameObject2;
-            uISprite = uISprite2;
-            num2++;
-            GameObject gameObject3 = gameObject.transform.Find("ItemButton").gameObject;
-            UIEventListener.Get(gameObject3).onClick += onClickItemHandler;
+            FillItemData(item, itemDefinition);
+            items.Add(item);
+            itemSprites.Add(itemSprite);
+            lastItem = item;
+            lastSprite = itemSprite;
+            itemNumber++;
+            GameObject itemButton = lastItem.transform.Find("ItemButton").gameObject;
+            UIEventListener.Get(itemButton).onClick += onClickItemHandler;
         }
         uiScroll.ResetPosition();
         foreach (GameObject item in items)
         {
-            NGUIMath.CalculateRelativeWidgetBounds(base.transform, item.transform);
-            Vector3 localPosition2 = item.transform.localPosition;
-            float x4 = localPosition2.x;
-            Vector3 localPosition3 = item.transform.localPosition;
-            float y = localPosition3.y;
-            Vector3 localPosition4 = item.transform.localPosition;
-            Vector3 vector6 = new Vector3(x4, y, localPosition4.z);
-            float x5 = vector6.x;
-            Vector3 center = initialScrollViewBoundsLocal.center;
-            float x6 = center.x;
-            Vector3 extents = initialScrollViewBounds.extents;
-            vector6.x = x5 - (x6 - extents.x);
-            itemInitialPositions.Add(vector6);
+            NGUIMath.CalculateRelativeWidgetBounds(transform, item.transform);
+            Vector3 initialPosition = item.transform.localPosition;
+            initialPosition.x -= initialScrollViewBoundsLocal.center.x - initialScrollViewBounds.extents.x;
+            itemInitialPositions.Add(initialPosition);
         }
         centerElements();
     }
@@ -283,9 +252,9 @@ public class PrePrePopupEnemyList : MonoBehaviour
     public void onClickItemHandler(GameObject buttonClicked)
     {
         AudioController.Play("button");
-        GameObject gameObject = buttonClicked.transform.parent.gameObject;
-        PrePrePopupItemGUI component = gameObject.GetComponent<PrePrePopupItemGUI>();
-        GameObject gameObject2 = buttonClicked.transform.Find("HighlightFrame").gameObject;
+        GameObject item = buttonClicked.transform.parent.gameObject;
+        PrePrePopupItemGUI itemGUI = item.GetComponent<PrePrePopupItemGUI>();
+        GameObject highlightFrame = buttonClicked.transform.Find("HighlightFrame").gameObject;
         ItemShopGUI itemShopGUI = HQ.center.uiManager.itemShop.GetComponent<ItemShopGUI>();
         itemShopGUI.openGuideBookFromPreBattleOnEnemy(buttonClicked.GetComponent<UIButton>());
     }
@@ -294,8 +263,8 @@ public class PrePrePopupEnemyList : MonoBehaviour
     {
         foreach (GameObject item in items)
         {
-            PrePrePopupItemGUI component = item.GetComponent<PrePrePopupItemGUI>();
-            FillItemData(item, component.itemDefinition);
+            PrePrePopupItemGUI itemGUI = item.GetComponent<PrePrePopupItemGUI>();
+            FillItemData(item, itemGUI.itemDefinition);
         }
     }
 
@@ -303,33 +272,31 @@ public class PrePrePopupEnemyList : MonoBehaviour
     {
         foreach (GameObject item in items)
         {
-            UIButton component = item.transform.Find("ItemButton").GetComponent<UIButton>();
-            component.isEnabled = enabled;
-            BoxCollider component2 = component.transform.GetComponent<BoxCollider>();
-            component2.enabled = true;
-            Transform transform = item.transform.Find("BuyButton");
-            if (transform != null)
+            UIButton button = item.transform.Find("ItemButton").GetComponent<UIButton>();
+            button.isEnabled = enabled;
+            BoxCollider buttonCollider = button.transform.GetComponent<BoxCollider>();
+            buttonCollider.enabled = true;
+            Transform buyButton = item.transform.Find("BuyButton");
+            if (buyButton != null)
             {
-                transform.GetComponent<UIButton>().isEnabled = enabled;
+                buyButton.GetComponent<UIButton>().isEnabled = enabled;
             }
         }
     }
 
     public void FillItemData(GameObject item, PrePrePopupItemDefinition itemDefinition)
     {
-        GameObject component = item.transform.Find("ItemButton").gameObject;
-        UISprite component2 = component.transform.Find("Frame").GetComponent<UISprite>();
-        UIButton component3 = component.GetComponent<UIButton>();
-        component3.isEnabled = true;
-        component3.enabled = true;
-        component3.defaultColor = Color.white;
-        component3.disabledColor = Color.white;
-        component3.UpdateColor(true, true);
-        component.GetComponent<UISprite>().spriteName = itemDefinition.iconName;
-        PrePrePopupItemGUI component4 = item.GetComponent<PrePrePopupItemGUI>();
-        component4.itemDefinition = itemDefinition;
-        BoxCollider component5 = item.GetComponent<BoxCollider>();
-        component5.enabled = true;
+        GameObject itemButton = item.transform.Find("ItemButton").gameObject;
+        UISprite frame = itemButton.transform.Find("Frame").GetComponent<UISprite>();
+        UIButton button = itemButton.GetComponent<UIButton>();
+        button.isEnabled = true;
+        button.enabled = true;
+        button.defaultColor = Color.white;
+        button.disabledColor = Color.white;
+        button.UpdateColor(true, true);
+        itemButton.GetComponent<UISprite>().spriteName = itemDefinition.iconName;
+        item.GetComponent<PrePrePopupItemGUI>().itemDefinition = itemDefinition;
+        item.GetComponent<BoxCollider>().enabled = true;
     }
 
     private void onClickLeftArrowHandler(GameObject leftArrow)
@@ -342,30 +309,24 @@ public class PrePrePopupEnemyList : MonoBehaviour
 
     private void centerElements()
     {
-        float num = 0f;
-        int i = 0;
-        for (int count = items.Count; i < count; i++)
+        float totalWidth = 0f;
+        for (int i = 0; i < items.Count; i++)
         {
             UIWidget widget = (items[i] as GameObject).GetComponent<UIWidget>();
-            Bounds bounds = NGUIMath.CalculateRelativeWidgetBounds(base.transform, widget.transform);
-            num += bounds.size.x;
+            Bounds bounds = NGUIMath.CalculateRelativeWidgetBounds(transform, widget.transform);
+            totalWidth += bounds.size.x;
         }
-        if (num >= initialScrollViewBounds.size.x)
+        if (totalWidth >= initialScrollViewBounds.size.x)
         {
             return;
         }
-        float num2 = 18f;
-        int j = 0;
-        for (int count2 = items.Count; j < count2; j++)
+        float margin = 18f;
+        for (int j = 0; j < items.Count; j++)
         {
-            GameObject gameObject = items[j] as GameObject;
+            GameObject item = items[j] as GameObject;
             Vector3 position = itemInitialPositions[j];
-            float x = position.x;
-            Vector3 center = initialScrollViewBounds.center;
-            float x2 = center.x;
-            float num3 = num / 2f;
-            position.x = x2 - num3 + x - num2;
-            gameObject.transform.localPosition = position;
+            position.x = initialScrollViewBounds.center.x - totalWidth / 2f + position.x - margin;
+            item.transform.localPosition = position;
         }
     }
 }
