@@ -49,7 +49,7 @@ public class PrincessBubbleMap : MonoBehaviour
     private void Awake()
     {
         shared = this;
-        base.gameObject.SetActive(false);
+        gameObject.SetActive(false);
     }
 
     private void OnDestroy()
@@ -60,9 +60,7 @@ public class PrincessBubbleMap : MonoBehaviour
     private void Start()
     {
         speechBubble.gameObject.SetActive(true);
-        UIWidget component = GetComponent<UIWidget>();
-        Vector3 vector = new Vector3(base.transform.position.x, base.transform.position.y, base.transform.position.z);
-        component.leftAnchor.target = null;
+        GetComponent<UIWidget>().leftAnchor.target = null;
     }
 
     public void switchHeightforBattlescreenTutorial()
@@ -112,7 +110,7 @@ public class PrincessBubbleMap : MonoBehaviour
         else if (state == State.MOVING_AWAY)
         {
             state = State.IDLE;
-            base.gameObject.SetActive(false);
+            gameObject.SetActive(false);
         }
     }
 
@@ -131,7 +129,7 @@ public class PrincessBubbleMap : MonoBehaviour
         shared.state = State.MOVING_IN;
         foreach (GameObject clickBlocker in shared.clickBlockers)
         {
-            clickBlocker.SetActive(value: true);
+            clickBlocker.SetActive(true);
         }
         shared.startingASlide = true;
         shared.ticksPassedSinceSlideStart = 0;
@@ -144,7 +142,7 @@ public class PrincessBubbleMap : MonoBehaviour
         shared.state = State.MOVING_AWAY;
         foreach (GameObject clickBlocker in shared.clickBlockers)
         {
-            clickBlocker.SetActive(value: false);
+            clickBlocker.SetActive(false);
         }
     }
 
@@ -163,8 +161,8 @@ public class PrincessBubbleMap : MonoBehaviour
 
     private static float calculatePrincessX()
     {
-        float num = (float)Screen.width / (float)Screen.height;
-        float num2 = 0.75f - num;
-        return 228f - num2 * 68f / 0.1875f;
+        float aspectRatio = (float)Screen.width / (float)Screen.height;
+        float aspectDifference = 0.75f - aspectRatio;
+        return 228f - aspectDifference * 68f / 0.1875f;
     }
 }
