@@ -68,11 +68,11 @@ public class BaronState
 
 		this.locationIndex = -2;
 
-		this.maxHealth = ((BaronDef)Sheets.mapSheet.baronDefs[this.baronID.ToString()]).startHealth;
+		this.maxHealth = Sheets.mapSheet.baronDefs[this.baronID.ToString()].startHealth;
 		this.health = this.maxHealth;
 
 		this.powerLevel = 1.0f;
-		this.waveDifficultyParam = ((BaronDef)Sheets.mapSheet.baronDefs[this.baronID.ToString()]).startDifficulty;
+		this.waveDifficultyParam = Sheets.mapSheet.baronDefs[this.baronID.ToString()].startDifficulty;
 
 		this.undead = false;
 
