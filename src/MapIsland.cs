@@ -768,18 +768,18 @@ public class MapIsland : Atom {
     }
     
     ShopItemState findDragonToUnlock(string islandName) {
-        DragonDef uselessDragon = null;
+        DragonDef islandDragon = null;
         foreach (KeyValuePair<string, DragonDef> kvp in Sheets.mapSheet.dragonDefs) {
             DragonDef dragonDef = kvp.Value;
             if (dragonDef.birthIslandName == islandName) {
-                uselessDragon = dragonDef;
+                islandDragon = dragonDef;
                 break;
             }
         }
-        if (uselessDragon != null) {
+        if (islandDragon != null) {
             foreach (KeyValuePair<int, ShopItemState> kvp in HQ.center.mapState.powerItemStates) {
                 ShopItemState powerItemState = kvp.Value;
-                if (powerItemState.definition.name == uselessDragon.name) {
+                if (powerItemState.definition.name == islandDragon.name) {
                     return powerItemState;
                 }
             }

@@ -64,9 +64,9 @@ public class MapSheet : TabTale.IConfigData
                 }
                 else if (node.Name == "Structure")
                 {
-                    StructureDef struture = StructureDef.CreateFrom(node);
+                    StructureDef structure = StructureDef.CreateFrom(node);
 
-                    structureDefs[struture.name] = struture;
+                    structureDefs[structure.name] = structure;
                 }
                 else if(node.Name == HeroDef.TagName)
                 {
