@@ -72,11 +72,11 @@ public class Strategy : MonoBehaviour {
 		
 		// Load the Baron Defs
 		numBarons = Sheets.mapSheet.baronDefs.Count;
-		for (int i2 = 0; i2 < numBarons; i2++) {
-			Strategist.ID id = (Strategist.ID) i2;
+		for (int baronIndex = 0; baronIndex < numBarons; baronIndex++) {
+			Strategist.ID id = (Strategist.ID) baronIndex;
 			StrategistBaron baron = new StrategistBaron(id);
 			enemyStrategists.Add(baron);
-			baronOrder.Add(i2);
+			baronOrder.Add(baronIndex);
 		}
 		
 		baronsPerTurn = numBarons;
@@ -563,22 +563,21 @@ public class Strategy : MonoBehaviour {
 		var respawned = worldState.handleRespawnCycle(baronID);
 		if (!worldState.baronIsAlive(baronID)) {
 			if (baronState.comingCounter >= 0) {
-				int t = baronState.comingCounter;
+				int turnsToCome = baronState.comingCounter;
 				string apology = "";
-				if (t == baronState.maxTurnsToCome) {
+				if (turnsToCome == baronState.maxTurnsToCome) {
 					apology = "A person in a cloak has been asking around for a necromancer...";
 				} else {
-					apology = Sheets.mapSheet.baronDefs[baronID.ToString()].name + " will be resurrected in " + (t == 1? " the next turn!": (t.ToString() + " turns!"));
+					apology = Sheets.mapSheet.baronDefs[baronID.ToString()].name + " will be resurrected in " + (turnsToCome == 1? " the next turn!": (turnsToCome.ToString() + " turns!"));
 				}
-				if (t > 0) {
+				if (turnsToCome > 0) {
 					scheduleAction(null, currentTurn, apology, true);
 				}
 			}
 		} else if (baronState.justArrived) {
 			string spawnMessage = Sheets.mapSheet.baronDefs[baronID.ToString()].name.ToUpper() + " has returned from the land of the dead!";
-			int locationIndex = baronState.locationIndex;
-			Location loc = locations[locationIndex];
-			StrategistAction spawn = new StrategistAction((Strategist.ID) baronID, StrategistAction.Kind.SPAWN_BARON, loc);
+			Location loc = locations[baronState.locationIndex];
+			StrategistAction spawn = new StrategistAction(baronID, StrategistAction.Kind.SPAWN_BARON, loc);
 			scheduleAction(spawn, currentTurn, spawnMessage, true);
 		}
 	}
