@@ -21,13 +21,13 @@ public class SignalMapLoaded : MonoBehaviour {
 			if ( !frameExpired )
 			{
 				UISprite playerBaseSprite = HQ.center.uiManager.map.transform.Find("playerBase").Find("built").GetComponent<UISprite>();
-				UISprite towerSprite = playerBaseSprite.transform.Find("towerBuildingAnim").GetComponent<UISprite>();
+				UISprite towerAnimationSprite = playerBaseSprite.transform.Find("towerBuildingAnim").GetComponent<UISprite>();
 				
-				HQ.center.templateTowerAnimationSprite = towerSprite;
+				HQ.center.templateTowerAnimationSprite = towerAnimationSprite;
 				
-				Transform cameraTransform = HQ.center.uiManager.uiRoot.transform;
-				Bounds towerBounds = NGUIMath.CalculateRelativeWidgetBounds( cameraTransform, playerBaseSprite.transform );
-				Bounds towerAnimationBounds = NGUIMath.CalculateRelativeWidgetBounds( cameraTransform, towerSprite.transform );
+				Transform rootTransform = HQ.center.uiManager.uiRoot.transform;
+				Bounds towerBounds = NGUIMath.CalculateRelativeWidgetBounds( rootTransform, playerBaseSprite.transform );
+				Bounds towerAnimationBounds = NGUIMath.CalculateRelativeWidgetBounds( rootTransform, towerAnimationSprite.transform );
 				
 				HQ.center.towerToAnimationXRatio = towerBounds.extents.x / towerAnimationBounds.extents.x;
 				HQ.center.towerToAnimationYRatio = towerBounds.extents.y / towerAnimationBounds.extents.y;
