@@ -397,7 +397,7 @@ public class Map : Atom
 			{
 				AudioController.Play("Zeppelin_fly");
 
-				zeppelinScript.travelTo((nextIsland).gameObject);
+				zeppelinScript.travelTo(nextIsland.gameObject);
 				
 				mapSequencePhase = MapSequencePhase.TRAVELING_TO_NEXT_ISLAND;
 			}
