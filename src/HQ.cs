@@ -680,8 +680,8 @@ public class HQ : Atom
 				HeroDef heroDef = Sheets.mapSheet.heroDefs[hero.prefabName];
 				if (heroDef.unlocksAfterIsland != string.Empty)
 				{
-					Location unlockListener = strategy.namedLocations[heroDef.unlocksAfterIsland];
-					if (strategy.worldState.getOwner(unlockListener) == Strategist.ID.PLAYER)
+					Location unlockingLocation = strategy.namedLocations[heroDef.unlocksAfterIsland];
+					if (strategy.worldState.getOwner(unlockingLocation) == Strategist.ID.PLAYER)
 					{
 						hero.purchased = true;
 						bool brandNew = true;
@@ -809,7 +809,7 @@ public class HQ : Atom
 		foreach(Alert alert in alerts){
 			if(alert.kind == Alert.Kind.STATS){
 				continue;
-			}else if((int) alert.phase == 0 && center.mapState.shownPopupForItem[alert.name] == -1){
+			}else if(alert.phase == Alert.Phase.NEW && center.mapState.shownPopupForItem[alert.name] == -1){
 				
 				center.mapState.shownPopupForItem[alert.name] = alert.level;
 				return alert;
@@ -992,7 +992,7 @@ public class HQ : Atom
 	
 	public static float calculatePermissionRefillTime(){
 		
-		int fre = Sheets.maxAttacksPerDay - center.playerState.remainingAttacks;
+		int missingAttacks = Sheets.maxAttacksPerDay - center.playerState.remainingAttacks;
 		
 		float timePerSlot =Sheets.minTimeForSlot;
 		
@@ -1196,21 +1196,21 @@ public class HQ : Atom
 
 	public int AddGold(int amount, Game.ResourceOrigin origin)
 	{
-		List<Boost> boostWithColl = null;
-		int ret = 0;
+		List<Boost> dropBoosts = null;
+		int bonus = 0;
 		if (origin == Game.ResourceOrigin.DROP)
 		{
-			boostWithColl = boosts[Boost.Kind.GOLD_DROP];
-			foreach (Boost boost in boostWithColl)
+			dropBoosts = boosts[Boost.Kind.GOLD_DROP];
+			foreach (Boost boost in dropBoosts)
 			{
-				ret = 0;
-				ret = (int)boost.gameModifier.change;
-				ret += (int)((boost.gameModifier.percentChange / 100) * amount);
-				amount += ret;
+				bonus = 0;
+				bonus = (int)boost.gameModifier.change;
+				bonus += (int)((boost.gameModifier.percentChange / 100) * amount);
+				amount += bonus;
 			}
 			
-			float ff = (center.playerState.goldIncrease / 100);
-			int goldForInc = (int)((float)amount * ff);
+			float goldIncreaseFactor = (center.playerState.goldIncrease / 100);
+			int goldForInc = (int)(amount * goldIncreaseFactor);
 			amount += goldForInc;
 		}
 		center.currency.gold += amount;
@@ -1220,18 +1220,18 @@ public class HQ : Atom
 
 	public int AddGems(int amount, Game.ResourceOrigin origin)
 	{
-		List<Boost> boostWithColl = null;
-		int ret = 0;
+		List<Boost> dropBoosts = null;
+		int bonus = 0;
 		if (origin == Game.ResourceOrigin.DROP)
 		{
-			boostWithColl = boosts[Boost.Kind.GEM_DROP];
+			dropBoosts = boosts[Boost.Kind.GEM_DROP];
 			
-			foreach (Boost boost in boostWithColl)
+			foreach (Boost boost in dropBoosts)
 			{
-				ret = 0;
-				ret = (int)boost.gameModifier.change;
-				ret += (int)((boost.gameModifier.percentChange / 100) * amount);
-				amount += ret;
+				bonus = 0;
+				bonus = (int)boost.gameModifier.change;
+				bonus += (int)((boost.gameModifier.percentChange / 100) * amount);
+				amount += bonus;
 			}
 		}
 		center.currency.gems += amount;
@@ -1241,7 +1241,7 @@ public class HQ : Atom
 
 	public Rewards getRewardsForCurrentIsland()
 	{
-		List<Boost> boostWithColl = null;
+		List<Boost> dropBoosts = null;
 		int dropedBoosts = 0;
 		if (center.baronID != Strategist.ID.UNDEFINED) {
 			dropedBoosts = 1;
@@ -1606,11 +1606,11 @@ public class HQ : Atom
 		
 		foreach (KeyValuePair<string, IslandDefinition> pair1 in Sheets.mapSheet.islandDefinitions)
 		{
-			foreach (WaveSet wsl in Sheets.levelSheet.waveSets)
+			foreach (WaveSet waveSet in Sheets.levelSheet.waveSets)
 			{
-				if (pair1.Value.waveSetName == wsl.name)
+				if (pair1.Value.waveSetName == waveSet.name)
 				{
-					foreach (Wave wave in wsl.waves)
+					foreach (Wave wave in waveSet.waves)
 					{
 						foreach (WaveGroup group in wave.groups)
 						{
