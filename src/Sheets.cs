@@ -173,8 +173,8 @@ public class Sheets
 			sheet.sortedItemDefs.Clear ();
 			foreach (KeyValuePair<string, ShopItemDefinition> pairItem in sheet.statItemDefs)
 			{
-				ShopItemDefinition sheet2 = pairItem.Value;
-				sheet.sortedItemDefs.Add (sheet2.sortOrder, sheet2);
+				ShopItemDefinition itemDef = pairItem.Value;
+				sheet.sortedItemDefs.Add (itemDef.sortOrder, itemDef);
 			}
 
 		}
@@ -520,8 +520,8 @@ public class SheetsOld
 	public static void Load () {
 		XmlDocument doc = new XmlDocument ();
 		Debug.Log ("Loading game...");
-		UnityEngine.Object gameSheet = Resources.Load ("GameSheet");
-		TextAsset textAsset = gameSheet as TextAsset;
+		UnityEngine.Object sheetResource = Resources.Load ("GameSheet");
+		TextAsset textAsset = sheetResource as TextAsset;
 		doc.LoadXml (textAsset.text);
 		XmlNode root = doc.GetElementsByTagName ("GameSettings") [0];
 		SheetsOld.gameSheet.Load (root);
@@ -603,8 +603,8 @@ public class SheetsOld
 		}
 		
 		Debug.Log ("Loading armory...");
-		gameSheet = Resources.Load ("ArmorySheet");
-		textAsset = gameSheet as TextAsset;
+		sheetResource = Resources.Load ("ArmorySheet");
+		textAsset = sheetResource as TextAsset;
 		doc.LoadXml (textAsset.text);
 		root = doc.GetElementsByTagName ("Armory") [0];
 		foreach (XmlNode node in root.ChildNodes) {
@@ -670,19 +670,19 @@ public class SheetsOld
 		Debug.Log ("Loading floor combos...");
 
 		//floorCombos
-		UnityEngine.Object powerSheetResource = Resources.Load ("FloorComboSheet");
-		textAsset = powerSheetResource as TextAsset;
+		sheetResource = Resources.Load ("FloorComboSheet");
+		textAsset = sheetResource as TextAsset;
 		doc.LoadXml (textAsset.text);
-		XmlNode powerSheetList = doc.GetElementsByTagName (FloorCombo.RootTagName) [0];
+		XmlNode comboSheetList = doc.GetElementsByTagName (FloorCombo.RootTagName) [0];
 		
-		foreach (XmlNode sheet in powerSheetList.ChildNodes) {
-			FloorCombo power = FloorCombo.CreateFrom (sheet);
-			List<FloorCombo> powerList = null;
-			if (!floorCombos.TryGetValue (power.name, out powerList)) {
-				powerList = new List<FloorCombo> ();
-				floorCombos [power.name] = powerList;
+		foreach (XmlNode sheet in comboSheetList.ChildNodes) {
+			FloorCombo combo = FloorCombo.CreateFrom (sheet);
+			List<FloorCombo> comboList = null;
+			if (!floorCombos.TryGetValue (combo.name, out comboList)) {
+				comboList = new List<FloorCombo> ();
+				floorCombos [combo.name] = comboList;
 			}
-			powerList.Add (power);
+			comboList.Add (combo);
 		}
 		
 		foreach (List<FloorCombo> list in floorCombos.Values) {
@@ -700,8 +700,8 @@ public class SheetsOld
 		}
 		
 		Debug.Log ("Loading boosts...");
-		powerSheetResource = Resources.Load ("BoostsSheets");
-		textAsset = powerSheetResource as TextAsset;
+		sheetResource = Resources.Load ("BoostsSheets");
+		textAsset = sheetResource as TextAsset;
 		doc.LoadXml (textAsset.text);
 		XmlNode boostSheetList = doc.GetElementsByTagName (Boost.RootTagName) [0];
 		
