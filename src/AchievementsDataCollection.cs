@@ -229,8 +229,8 @@ public class AchievementsDataCollection : MonoBehaviour {
 
 		public void PostProgressForAchivement(string id) {
 				if (!Application.isEditor) {
-						string wanticon = HQ.center.achievementsConfigModel.GetAchievementId(id);
-						TabTale.GameApplication.Instance.SocialServices.ReportProgress(wanticon, 100d);
+						string achievementId = HQ.center.achievementsConfigModel.GetAchievementId(id);
+						TabTale.GameApplication.Instance.SocialServices.ReportProgress(achievementId, 100d);
 				}
 				AddFinishedAchievement(id);
 		}

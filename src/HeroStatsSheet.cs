@@ -71,9 +71,9 @@ public class HeroStatsSheet : ConfigModel<HeroStatsDef>
     //--------------------------------------------
     public void SaveDefinitions()
     {
-        string spellsPath = Application.dataPath + "/Resources/" + shopFileName + ".xml";
+        string sheetPath = Application.dataPath + "/Resources/" + shopFileName + ".xml";
 
-        using (XmlTextWriter writer = new XmlTextWriter(spellsPath, null))
+        using (XmlTextWriter writer = new XmlTextWriter(sheetPath, null))
         {
             writer.Formatting = Formatting.Indented;
             writer.IndentChar = '\t';

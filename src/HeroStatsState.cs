@@ -32,12 +32,10 @@ public class HeroStatsState
     public void ToJson(JsonWriter writer)
     {
         writer.WriteObjectStart();
-        const string heroIdText = "heroId";
-        writer.WritePropertyName(heroIdText);
+        writer.WritePropertyName("heroId");
         writer.Write(heroId);
 
-        const string statsText = "statStatesSerialised";
-        writer.WritePropertyName(statsText);
+        writer.WritePropertyName("statStatesSerialised");
         writer.WriteObjectStart();
         foreach (var kvp in statStates)
         {
