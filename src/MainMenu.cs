@@ -189,11 +189,11 @@ public class MainMenu : GameView {
         {
             if (Input.touchCount != 0) 
             {
-                foreach (Touch toch in Input.touches)
+                foreach (Touch touch in Input.touches)
                 {
-                    if (toch.phase == TouchPhase.Began)
+                    if (touch.phase == TouchPhase.Began)
                     {
-                        screenPos = new Vector3(toch.position.x, toch.position.y, 0);
+                        screenPos = new Vector3(touch.position.x, touch.position.y, 0);
                         break;
                     }
                 }
@@ -412,7 +412,7 @@ public class MainMenu : GameView {
         battleFloor.level = 1;
         HQ.center.playerState.battleFloors.Add(battleFloor);
         foreach (KeyValuePair<int, ShopItemState> itemKeyPair in HQ.center.mapState.powerItemStates) {
-            ShopItemState state = (ShopItemState)itemKeyPair.Value;
+            ShopItemState state = itemKeyPair.Value;
             if (state.definition.kind == (int)PowerSheet.Kind.HERO_POWER) {
                 BattlePower battlePower = new BattlePower();
                 battlePower.kind = (PowerSheet.Kind)state.definition.kind;
