@@ -15,7 +15,7 @@ using System.Security.Cryptography;
 
 
 public class RateUsGUI : MonoBehaviour {
-	static RateUsGUI rataUsGui;
+	static RateUsGUI rateUsGui;
 	
 	public UISprite chack;
 	
@@ -40,19 +40,19 @@ public class RateUsGUI : MonoBehaviour {
 	}
 	
 	public static void OpenRateUs(){
-		int num = HQ.center.islandNumberOnTheBanner;
-		if(num == 9){
+		int islandNumber = HQ.center.islandNumberOnTheBanner;
+		if(islandNumber == 9){
 			SendGAEvents.instanc.RateUsShowToUser();
 			ShoweRateUsOnScreen();
-		}else if(num == 20){
+		}else if(islandNumber == 20){
 			SendGAEvents.instanc.RateUsShowToUser();
 			ShoweRateUsOnScreen();
 		}
 	}
 	
 	public static void ShoweRateUsOnScreen(){
-		GameObject prefub = Resources.Load("Prefabs/RateUs") as GameObject;
-		rateUs = GameObject.Instantiate(prefub) as GameObject;
+		GameObject prefab = Resources.Load("Prefabs/RateUs") as GameObject;
+		rateUs = GameObject.Instantiate(prefab) as GameObject;
 		rateUs.name = "RateUs";
 		rateUs.transform.parent = RealMoneyShop.GetUIRootNGUI();
 		rateUs.transform.localScale = RealMoneyShop.GetUIRootNGUI().localScale;
@@ -79,9 +79,9 @@ public class RateUsGUI : MonoBehaviour {
 		
 		uiPanel.UpdateAnchors();
 		
-		rataUsGui = rateUs.gameObject.GetComponent<RateUsGUI>();
+		rateUsGui = rateUs.gameObject.GetComponent<RateUsGUI>();
 		
-		rataUsGui.StartMyCorutin();
+		rateUsGui.StartMyCorutin();
 		
 	}
 	void StartMyCorutin(){
