@@ -183,8 +183,8 @@ Transform mapTransf;
 
     public void enqueueAnnouncement(string announcementText, string targetName, Alert.Kind alertKind)
     {
-        Announcement a = new Announcement(announcementText, targetName, alertKind);
-        this.announcements.Add(a);
+        Announcement announcement = new Announcement(announcementText, targetName, alertKind);
+        this.announcements.Add(announcement);
     }
 
 
@@ -216,10 +216,10 @@ Transform mapTransf;
             return;
         }
 
-        Announcement ar = announcements[index];
-        string text = ar.text;
-        string targetName = ar.targetName;
-        Alert.Kind alertKind = ar.alertKind;
+        Announcement announcement = announcements[index];
+        string text = announcement.text;
+        string targetName = announcement.targetName;
+        Alert.Kind alertKind = announcement.alertKind;
         textLabel.text = text;
         textLabel.gameObject.SetActive(true);
 
@@ -311,9 +311,9 @@ Transform mapTransf;
         gameObject.SetActive(true);
         leftScrollLabel.text = newText;
         leftScrollLabel.gameObject.SetActive(true);
-        Vector3 temp2 = textLabel.transform.localPosition;
-        temp2.x -= textLabel.width;
-        leftScrollLabel.transform.localPosition = temp2;
+        Vector3 position = textLabel.transform.localPosition;
+        position.x -= textLabel.width;
+        leftScrollLabel.transform.localPosition = position;
 
         rightScrollLabel.text = textLabel.text;
         rightScrollLabel.gameObject.SetActive(true);
@@ -337,9 +337,9 @@ Transform mapTransf;
         rightScrollLabel.text = newText;
         rightScrollLabel.gameObject.SetActive(true);
        
-        Vector3 temp2 = textLabel.transform.localPosition;
-        temp2.x += textLabel.width;
-        rightScrollLabel.transform.localPosition = temp2;
+        Vector3 position = textLabel.transform.localPosition;
+        position.x += textLabel.width;
+        rightScrollLabel.transform.localPosition = position;
 
         scrollDirection = ScrollDirection.SCROLLING_LEFT;
         shouldFocus = focus;
