@@ -82,11 +82,9 @@ public class UIManager : MonoBehaviour
     {
 
         //MENAGMENT MUSICK
-        float volume = HQ.GetLevelSFXVolume();
-        HQ.SetLevelSFXVolume(volume);
+        HQ.SetLevelSFXVolume(HQ.GetLevelSFXVolume());
 
-        float soundValue = HQ.GetLevelMusicVolume();
-        HQ.SetLevelMusicVolume(soundValue);
+        HQ.SetLevelMusicVolume(HQ.GetLevelMusicVolume());
 
         map.SetActive(true);
 
@@ -178,18 +176,18 @@ public class UIManager : MonoBehaviour
 
     public void refreshShopButtonAlert()
     {
-        bool statsUpgradePossible = !(HQ.center.checkAlerts(Alert.Kind.STATS, string.Empty, string.Empty) == null);
+        bool anyUpgradePossible = !(HQ.center.checkAlerts(Alert.Kind.STATS, string.Empty, string.Empty) == null);
 
         foreach (KeyValuePair<string, HeroDef> entry in Sheets.mapSheet.heroDefs)
         {
             HeroDef heroDef = entry.Value;
             ShopItemDefinition itemDef = Sheets.powerItemSheet.shopItemDefinitions[(heroDef.defaultPowerKind).ToString()];
-            bool pow = !(HQ.center.checkAlerts(Alert.Kind.POWER, itemDef.name, heroDef.prefabName) == null);
-            statsUpgradePossible = (statsUpgradePossible || pow);
+            bool powerUpgradePossible = !(HQ.center.checkAlerts(Alert.Kind.POWER, itemDef.name, heroDef.prefabName) == null);
+            anyUpgradePossible = (anyUpgradePossible || powerUpgradePossible);
 
         }
-        statsUpgradePossible = (statsUpgradePossible || HQ.center.checkAlerts(Alert.Kind.FLOOR, string.Empty, string.Empty) != null);
-        statsUpgradePossible = (statsUpgradePossible || HQ.center.checkAlerts(Alert.Kind.POWER, string.Empty, string.Empty) != null);
+        anyUpgradePossible = (anyUpgradePossible || HQ.center.checkAlerts(Alert.Kind.FLOOR, string.Empty, string.Empty) != null);
+        anyUpgradePossible = (anyUpgradePossible || HQ.center.checkAlerts(Alert.Kind.POWER, string.Empty, string.Empty) != null);
     }
 
     public void announce(string announcement, string targetName, Alert.Kind alertKind)
@@ -293,16 +291,15 @@ public class UIManager : MonoBehaviour
 
         HQ.center.gameAnalyticsEvents.levelPowersChosen();
         HQ.center.gameAnalyticsEvents.levelFloorsChosen();
-        MapIsland zI = zeppelin.currentIsland.GetComponent<MapIsland>();
+        MapIsland zeppelinIsland = zeppelin.currentIsland.GetComponent<MapIsland>();
         MapIsland battleIsland=null;
-        if (zI.myState == HQ.center.currentIsland)
+        if (zeppelinIsland.myState == HQ.center.currentIsland)
         {
-            battleIsland = zI;
+            battleIsland = zeppelinIsland;
         }
         else
         {
-            Map tempMap = map.GetComponent<Map>();
-            battleIsland = tempMap.findIsland(HQ.center.currentIsland.name);
+            battleIsland = map.GetComponent<Map>().findIsland(HQ.center.currentIsland.name);
         }
         HQ.center.islandType = battleIsland.getIslandType();
         battleIsland.doAttackBookkeeping();
