@@ -74,10 +74,10 @@ public class UIPermissionPanel : MonoBehaviour
 			priceLabel.text = currentPrice().ToString();
 		}
 		
-		bool pushButtonActive = HQ.center.playerState.remainingAttacks < Sheets.maxAttacksPerDay;
-		buyButton.gameObject.SetActive(pushButtonActive);
-		timeTillNextPermissionLabel.gameObject.SetActive(pushButtonActive);
-		this.refillPermissionsLabel.gameObject.SetActive(pushButtonActive);
+		bool buyButtonActive = HQ.center.playerState.remainingAttacks < Sheets.maxAttacksPerDay;
+		buyButton.gameObject.SetActive(buyButtonActive);
+		timeTillNextPermissionLabel.gameObject.SetActive(buyButtonActive);
+		this.refillPermissionsLabel.gameObject.SetActive(buyButtonActive);
 	}
 	
 	public int currentPrice(){
@@ -87,8 +87,7 @@ public class UIPermissionPanel : MonoBehaviour
 			price += Mathf.RoundToInt(refillingTimer.percent * 60);
 		}
 		
-		float discountedPrice =  price;
-		return Mathf.RoundToInt(discountedPrice);
+		return Mathf.RoundToInt(price);
 	}
 	
 	public void onBuy(){
