@@ -980,9 +980,7 @@ public class HQ : Atom
 		Timer slotRefillTimer = ActivityCenter.GetByName("PermissionRefill") as Timer;
 		
 		if(center.playerState.remainingAttacks < Sheets.maxAttacksPerDay){
-			float timeInSec = HQ.calculatePermissionRefillTime();
-			
-			slotRefillTimer.SetTime(timeInSec);
+			slotRefillTimer.SetTime(HQ.calculatePermissionRefillTime());
 		}else{
 			//zaustavi refresh dok se opet ne potrosi
 		}
@@ -994,9 +992,7 @@ public class HQ : Atom
 		
 		int missingAttacks = Sheets.maxAttacksPerDay - center.playerState.remainingAttacks;
 		
-		float timePerSlot =Sheets.minTimeForSlot;
-		
-		return timePerSlot;
+		return Sheets.minTimeForSlot;
 	}
 	
 
