@@ -167,8 +167,7 @@ public class Wave {
 		xattr = xml.Attributes["startType"];
         if (xattr != null)
 		{
-			System.Enum test = (Wave.StartType)System.Enum.Parse(typeof(Wave.StartType), xattr.Value);
-			this.startType = (Wave.StartType)test;
+			this.startType = (Wave.StartType)System.Enum.Parse(typeof(Wave.StartType), xattr.Value);
 		}
 		
 		xattr = xml.Attributes["order"];
@@ -179,11 +178,11 @@ public class Wave {
         if (xattr != null)
 			float.TryParse(xattr.Value, System.Globalization.NumberStyles.Float, System.Globalization.CultureInfo.InvariantCulture, out this.timeOffset);
 		
-	    foreach (System.Xml.XmlNode attributes in xml.ChildNodes)
+	    foreach (System.Xml.XmlNode child in xml.ChildNodes)
 		{
-			if(attributes.Name != WaveGroup.TagName)
+			if(child.Name != WaveGroup.TagName)
 				continue;
-			WaveGroup wg = WaveGroup.CreateFromXml(attributes);
+			WaveGroup wg = WaveGroup.CreateFromXml(child);
 			if(wg != null)
 				this.groups.Add(wg);
 		}

@@ -22,11 +22,11 @@ public class WaveGroup {
 		else if( this.startType == StartType.AFTER_PREVIOUS_GROUP_START)
 				this.timeLeft = float.PositiveInfinity;
 		
-		int a = 0;
+		int total = 0;
 		foreach(SpawnDef d in this.spawns)		
-			a += d.numInstances;
+			total += d.numInstances;
 		
-		return a;
+		return total;
 	}
 
 	public void Start()
@@ -52,7 +52,7 @@ public class WaveGroup {
 			{
 				for( int i = 0 ; i < spawnDef.numInstances ; i++)
 				{
-					Agent a = WaveManager.manager.CreateAgent(spawnDef.name, WaveManager.manager.GetSpawnPos());
+					WaveManager.manager.CreateAgent(spawnDef.name, WaveManager.manager.GetSpawnPos());
 				}
 			}
 			this.finished = true;
@@ -62,12 +62,12 @@ public class WaveGroup {
 	
 	public static WaveGroup CreateFromXml(System.Xml.XmlNode xml)
 	{
-		WaveGroup resultWave = new WaveGroup();
-		resultWave.Load(xml);
-		if(resultWave.spawns.Count == 0)
+		WaveGroup resultGroup = new WaveGroup();
+		resultGroup.Load(xml);
+		if(resultGroup.spawns.Count == 0)
 			return null;
 		
-		return resultWave;
+		return resultGroup;
 	}
 	
 	public WaveGroup Clone()
@@ -77,9 +77,9 @@ public class WaveGroup {
 		result.startType = this.startType;
 		result.startTimeOffset = this.startTimeOffset;
 		
-		foreach (SpawnDef spwan in this.spawns)
+		foreach (SpawnDef spawn in this.spawns)
 		{
-			result.spawns.Add(spwan.Clone());
+			result.spawns.Add(spawn.Clone());
 		}
 		
 		return result;
@@ -96,8 +96,7 @@ public class WaveGroup {
 		xattr = xml.Attributes["startType"];
         if (xattr != null)
 		{
-			System.Enum test = (WaveGroup.StartType)System.Enum.Parse(typeof(WaveGroup.StartType), xattr.Value);
-			this.startType = (WaveGroup.StartType)test;
+			this.startType = (WaveGroup.StartType)System.Enum.Parse(typeof(WaveGroup.StartType), xattr.Value);
 		}
 		
 		this.startTimeOffset = 0;
@@ -105,12 +104,12 @@ public class WaveGroup {
         if (xattr != null)
 			float.TryParse(xattr.Value, System.Globalization.NumberStyles.Float, System.Globalization.CultureInfo.InvariantCulture, out this.startTimeOffset);
 
-	    foreach (System.Xml.XmlNode attributes in xml.ChildNodes)
+	    foreach (System.Xml.XmlNode child in xml.ChildNodes)
 		{
 
-			if(attributes.Name == SpawnDef.TagName)
+			if(child.Name == SpawnDef.TagName)
 			{
-				SpawnDef s = SpawnDef.CreateFromXml(attributes);
+				SpawnDef s = SpawnDef.CreateFromXml(child);
 				if(s!=null)
 					this.spawns.Add(s);
 			}

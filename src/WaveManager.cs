@@ -210,17 +210,17 @@ public class WaveManager : Atom
 	
 	public int SpeedUpWaveOffsetForActiveWaves()
 	{
-		float gemsRewardPercent = 0;
+		float skippedWaitFraction = 0;
 		foreach (Wave wave in activeWaves)
 		{
-			gemsRewardPercent += wave.SpeedUpStart();
+			skippedWaitFraction += wave.SpeedUpStart();
 		}
 		
-		int gemsReward = 5 + Mathf.RoundToInt(gemsRewardPercent * 45);
+		int oreReward = 5 + Mathf.RoundToInt(skippedWaitFraction * 45);
 		
-		Game.manager.AddOre(gemsReward, Game.ResourceOrigin.START_WAVE_REWARD);
+		Game.manager.AddOre(oreReward, Game.ResourceOrigin.START_WAVE_REWARD);
 		
-		return gemsReward;
+		return oreReward;
 	}
 	
 	public void SkipWarmupButDontStartWaves(){

@@ -16,9 +16,9 @@ public class WaveSet {
 	
 	public static WaveSet CreateFromXml(System.Xml.XmlNode xml)
 	{
-		WaveSet resultWave = new WaveSet();
-		resultWave.Load(xml);
-		return resultWave;
+		WaveSet result = new WaveSet();
+		result.Load(xml);
+		return result;
 	}
 	
 	public WaveSet Clone()
@@ -97,12 +97,12 @@ public class WaveSet {
 			int.TryParse(xattr.Value, out this.itemLevelMax);
 		
 		
-	    foreach (System.Xml.XmlNode attributes in xml.ChildNodes)
+	    foreach (System.Xml.XmlNode child in xml.ChildNodes)
 		{
 
-			if(attributes.Name == Wave.TagName)
+			if(child.Name == Wave.TagName)
 			{
-				Wave w = Wave.CreateFromXml(attributes);
+				Wave w = Wave.CreateFromXml(child);
 				this.waves.Add(w);
 			}
 		}
