@@ -195,15 +195,13 @@ public class Damage
 			xattr = xml.Attributes["impact"];
 			if (xattr != null)
 			{
-				System.Enum impactType = (DamageImpact)System.Enum.Parse(typeof(DamageImpact), xattr.Value);
-				this.impact = (DamageImpact)impactType;
+				this.impact = (DamageImpact)System.Enum.Parse(typeof(DamageImpact), xattr.Value);
 			}
 		
 			xattr = xml.Attributes["range"];
 			if (xattr != null)
 			{
-				System.Enum rangeType = (DamageRange)System.Enum.Parse(typeof(DamageRange), xattr.Value);
-				this.range = (DamageRange)rangeType;
+				this.range = (DamageRange)System.Enum.Parse(typeof(DamageRange), xattr.Value);
 			}
 			
 			

@@ -110,9 +110,9 @@ public class EffectSheet {
 
 
 	public static EffectSheet CreateFrom( XmlNode xml) {
-		EffectSheet cast = new EffectSheet();
-		cast.Load( xml);
-		return cast;
+		EffectSheet sheet = new EffectSheet();
+		sheet.Load( xml);
+		return sheet;
 	}
 
 	public void Load( XmlNode xml)
