@@ -58,41 +58,41 @@ public class Baron : NPC
 		{
 			foreach (PowerInfo pInfo in sheet.powerInfos)
 			{
-				ListConfigData<PowerSheet> pDb = Sheets.powers[pInfo.kind.ToString()];
-				PowerSheet curentPSheet = null;
+				ListConfigData<PowerSheet> levelSheets = Sheets.powers[pInfo.kind.ToString()];
+				PowerSheet powerSheet = null;
 				
-				int indelInLevel = pInfo.level-1;
-				if (indelInLevel > pDb.Count-1)
-					indelInLevel = pDb.Count-1;
+				int levelIndex = pInfo.level-1;
+				if (levelIndex > levelSheets.Count-1)
+					levelIndex = levelSheets.Count-1;
 				
-				curentPSheet = pDb[indelInLevel].Clone();
-				curentPSheet.Init();
+				powerSheet = levelSheets[levelIndex].Clone();
+				powerSheet.Init();
 				
-				if (curentPSheet.kind == PowerSheet.Kind.BARON_LIGHTNING)
+				if (powerSheet.kind == PowerSheet.Kind.BARON_LIGHTNING)
 				{
 					BaronPower curP = new BaronPower();
-					curP.powerSheet = curentPSheet;
+					curP.powerSheet = powerSheet;
 					curP.action = BaronLightning;
 					powers.Add(curP);
 				}
-				else if (curentPSheet.kind == PowerSheet.Kind.BARON_SPAWN_IMP)
+				else if (powerSheet.kind == PowerSheet.Kind.BARON_SPAWN_IMP)
 				{
 					BaronPower_Imp curP = new BaronPower_Imp();
-					curP.powerSheet = curentPSheet;
+					curP.powerSheet = powerSheet;
 					curP.action = BaronImps;
 					powers.Add(curP);
 				}
-				else if (curentPSheet.kind == PowerSheet.Kind.BARON_TREMOR)
+				else if (powerSheet.kind == PowerSheet.Kind.BARON_TREMOR)
 				{
 					BaronPower_Tremor curP = new BaronPower_Tremor();
-					curP.powerSheet = curentPSheet;
+					curP.powerSheet = powerSheet;
 					curP.action = BaronTremor;
 					powers.Add(curP);
 				}
-				else if (curentPSheet.kind == PowerSheet.Kind.BARON_VAMPIRE_BREATH)
+				else if (powerSheet.kind == PowerSheet.Kind.BARON_VAMPIRE_BREATH)
 				{
 					BaronPower_VampireBreath curP = new BaronPower_VampireBreath();
-					curP.powerSheet = curentPSheet;
+					curP.powerSheet = powerSheet;
 					curP.action = BaronVampireBreath;
 					powers.Add(curP);
 				}
@@ -395,13 +395,13 @@ public class Baron : NPC
 		{
 			if (anim.IsPlaying("summon") == false)
 			{
-				int rTIndex = Random.Range(0, self.floorTargets.Count);
-				int targetFloor = self.floorTargets[rTIndex];
+				int targetIndex = Random.Range(0, self.floorTargets.Count);
+				int targetFloor = self.floorTargets[targetIndex];
 				Floor theFloor = Tower.sharedTower.floors[targetFloor];
-				self.floorTargets.RemoveAt(rTIndex);
-				var wIndex = Random.Range(0, theFloor.waypoints.Count);
+				self.floorTargets.RemoveAt(targetIndex);
+				var waypointIndex = Random.Range(0, theFloor.waypoints.Count);
 				
-				Vector3 floorPos = theFloor.waypoints[wIndex].transform.position;
+				Vector3 floorPos = theFloor.waypoints[waypointIndex].transform.position;
 
 				Agent tremor = WaveManager.manager.CreateAgentNotInWave(power.tremorAgentName, floorPos);
 				tremor.Receive(Message.SETUP_DAMAGE, this, power.tremorDamage);
@@ -600,9 +600,9 @@ public class Baron : NPC
 			self.spawnCooldown -= Game.deltaTime;
 			if (self.spawnCooldown <= 0)
 			{
-				Agent bossMin = WaveManager.manager.CreateAgent("Imp_red", self.spawnPoint.position);
-				bossMin.Receive(Message.START, this, self.spawnPoint, self.targetPoint);
-				bossMin.Receive(Message.SETUP_DAMAGE, this, power.impDamage);
+				Agent imp = WaveManager.manager.CreateAgent("Imp_red", self.spawnPoint.position);
+				imp.Receive(Message.START, this, self.spawnPoint, self.targetPoint);
+				imp.Receive(Message.SETUP_DAMAGE, this, power.impDamage);
 				self.spawnCooldown = power.timeBetweenImps;
 				self.totalSpawned++;
 				
@@ -635,9 +635,9 @@ public class Baron : NPC
 	
 	private void SetupAppearance()
 	{
-		float h = traits.health/traits.baseHealth;
+		float healthFraction = traits.health/traits.baseHealth;
 		
-		if (appearance == 1 && h <= .7f)
+		if (appearance == 1 && healthFraction <= .7f)
 		{
 			appearance = 2;
 			foreach (GameObject g in phase1Look)
@@ -650,7 +650,7 @@ public class Baron : NPC
 			}
 		}
 		
-		if (appearance == 2 && h <= .3f)
+		if (appearance == 2 && healthFraction <= .3f)
 		{
 			appearance = 3;
 		foreach (GameObject g in phase1Look)
