@@ -30,7 +30,7 @@ public class HumanPlayer : Character
     private PlayerGriffinStorm griffinStorm;
     private PlayerStab stab;
     private PlayerRevive revive;
-    private PlayerInvulnerability invlunerabilty;
+    private PlayerInvulnerability invulnerability;
     private PlayerLightningBall lightningBall;
     private PlayerAvoidancePower avoidance;
 
@@ -162,13 +162,13 @@ public class HumanPlayer : Character
             RegisterAction(revive);
 
         //invulnerable
-        if (invlunerabilty == null)
+        if (invulnerability == null)
         {
-            invlunerabilty = new PlayerInvulnerability(this);
-            RegisterAction(invlunerabilty, new Act(Invulnerability), new Act(Invulnerability));
+            invulnerability = new PlayerInvulnerability(this);
+            RegisterAction(invulnerability, new Act(Invulnerability), new Act(Invulnerability));
         }
         else
-            RegisterAction(invlunerabilty);
+            RegisterAction(invulnerability);
 
         //lightning ball
         if (lightningBall == null)
@@ -227,8 +227,8 @@ public class HumanPlayer : Character
                     foreach (Boost boost in cooldownBoosts) {
                         if (boost.powerKind == sheet.kind) {
                             float change = 0f;
-                            change = (float)boost.gameModifier.change;
-                            change += (float)boost.gameModifier.percentChange / 100f * sheet.cooldown;
+                            change = boost.gameModifier.change;
+                            change += boost.gameModifier.percentChange / 100f * sheet.cooldown;
                             sheet.cooldown -= change;
                         }
                     }
@@ -257,9 +257,9 @@ public class HumanPlayer : Character
         SetArmorVisuals(baseArmor);
         SetArmorValues(baseArmor, baseArmorLevel);
 
-        String name = HQ.center.playerState.selectedHero;
+        String heroName = HQ.center.playerState.selectedHero;
 
-        HeroStatsState hState = HQ.center.mapState.heroStatsStates[name];
+        HeroStatsState hState = HQ.center.mapState.heroStatsStates[heroName];
 		ShopItemState weaponState = null;
 		int weaponLevel = 1;
         if (!hState.statStates.TryGetValue(1, out weaponState))
@@ -660,7 +660,7 @@ public class HumanPlayer : Character
                 bool knock = false;
                 if (!decidedKnock)
                 {
-                    knock = UnityEngine.Random.Range(0, 100) > 50 ? true : false;
+                    knock = UnityEngine.Random.Range(0, 100) > 50;
                     decidedKnock = knock;
                 }
                 
@@ -1135,37 +1135,37 @@ public class HumanPlayer : Character
     }
 
     private void AvoidanceStart(AgentAction action){
-        PlayerAvoidancePower power = (PlayerAvoidancePower)action;
-        power.time = power.power.duration;
+        PlayerAvoidancePower playerAvoidance = (PlayerAvoidancePower)action;
+        playerAvoidance.time = playerAvoidance.power.duration;
         this.ignoreDamage += 1;
-        power.power.FireAt(null, this);
+        playerAvoidance.power.FireAt(null, this);
 
-        if (power.power.startEffect != null)
-            EffectFactory.Create(power.power.startEffect, this, this);
+        if (playerAvoidance.power.startEffect != null)
+            EffectFactory.Create(playerAvoidance.power.startEffect, this, this);
 
-        if (power.power.startSoundEffect != null)
-            EffectFactory.Create(power.power.startSoundEffect, this, this);
+        if (playerAvoidance.power.startSoundEffect != null)
+            EffectFactory.Create(playerAvoidance.power.startSoundEffect, this, this);
 
-        if (power.power.persistentEffect != null)
+        if (playerAvoidance.power.persistentEffect != null)
         {
-            Atom atom = EffectFactory.Create(power.power.persistentEffect, this, this);
-            power.spawnedEffects.Add (atom);
+            Atom atom = EffectFactory.Create(playerAvoidance.power.persistentEffect, this, this);
+            playerAvoidance.spawnedEffects.Add (atom);
         }
 
-        power.Activate ();
+        playerAvoidance.Activate ();
     }
 
     private void Avoidance(AgentAction action){
-        PlayerAvoidancePower power = (PlayerAvoidancePower)action;
-        power.time -= Game.deltaTime;
-        if (power.time <= 0f) {
+        PlayerAvoidancePower playerAvoidance = (PlayerAvoidancePower)action;
+        playerAvoidance.time -= Game.deltaTime;
+        if (playerAvoidance.time <= 0f) {
             this.ignoreDamage -= 1;
-            RemoveAction (power);
+            RemoveAction (playerAvoidance);
 
-            foreach (Atom atom in power.spawnedEffects)
+            foreach (Atom atom in playerAvoidance.spawnedEffects)
                 atom.Receive (Message.DIE_AFTER, this, 0.3f);
 
-            power.spawnedEffects.Clear ();
+            playerAvoidance.spawnedEffects.Clear ();
         }
     }
 
@@ -1229,8 +1229,7 @@ public class HumanPlayer : Character
             {
                 if (effect.occurance == EffectSheet.Occurance.ON_STUN)
                 {
-                    Atom fireEffect = EffectFactory.Create(effect, this, this, this);
-                    playerStunned.stunEffect = fireEffect;
+                    playerStunned.stunEffect = EffectFactory.Create(effect, this, this, this);
                 }
             }
         }
@@ -1367,14 +1366,14 @@ public class HumanPlayer : Character
 		
 	private void Invulnerability(AgentAction action)
 	{
-		PlayerInvulnerability playerInvlunerable = (PlayerInvulnerability)action;
-		playerInvlunerable.time -= Game.deltaTime;
-		if(playerInvlunerable.time <= 0f)
+		PlayerInvulnerability playerInvulnerable = (PlayerInvulnerability)action;
+		playerInvulnerable.time -= Game.deltaTime;
+		if(playerInvulnerable.time <= 0f)
 		{
-			RemoveAction (playerInvlunerable);
+			RemoveAction (playerInvulnerable);
             this.ignoreDamage--;
-            EffectFactory.DestroyEffect(playerInvlunerable.effect);
-            playerInvlunerable.effect = null;
+            EffectFactory.DestroyEffect(playerInvulnerable.effect);
+            playerInvulnerable.effect = null;
 		}
 	}
 	
@@ -1466,21 +1465,21 @@ public class HumanPlayer : Character
             {
                 modifier.Start(this);
                 bool foundArmorModifier = false;
-                foreach (TraitModifier existiongModifier in modifiers)
+                foreach (TraitModifier existingModifier in modifiers)
                 {
-                    if (existiongModifier.kind == TraitModifier.Kind.ARMOR && modifier.kind == TraitModifier.Kind.ARMOR)
+                    if (existingModifier.kind == TraitModifier.Kind.ARMOR && modifier.kind == TraitModifier.Kind.ARMOR)
                     {
-                        ArmorModifier theModifier = (ArmorModifier)existiongModifier;
+                        ArmorModifier theModifier = (ArmorModifier)existingModifier;
                         theModifier.Stack(modifier, true);
                         foundArmorModifier = true;
                     }
-                    else if (existiongModifier.kind == TraitModifier.Kind.DAMAGE && modifier.kind == TraitModifier.Kind.DAMAGE)
+                    else if (existingModifier.kind == TraitModifier.Kind.DAMAGE && modifier.kind == TraitModifier.Kind.DAMAGE)
                     {
-                        existiongModifier.Stop();
+                        existingModifier.Stop();
                     }
-                    else if (existiongModifier.kind == TraitModifier.Kind.HEALTH && modifier.kind == TraitModifier.Kind.HEALTH)
+                    else if (existingModifier.kind == TraitModifier.Kind.HEALTH && modifier.kind == TraitModifier.Kind.HEALTH)
                     {
-                        existiongModifier.Stop();
+                        existingModifier.Stop();
                     }
                 }
                 if (!foundArmorModifier)
@@ -1522,14 +1521,14 @@ public class HumanPlayer : Character
 		else if(message == Message.IGNORE_DAMAGE)
 		{
             this.ignoreDamage++;
-            invlunerabilty.time = (float)args[1];
+            invulnerability.time = (float)args[1];
 			
 				
 			foreach(EffectSheet effect in sheet.effects)
 				{
 					if(effect.occurance == EffectSheet.Occurance.ON_INVULNERABILITY)
 					{
-						invlunerabilty.effect = EffectFactory.Create(effect, this, this);
+						invulnerability.effect = EffectFactory.Create(effect, this, this);
 					}
 				}
 
