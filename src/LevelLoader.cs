@@ -178,7 +178,7 @@ public class LevelLoader : MonoBehaviour {
             AudioController.Play("Close_Loading_Screen");
         }
 
-        updater = WaitForLoadingAnimtionClose;
+        updater = WaitForLoadingAnimationClose;
 
         BackButtonMenager.waitOnLoadingGoldenGate = true;
     }
@@ -202,7 +202,7 @@ public class LevelLoader : MonoBehaviour {
         }
     }
 
-    void WaitForLoadingAnimtionClose() {
+    void WaitForLoadingAnimationClose() {
         if (!loadingAnimation.IsPlaying("close")) {
             cog.gameObject.SetActive(true);
             cog.Play("play");

@@ -74,17 +74,17 @@ public class LevelSheet : TabTale.IConfigData
 		
 		int selectRangeMaxWaveCount = Mathf.RoundToInt(originalArmyWaveSet.waves.Count/2f);
 		
-		int selectRangeLenght = selectRangeMinWaveCount + Mathf.RoundToInt(difficultyParam * (selectRangeMaxWaveCount-selectRangeMinWaveCount));
+		int selectRangeLength = selectRangeMinWaveCount + Mathf.RoundToInt(difficultyParam * (selectRangeMaxWaveCount-selectRangeMinWaveCount));
 		
-		int selectRangeBegining = originalArmyWaveSet.waves.Count-selectRangeLenght;
+		int selectRangeBeginning = originalArmyWaveSet.waves.Count-selectRangeLength;
 	
-		int selectRangeMinOffset = Mathf.RoundToInt(difficultyParam * selectRangeBegining);
+		int selectRangeMinOffset = Mathf.RoundToInt(difficultyParam * selectRangeBeginning);
 		
 		int numWaves = minWaves + Mathf.RoundToInt(difficultyParam * (maxWaves-minWaves));
 		
 		for (int i = 0; i < numWaves; i ++)
 		{
-			int waveSelect = UnityEngine.Random.Range(selectRangeMinOffset, selectRangeMinOffset + selectRangeLenght);
+			int waveSelect = UnityEngine.Random.Range(selectRangeMinOffset, selectRangeMinOffset + selectRangeLength);
 			Wave newWave = originalArmyWaveSet.waves[waveSelect].Clone();
 			newWave.timeOffset = 15f;
 			newWave.startType = Wave.StartType.AFTER_PREVIOUS_WAVE_SPAWNED;
