@@ -45,7 +45,7 @@ public class BaronLightning : Agent {
         {
             if (effectInfo.occurance == EffectSheet.Occurance.ON_START)
             {
-                Atom effect = EffectFactory.Create(effectInfo, this, this);
+                EffectFactory.Create(effectInfo, this, this);
 			}
 		}
 	}

@@ -13,8 +13,8 @@ public class GriffinStorm : Agent {
 	
 	public override void Start () {
 		base.Start();
-		foreach(EffectSheet i in sheet.effects) {
-			if(i.occurance == EffectSheet.Occurance.ON_START) EffectFactory.Create(i, this, this, null);
+		foreach(EffectSheet effectSheet in sheet.effects) {
+			if(effectSheet.occurance == EffectSheet.Occurance.ON_START) EffectFactory.Create(effectSheet, this, this, null);
 		}
 	}
 	
