@@ -40,31 +40,31 @@ public class AvoidancePower : PowerSheet
         {
             if (node.Name == "StartEffect")
             {
-                foreach (XmlNode node2 in node.ChildNodes)
+                foreach (XmlNode effectNode in node.ChildNodes)
                 {
-                    if (node2.Name == EffectSheet.TagName)
+                    if (effectNode.Name == EffectSheet.TagName)
                     {
-                        startEffect = EffectSheet.CreateFrom(node2);
+                        startEffect = EffectSheet.CreateFrom(effectNode);
                     }
                 }
             }
             else if (node.Name == "PersistentEffect")
             {
-                foreach (XmlNode node2 in node.ChildNodes)
+                foreach (XmlNode effectNode in node.ChildNodes)
                 {
-                    if (node2.Name == EffectSheet.TagName)
+                    if (effectNode.Name == EffectSheet.TagName)
                     {
-                        persistentEffect = EffectSheet.CreateFrom(node2);
+                        persistentEffect = EffectSheet.CreateFrom(effectNode);
                     }
                 }
             }
             else if (node.Name == "StartSoundEffect")
             {
-                foreach (XmlNode node2 in node.ChildNodes)
+                foreach (XmlNode effectNode in node.ChildNodes)
                 {
-                    if (node2.Name == EffectSheet.TagName)
+                    if (effectNode.Name == EffectSheet.TagName)
                     {
-                        startSoundEffect = EffectSheet.CreateFrom(node2);
+                        startSoundEffect = EffectSheet.CreateFrom(effectNode);
                     }
                 }
             }

@@ -51,21 +51,21 @@ public class BaronImpPower : PowerSheet
             }
             else if (node.Name == "Charging")
             {
-                foreach (XmlNode node2 in node.ChildNodes)
+                foreach (XmlNode effectNode in node.ChildNodes)
                 {
-                    if (node2.Name == EffectSheet.TagName)
+                    if (effectNode.Name == EffectSheet.TagName)
                     {
-                        chargingEffect = EffectSheet.CreateFrom(node2);
+                        chargingEffect = EffectSheet.CreateFrom(effectNode);
                     }
                 }
             }
             else if (node.Name == "SpawnImpLoop")
             {
-                foreach (XmlNode node2 in node.ChildNodes)
+                foreach (XmlNode effectNode in node.ChildNodes)
                 {
-                    if (node2.Name == EffectSheet.TagName)
+                    if (effectNode.Name == EffectSheet.TagName)
                     {
-                        spawnImpLoopEffect = EffectSheet.CreateFrom(node2);
+                        spawnImpLoopEffect = EffectSheet.CreateFrom(effectNode);
                     }
                 }
             }

@@ -52,11 +52,11 @@ public class BaronLightningPower : PowerSheet
             }
             else if (node.Name == "Charge")
             {
-                foreach (XmlNode node2 in node.ChildNodes)
+                foreach (XmlNode effectNode in node.ChildNodes)
                 {
-                    if (node2.Name == EffectSheet.TagName)
+                    if (effectNode.Name == EffectSheet.TagName)
                     {
-                        chargingEffect = EffectSheet.CreateFrom(node2);
+                        chargingEffect = EffectSheet.CreateFrom(effectNode);
                     }
                 }
             }

@@ -84,21 +84,21 @@ public class BaronTremorPower : PowerSheet
             }
             else if (node.Name == "Charge")
             {
-                foreach (XmlNode node2 in node.ChildNodes)
+                foreach (XmlNode effectNode in node.ChildNodes)
                 {
-                    if (node2.Name == EffectSheet.TagName)
+                    if (effectNode.Name == EffectSheet.TagName)
                     {
-                        chargingEffect = EffectSheet.CreateFrom(node2);
+                        chargingEffect = EffectSheet.CreateFrom(effectNode);
                     }
                 }
             }
             else if (node.Name == "Charge2")
             {
-                foreach (XmlNode node2 in node.ChildNodes)
+                foreach (XmlNode effectNode in node.ChildNodes)
                 {
-                    if (node2.Name == EffectSheet.TagName)
+                    if (effectNode.Name == EffectSheet.TagName)
                     {
-                        chargingEffect2 = EffectSheet.CreateFrom(node2);
+                        chargingEffect2 = EffectSheet.CreateFrom(effectNode);
                     }
                 }
             }

@@ -64,21 +64,21 @@ public class BaronVampireBreathPower : PowerSheet
             }
             else if (node.Name == "Prepare")
             {
-                foreach (XmlNode node2 in node.ChildNodes)
+                foreach (XmlNode effectNode in node.ChildNodes)
                 {
-                    if (node2.Name == EffectSheet.TagName)
+                    if (effectNode.Name == EffectSheet.TagName)
                     {
-                        prepareEffect = EffectSheet.CreateFrom(node2);
+                        prepareEffect = EffectSheet.CreateFrom(effectNode);
                     }
                 }
             }
             else if (node.Name == "Breath")
             {
-                foreach (XmlNode node2 in node.ChildNodes)
+                foreach (XmlNode effectNode in node.ChildNodes)
                 {
-                    if (node2.Name == EffectSheet.TagName)
+                    if (effectNode.Name == EffectSheet.TagName)
                     {
-                        breathEffect = EffectSheet.CreateFrom(node2);
+                        breathEffect = EffectSheet.CreateFrom(effectNode);
                     }
                 }
             }

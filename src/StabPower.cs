@@ -52,41 +52,41 @@ public class StabPower : PowerSheet
         {
             if (node.Name == "Fire")
             {
-                foreach (XmlNode node2 in node.ChildNodes)
+                foreach (XmlNode effectNode in node.ChildNodes)
                 {
-                    if (node2.Name == EffectSheet.TagName)
+                    if (effectNode.Name == EffectSheet.TagName)
                     {
-                        fireEffect = EffectSheet.CreateFrom(node2);
+                        fireEffect = EffectSheet.CreateFrom(effectNode);
                     }
                 }
             }
             else if (node.Name == "Fire2")
             {
-                foreach (XmlNode node2 in node.ChildNodes)
+                foreach (XmlNode effectNode in node.ChildNodes)
                 {
-                    if (node2.Name == EffectSheet.TagName)
+                    if (effectNode.Name == EffectSheet.TagName)
                     {
-                        fireEffect2 = EffectSheet.CreateFrom(node2);
+                        fireEffect2 = EffectSheet.CreateFrom(effectNode);
                     }
                 }
             }
             else if (node.Name == "Hit")
             {
-                foreach (XmlNode node2 in node.ChildNodes)
+                foreach (XmlNode effectNode in node.ChildNodes)
                 {
-                    if (node2.Name == EffectSheet.TagName)
+                    if (effectNode.Name == EffectSheet.TagName)
                     {
-                        hitEffect = EffectSheet.CreateFrom(node2);
+                        hitEffect = EffectSheet.CreateFrom(effectNode);
                     }
                 }
             }
             else if (node.Name == "CameraOnFire")
             {
-                foreach (XmlNode node2 in node.ChildNodes)
+                foreach (XmlNode effectNode in node.ChildNodes)
                 {
-                    if (node2.Name == EffectSheet.TagName)
+                    if (effectNode.Name == EffectSheet.TagName)
                     {
-                        cameraOnFireEffect = EffectSheet.CreateFrom(node2);
+                        cameraOnFireEffect = EffectSheet.CreateFrom(effectNode);
                     }
                 }
             }

@@ -22,11 +22,11 @@ public class TeleportPower : PowerSheet
         {
             if (node.Name == "Relocate" )
             {
-                foreach (XmlNode node2 in node.ChildNodes)
+                foreach (XmlNode effectNode in node.ChildNodes)
                 {
-                    if (node2.Name == EffectSheet.TagName)
+                    if (effectNode.Name == EffectSheet.TagName)
                     {
-                        relocateEffect = EffectSheet.CreateFrom(node2);
+                        relocateEffect = EffectSheet.CreateFrom(effectNode);
                     }
                 }
             }
