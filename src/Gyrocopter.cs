@@ -20,29 +20,29 @@ public class Gyrocopter : Agent
     base.InitState();
     if (sheet.weapon != null)
     {
-      WeaponSheet weaponSheetByName = Sheets.GetWeaponSheetByName(sheet.weapon.name);
-      if (sheet.weapon.level - 1 >= weaponSheetByName.levels.Count)
+      WeaponSheet weaponSheet = Sheets.GetWeaponSheetByName(sheet.weapon.name);
+      if (sheet.weapon.level - 1 >= weaponSheet.levels.Count)
       {
-        Debug.LogWarning((object)("level '" + (object)sheet.weapon.level + "' does not exits for weapon '" + sheet.weapon.name + "'. Using max level."));
-        sheet.weapon.level = weaponSheetByName.levels.Count;
+        Debug.LogWarning("level '" + sheet.weapon.level + "' does not exits for weapon '" + sheet.weapon.name + "'. Using max level.");
+        sheet.weapon.level = weaponSheet.levels.Count;
       }
-      currentWeapon = weaponSheetByName.levels[sheet.weapon.level - 1].Clone();
+      currentWeapon = weaponSheet.levels[sheet.weapon.level - 1].Clone();
     }
-    circularDriver.SetAgent((Agent) this);
+    circularDriver.SetAgent(this);
     if (moving == null)
     {
       moving = new GyroMove();
-      RegisterAction((AgentAction) moving, new Act(MovingStart), new Act(Moving));
+      RegisterAction(moving, new Act(MovingStart), new Act(Moving));
     }
     else
-      RegisterAction((AgentAction) moving);
+      RegisterAction(moving);
     if (fire == null)
     {
       fire = new GyroFire();
-      RegisterAction((AgentAction) fire, new Act(FireStart), new Act(Fire));
+      RegisterAction(fire, new Act(FireStart), new Act(Fire));
     }
     else
-      RegisterAction((AgentAction) fire);
+      RegisterAction(fire);
     Vector3 localScale = mytransform.localScale;
     localScale.x = -localScale.x;
     mytransform.localScale = localScale;
@@ -68,9 +68,9 @@ public class Gyrocopter : Agent
     gyroFire.fired = false;
     PlayAnimation("shoot");
     gyroFire.targetFloor = Tower.sharedTower.GetFloorAtHeight(mytransform.position.y);
-    if ((UnityEngine.Object) gyroFire.targetFloor != (UnityEngine.Object) null)
+    if (gyroFire.targetFloor != null)
     {
-      Instantiate((UnityEngine.Object) effectTemplate, gyroFire.targetFloor.waypoints[gyroFire.wpIndex].transform.position, Quaternion.identity);
+      Instantiate(effectTemplate, gyroFire.targetFloor.waypoints[gyroFire.wpIndex].transform.position, Quaternion.identity);
       gyroFire.wpIndex += 2;
       AudioController.Play("Gyrocopter_fire");
     }
@@ -84,15 +84,15 @@ public class Gyrocopter : Agent
     if (gyroFire.framecounter == 3)
     {
       gyroFire.framecounter = 0;
-      if ((UnityEngine.Object) gyroFire.targetFloor != (UnityEngine.Object) null && gyroFire.wpIndex < gyroFire.targetFloor.waypoints.Count - 1)
+      if (gyroFire.targetFloor != null && gyroFire.wpIndex < gyroFire.targetFloor.waypoints.Count - 1)
       {
-        Instantiate((UnityEngine.Object) effectTemplate, gyroFire.targetFloor.waypoints[gyroFire.wpIndex].transform.position, Quaternion.identity);
+        Instantiate(effectTemplate, gyroFire.targetFloor.waypoints[gyroFire.wpIndex].transform.position, Quaternion.identity);
         gyroFire.wpIndex += 2;
       }
       if (!gyroFire.fired)
       {
-        if ((double) Mathf.Abs(Game.manager.thePlayer.mytransform.position.y - mytransform.position.y) < 2.0)
-          currentWeapon.FireAt(Game.manager.thePlayer, this, (Damage) null, (Locator) null);
+        if (Mathf.Abs(Game.manager.thePlayer.mytransform.position.y - mytransform.position.y) < 2f)
+          currentWeapon.FireAt(Game.manager.thePlayer, this, null, null);
         gyroFire.fired = true;
       }
     }
@@ -101,11 +101,11 @@ public class Gyrocopter : Agent
   private void MovingStart(AgentAction action)
   {
     GyroMove gyroMove = (GyroMove) action;
-    if ((UnityEngine.Object) gyroMove.alert == (UnityEngine.Object) null)
+    if (gyroMove.alert == null)
     {
-      GyrocopterAlert component = (UnityEngine.Object.Instantiate((UnityEngine.Object) ((Component) WaveManager.manager.gyrocopterAlert).gameObject) as GameObject).GetComponent<GyrocopterAlert>();
-      component.Receive(Message.START, (Atom) null, (object) traits.staytime);
-      gyroMove.alert = component;
+      GyrocopterAlert alert = (Instantiate(WaveManager.manager.gyrocopterAlert.gameObject) as GameObject).GetComponent<GyrocopterAlert>();
+      alert.Receive(Message.START, null, traits.staytime);
+      gyroMove.alert = alert;
       mytransform.position = new Vector3(1000f, 1000f, 1000f);
       gyroMove.targetHeight = Game.manager.thePlayer.mytransform.position.y;
     }
@@ -114,7 +114,7 @@ public class Gyrocopter : Agent
       if (!gyroMove.alert.finished)
         return;
       AudioController.Play("Gyrocopter_fly");
-      mytransform.position = ((Component) gyroMove.alert).gameObject.transform.position;
+      mytransform.position = gyroMove.alert.gameObject.transform.position;
       gyroMove.destination = CameraCtrl.sharedControl.gyroLocatorLeft;
       gyroMove.origin = CameraCtrl.sharedControl.gyroLocatorRight;
       gyroMove.targetY = mytransform.position.y;
@@ -122,8 +122,8 @@ public class Gyrocopter : Agent
       position.y = gyroMove.targetY;
       mytransform.position = position;
       gyroMove.distanceCovered = 0.0f;
-      Destroy((UnityEngine.Object) ((Component) gyroMove.alert).gameObject);
-      gyroMove.alert = (GyrocopterAlert) null;
+      Destroy(gyroMove.alert.gameObject);
+      gyroMove.alert = null;
       gyroMove.Activate();
     }
   }
@@ -132,21 +132,20 @@ public class Gyrocopter : Agent
   {
     GyroMove gyroMove = (GyroMove) action;
     gyroMove.distanceCovered += traits.speed * HQ.deltaTime;
-    Vector3 lhs = gyroMove.destination.position;
-    lhs.y = gyroMove.targetY;
-    Vector3 vector3 = gyroMove.origin.position;
-    vector3.y = gyroMove.targetY;
-    Vector3 vector = lhs - vector3;
-    vector.Normalize();
-    Vector3 position = vector * gyroMove.distanceCovered + vector3;
-    mytransform.position = position;
-    if ((double) gyroMove.distanceCovered >= 2.0 && !actions[AgentAction.Kind.Attack].isActive)
+    Vector3 destination = gyroMove.destination.position;
+    destination.y = gyroMove.targetY;
+    Vector3 origin = gyroMove.origin.position;
+    origin.y = gyroMove.targetY;
+    Vector3 direction = destination - origin;
+    direction.Normalize();
+    mytransform.position = direction * gyroMove.distanceCovered + origin;
+    if (gyroMove.distanceCovered >= 2f && !actions[AgentAction.Kind.Attack].isActive)
     {
       AddAction(actions[AgentAction.Kind.Attack]);
     }
     else
     {
-      if ((double) gyroMove.distanceCovered < 13.3)
+      if (gyroMove.distanceCovered < 13.3f)
         return;
       RemoveAction(actions[AgentAction.Kind.Attack]);
       RemoveAction(actions[AgentAction.Kind.Move]);
