@@ -43,6 +43,6 @@ public class GyrocopterAlert : Atom
       alertTime.SetTime((float) args[0]);
       finished = false;
     }
-    return (object) null;
+    return null;
   }
 }

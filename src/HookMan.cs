@@ -52,8 +52,8 @@ public class HookMan : NPC
 	{
 		if (canFall == true)
 		{
-			(hook as GameObject).SetActive(false);
-			(rope as GameObject).SetActive(false);
+			hook.SetActive(false);
+			rope.SetActive(false);
 
 			isFalling = true;
 			Die();
@@ -102,8 +102,8 @@ public class HookMan : NPC
 		}
 		else if (grappleAction.state == GrapplingAction.State.SHOOTING)
 		{
-				(hook as GameObject).SetActive(true);
-				(rope as GameObject).SetActive(true);
+				hook.SetActive(true);
+				rope.SetActive(true);
 				grappleAction.state = GrapplingAction.State.RELEASIING;
 				grappleAction.hookTargetDistance = 7.2f;
 				grappleAction.hookSpeed = grappleAction.hookTargetDistance / hookFireTime;

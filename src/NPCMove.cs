@@ -9,7 +9,7 @@ public class NPCMove : NPCAction {
 	
 	public NPCMove(NPC agent) {
 		this.agent = agent;
-		npc = (NPC)agent;
+		npc = agent;
 		kind = Kind.Move;
 	}
 	

@@ -9,7 +9,7 @@ public class NPCStand : NPCAction {
 	
 	public NPCStand(NPC agent) {
 		this.agent = agent;
-		npc = (NPC)agent;
+		npc = agent;
 		kind = Kind.Move;
 	}
 	
