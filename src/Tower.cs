@@ -347,7 +347,7 @@ public class Tower : MonoBehaviour
 	// build floor pointer disapear
 	public void CheckFloorButtonsToDisableBuildPointer()
 	{
-		bool isTrue = false;
+		bool anyAffordable = false;
 	
 		UISprite[] arrayUSprite = InGameUI.manager.buildPanel.GetComponentsInChildren<UISprite>(true);
 		foreach(UISprite uSprite in arrayUSprite)
@@ -355,21 +355,21 @@ public class Tower : MonoBehaviour
 			if(uSprite.name == "Floor1Button" || uSprite.name == "Floor2Button" || uSprite.name == "Floor3Button")
 			{
 				UILabel[] arrayLabels = uSprite.GetComponentsInChildren<UILabel>();
-				foreach(UILabel b in arrayLabels)
+				foreach(UILabel priceLabel in arrayLabels)
 				{
 					int currentPrice = 0;
-					if(Int32.TryParse(b.text, out currentPrice) && currentPrice <= Game.manager.Ore)
+					if(Int32.TryParse(priceLabel.text, out currentPrice) && currentPrice <= Game.manager.Ore)
 					{
-						isTrue = true;
+						anyAffordable = true;
 						break;
 					}
 				}
 				
-				if(isTrue) break;
+				if(anyAffordable) break;
 			}
 		}
 		
-		if(!isTrue && buildFloorPointer != null && buildFloorPointerShowed == true)
+		if(!anyAffordable && buildFloorPointer != null && buildFloorPointerShowed == true)
 		{
 			buildFloorPointerShowed = false;
 			buildFloorPointer.gameObject.SetActive(false);
@@ -626,20 +626,20 @@ public class Tower : MonoBehaviour
 			Floor prevFloor = floors[ii-1];
 			foreach (FloorComboDescription comboDescription in floor.comboDescriptions)
 			{
-				bool wasActive = false;
-				bool isActive = false;
+				bool matchesAbove = false;
+				bool matchesBelow = false;
 				
 				if (comboDescription.combo.upperReach > 0 && comboDescription.combo.worksNear == nextFloor.kind)
 				{
-					wasActive = true;
+					matchesAbove = true;
 				}
 				
 				if (comboDescription.combo.lowerReach > 0 && comboDescription.combo.worksNear == prevFloor.kind)
 				{
-					isActive = true;
+					matchesBelow = true;
 				}
 				
-				if (wasActive || isActive)
+				if (matchesAbove || matchesBelow)
 				{
 					comboDescription.myFloor = floor;
 					if (!comboDescription.isActive)
@@ -648,7 +648,7 @@ public class Tower : MonoBehaviour
 					}
 
 				}
-				else if (!wasActive && !isActive)
+				else if (!matchesAbove && !matchesBelow)
 				{
 					if (comboDescription.isActive)
 					{
