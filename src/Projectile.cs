@@ -158,7 +158,7 @@ public class Projectile : Agent {
 		floorDriver.CircularMotion(traits.speed);
 		
 		if (floorDriver.state.endOfTheRoad) {
-			if (mytransform.position.y < Tower.sharedTower.groundFloor.mytransform.position.y + 3.6f) {
+			if (mytransform.position.y < Tower.sharedTower.groundFloor.mytransform.position.y + Tower.FLOOR_OFFSET) {
 				if (firedEffects != null) {
 					foreach (GameObject firedEffect in firedEffects) {
 						UnityEngine.Object.Destroy(firedEffect);
@@ -193,7 +193,7 @@ public class Projectile : Agent {
 		
 		
 		if (floorDriver.state.targetWaypoint == null) {
-			if (mytransform.position.y < Tower.sharedTower.groundFloor.mytransform.position.y + 3.6f) {
+			if (mytransform.position.y < Tower.sharedTower.groundFloor.mytransform.position.y + Tower.FLOOR_OFFSET) {
 				Explode();
 				return;
 			}
