@@ -9,7 +9,7 @@ public class SacrificialFloor : Floor {
     private Transform dormantDemonTransform;
     public int sacrificesReqired=4;
     private int enemiesKilled;
-    private float levelDiff;
+    private float targetLevel;
     private float riseSpeed;
     private bool countingKills=true;
 
@@ -29,13 +29,13 @@ public class SacrificialFloor : Floor {
         {
             if (position.y >= mytransform.position.y)
             {
-                if (position.y <= mytransform.position.y + 3.6f)
+                if (position.y <= mytransform.position.y + Tower.FLOOR_OFFSET)
                 {
                     if(countingKills)
                     {
                          enemiesKilled++;
-                         levelDiff = (float)(enemiesKilled+1)/sacrificesReqired ;
-                         riseSpeed=levelDiff/0.5f;
+                         targetLevel = (float)(enemiesKilled+1)/sacrificesReqired ;
+                         riseSpeed=targetLevel/0.5f;
                     }
                     if(enemiesKilled>=sacrificesReqired)
                     {
@@ -51,7 +51,7 @@ public class SacrificialFloor : Floor {
                         tutorialL17T1DemonReleased=true;
 
                         liquid.localScale = new Vector3(1, 0, 1);
-                        levelDiff =0;
+                        targetLevel =0;
                         joinedAlly.mytransform.parent =null;
                         joinedAlly.Receive(Message.APPEAR);
                         joinedAlly.driver.state.deactivated = false;
@@ -68,19 +68,19 @@ public class SacrificialFloor : Floor {
     {
         liquid.LookAtCamera();
         bubbles.LookAtCamera();
-        if (levelDiff > 0)
+        if (targetLevel > 0)
         {
             float increase = riseSpeed * Game.deltaTime;
-            Vector3 levelPrefab = liquid.localScale;
-            levelPrefab.y += increase;
+            Vector3 liquidScale = liquid.localScale;
+            liquidScale.y += increase;
 
-            if(levelPrefab.y>levelDiff)
+            if(liquidScale.y>targetLevel)
             {
-                 levelPrefab.y =levelDiff;
-                 levelDiff =0;
+                 liquidScale.y =targetLevel;
+                 targetLevel =0;
             }
 
-            liquid.localScale=levelPrefab;
+            liquid.localScale=liquidScale;
         }
 
         if(!countingKills && !joinedAlly.gameObject.activeSelf)
