@@ -88,7 +88,7 @@ public class Turret : Agent
     private void FindTarget()
     {
         target = null;
-        var distToPlayer = float.PositiveInfinity;
+        var closestDist = float.PositiveInfinity;
         if (requiresTarget)
         {
             foreach (var enemy in Game.manager.enemies)
@@ -100,9 +100,9 @@ public class Turret : Agent
                 if ( dist > weapon.maxRange || dist < weapon.minRange)
                     continue;
 
-                if (dist < distToPlayer)
+                if (dist < closestDist)
                 {
-                    distToPlayer = dist;
+                    closestDist = dist;
                     target = enemy;
                 }
             }
