@@ -64,9 +64,9 @@ public class Imp : NPC {
 		mytransform.LookAt(mytransform.position + new Vector3(toTarget.x, 0, toTarget.z));
 		mytransform.position += toTarget.normalized * Game.deltaTime * (traits.speed * 2);
 
-		Vector3 toTarget2 = iAction.endPoint.position - mytransform.position;
+		Vector3 toTargetAfter = iAction.endPoint.position - mytransform.position;
 		bool isFinish = false;
-		if (toTarget2.sqrMagnitude > toTarget.sqrMagnitude) {
+		if (toTargetAfter.sqrMagnitude > toTarget.sqrMagnitude) {
 			mytransform.position = iAction.endPoint.position;
 			isFinish = true;
 		} else if (toTarget.sqrMagnitude < 0.16f) {
