@@ -48,9 +48,9 @@ public class PrincessBubble : MonoBehaviour
     private void Awake()
     {
         shared = this;
-        TutorialControl component = shared.tutorialControl.GetComponent<TutorialControl>();
-        component.princessNormalPicture.gameObject.SetActive(false);
-        component.princessDistressedPicture.gameObject.SetActive(false);
+        TutorialControl control = shared.tutorialControl.GetComponent<TutorialControl>();
+        control.princessNormalPicture.gameObject.SetActive(false);
+        control.princessDistressedPicture.gameObject.SetActive(false);
         shared.speechBubble.gameObject.SetActive(false);
         shared.speechBubbleLabel.gameObject.SetActive(false);
         shared.speechBubbleHelp.gameObject.SetActive(false);
@@ -107,43 +107,43 @@ public class PrincessBubble : MonoBehaviour
 
     public static void Show(string text, ShowingState showingState = ShowingState.NORMAL, bool fullScreenClick = false, float stayTime = -1f)
     {
-        TutorialControl component = shared.tutorialControl.GetComponent<TutorialControl>();
+        TutorialControl control = shared.tutorialControl.GetComponent<TutorialControl>();
         switch (showingState)
         {
             case ShowingState.NORMAL:
-                component.princessNormalPicture.gameObject.SetActive(true);
+                control.princessNormalPicture.gameObject.SetActive(true);
                 shared.speechBubble.gameObject.SetActive(true);
                 shared.speechBubbleLabel.gameObject.SetActive(true);
-                component.princessDistressedPicture.gameObject.SetActive(false);
+                control.princessDistressedPicture.gameObject.SetActive(false);
                 shared.speechBubbleHelp.gameObject.SetActive(false);
                 shared.curveLineHelp.gameObject.SetActive(false);
                 shared.curveLineHelpDown.gameObject.SetActive(false);
                 if (shared.previusShowingState == ShowingState.HELP)
                 {
-                    component.currentHealth = Game.manager.theBase.traits.health;
-                    component.checkTowerHealth = true;
+                    control.currentHealth = Game.manager.theBase.traits.health;
+                    control.checkTowerHealth = true;
                 }
                 break;
             case ShowingState.DISTRESSED:
-                component.princessDistressedPicture.gameObject.SetActive(true);
+                control.princessDistressedPicture.gameObject.SetActive(true);
                 shared.speechBubble.gameObject.SetActive(true);
                 shared.speechBubbleLabel.gameObject.SetActive(true);
-                component.princessNormalPicture.gameObject.SetActive(false);
+                control.princessNormalPicture.gameObject.SetActive(false);
                 shared.speechBubbleHelp.gameObject.SetActive(false);
                 shared.curveLineHelp.gameObject.SetActive(false);
                 shared.curveLineHelpDown.gameObject.SetActive(false);
                 if (shared.previusShowingState == ShowingState.HELP)
                 {
-                    component.currentHealth = Game.manager.theBase.traits.health;
-                    component.checkTowerHealth = true;
+                    control.currentHealth = Game.manager.theBase.traits.health;
+                    control.checkTowerHealth = true;
                 }
                 break;
             case ShowingState.HELP:
-                component.princessDistressedPicture.gameObject.SetActive(true);
+                control.princessDistressedPicture.gameObject.SetActive(true);
                 shared.speechBubbleHelp.gameObject.SetActive(true);
                 shared.curveLineHelp.gameObject.SetActive(true);
                 shared.curveLineHelpDown.gameObject.SetActive(false);
-                component.princessNormalPicture.gameObject.SetActive(false);
+                control.princessNormalPicture.gameObject.SetActive(false);
                 shared.speechBubble.gameObject.SetActive(false);
                 shared.speechBubbleLabel.gameObject.SetActive(false);
                 break;
@@ -179,8 +179,8 @@ public class PrincessBubble : MonoBehaviour
 
     private static float calculatePrincessX()
     {
-        float num = (float)Screen.width / (float)Screen.height;
-        float num2 = 0.75f - num;
-        return 228f - num2 * 68f / 0.1875f;
+        float aspect = (float)Screen.width / (float)Screen.height;
+        float aspectDiff = 0.75f - aspect;
+        return 228f - aspectDiff * 68f / 0.1875f;
     }
 }
