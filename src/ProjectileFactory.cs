@@ -13,15 +13,15 @@ public class ProjectileFactory : MonoBehaviour {
 	
 	void Awake () {
 		factory = this;
-		foreach (GameObject gameObject in templates) {
-			gameObject.SetActive(false);	
+		foreach (GameObject template in templates) {
+			template.SetActive(false);	
 		}
 	}
 	
 	public Projectile GetProjectile(string name) {
-		foreach (GameObject gameObject in templates) {
-			if (gameObject.name == name) {
-				GameObject dupe = GameObject.Instantiate(gameObject) as GameObject;
+		foreach (GameObject template in templates) {
+			if (template.name == name) {
+				GameObject dupe = GameObject.Instantiate(template) as GameObject;
 				dupe.SetActive(true);
 				Projectile projectile = dupe.GetComponent<Projectile>();
 				existingProjectiles.Add(projectile);
