@@ -3,7 +3,6 @@ using System.Collections;
 using TabTale;
 using TabTale.Publishing;
 using UnityEngine;
-using GameRespawners;
 using System.Collections.Generic;
 
 

@@ -1,7 +1,5 @@
 using UnityEngine;
 using System.Collections.Generic;
-using AgentSheetBackend;
-using AgentSheetPlugin;
 
 public class ProjectileFactory : MonoBehaviour {
 	

@@ -1,6 +1,5 @@
 using UnityEngine;
 using System.Collections.Generic;
-using AgentSheetBackend;
 using System;
 
 public class Prop : Agent {

@@ -6,8 +6,6 @@ using System.Collections;
 using UnityEngine;
 using System.Collections;
 using System.Collections.Generic;
-using AgentSheetPlugin;
-using AgentSheetBackend;
 using Random=UnityEngine.Random;
 using TabTale;
 using System.Security.Cryptography;

@@ -1,7 +1,6 @@
 using System;
 using System.Xml;
 
-using AgentSheetPlugin;
 
 [System.Serializable]
 public class RealMoneyAward

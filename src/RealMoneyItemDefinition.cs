@@ -3,8 +3,6 @@ using System.Collections.Generic;
 using System.Xml;
 using LitJson;
 
-using AgentSheetBackend;
-using AgentSheetPlugin;
 using TabTale;
 using UnityEngine;
 

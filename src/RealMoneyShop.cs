@@ -2,7 +2,6 @@ using UnityEngine;
 using TabTale.Publishing;
 using TabTale;
 using DG.Tweening;
-using GameCoreHUD;
 
 public class RealMoneyShop : MonoBehaviour
 {

@@ -1,7 +1,6 @@
 using UnityEngine;
 using UnityEngine.UI;
 using TabTale.Publishing;
-using GameCoreHUD;
 using TabTale;
 
 public class RealMoneyShopButtonGUI : MonoBehaviour
